@@ -1,0 +1,12 @@
+using Microsoft.Extensions.DependencyInjection;
+
+namespace TalraTra.Client.Modules.GrpcClient;
+
+public static class GrpcClientContainerExtensions {
+    public static void AddGrpcClientComponents(
+        this IServiceCollection services
+    ) {
+        // A single GrpcProxy instance is shared by every consumer.
+        services.AddSingleton<IGrpcProxy, GrpcProxy>();
+    }
+}

@@ -1,0 +1,16 @@
+namespace TalraTra.Client.Modules.GrpcClient;
+
+/// <summary>
+/// Record equality compares AllowedExtensions by reference, so separate arrays with the same
+/// contents are unequal.
+/// </summary>
+public record PaperCutconfig(
+    bool IsEnabled,
+    string FileFolder,
+    string[] AllowedExtensions,
+    int MaxDegreeOfParallelism,
+    int SchedulerIntervalMinutes,
+    string CsvSeparator,
+    string CsvTextQualifier,
+    string Charset
+);

@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using TalraTra.Snmp.Definition;
+
+namespace TalraTra.Client.Modules.Snmp.PridaNor.Abstraction
+{
+    /// <summary>
+    /// Runs the given discoverPrinter callback over every address, so the probing logic is supplied
+    /// by the caller.
+    /// </summary>
+    public interface IDiscoverPrinterrBatchService
+    {
+        Task DiscoverPrinters(
+          DiscoveryBasis discoveryBasis,
+          IEnumerable<SnmpAddress> ipAddressRanges,
+          Func<SnmpAddress, CancellationToken, Task<DiscoveryPrinter>> discoverPrinter,
+          CancellationToken ct
+        );
+    }
+}

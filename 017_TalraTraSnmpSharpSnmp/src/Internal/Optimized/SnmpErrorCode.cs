@@ -1,0 +1,27 @@
+namespace TalraTra.Snmp.SharpSnmp.Internal.Optimized;
+
+/// <summary>
+/// SNMP error-status values; the numbers are the wire values and must not be renumbered.
+/// </summary>
+internal enum SnmpErrorCode
+{
+    NoError = 0,
+    TooBig = 1,
+    NoSuchName = 2,
+    BadValue = 3,
+    ReadOnly = 4,
+    GenError = 5,
+    NoAccess = 6,
+    WrongType = 7,
+    WrongLength = 8,
+    WrongEncoding = 9,
+    WrongValue = 10,
+    NoCreation = 11,
+    InconsistentValue = 12,
+    ResourceUnavailable = 13,
+    CommitFailed = 14,
+    UndoFailed = 15,
+    AuthorizationError = 16,
+    NotWritable = 17,
+    InconsistentName = 18
+}

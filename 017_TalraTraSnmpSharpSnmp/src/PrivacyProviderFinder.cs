@@ -1,0 +1,61 @@
+using Lextm.SharpSnmpLib;
+using Lextm.SharpSnmpLib.Security;
+using TalraTra.Snmp.Definition;
+
+namespace TalraTra.Snmp.SharpSnmp
+{
+    /// <summary>
+    /// Maps configured SNMPv3 protocol names to SharpSnmpLib providers; names are matched
+    /// case-insensitively, and null or unrecognised names fall back to no authentication or no
+    /// privacy.
+    /// </summary>
+    public sealed class PrivacyProviderFinder : IPrivacyProviderFinder
+    {
+        public IAuthenticationProvider GetAuthenticationProviderByName(string? authentication, string? phrase)
+        {
+            if (authentication?.ToUpperInvariant() == "MD5")
+            {
+                return new MD5AuthenticationProvider(new OctetString(phrase));
+            }
+            if (authentication?.ToUpperInvariant() == "SHA1")
+            {
+                return new SHA1AuthenticationProvider(new OctetString(phrase));
+            }
+            return DefaultAuthenticationProvider.Instance;
+        }
+
+        public IPrivacyProvider GetPrivacyProvider(IProtocolSettingsV3 protocolSettings)
+        {
+            // The authentication provider is resolved first because every privacy provider,
+            // including the no-privacy default, is built around it.
+            var n = GetAuthenticationProviderByName(protocolSettings.AuthenticationProtocol, protocolSettings.AuthenticationPassword);
+            return GetPrivacyProviderByName(n, protocolSettings.PrivacyProtocol, protocolSettings.PrivacyPassword);
+        }
+
+        public IPrivacyProvider GetPrivacyProviderByName(IAuthenticationProvider auth, string? privProtocol, string? privPwd)
+        {
+            if (privProtocol?.ToUpperInvariant() == "DES")
+            {
+                // An unsupported cipher is only reported on the console; the DES provider is still
+                // created and returned.
+                if (!DESPrivacyProvider.IsSupported)
+                {
+                    System.Console.WriteLine("DESPrivacyProvider not Supported");
+                }
+                return new DESPrivacyProvider(new OctetString(privPwd), auth);
+            }
+            if (privProtocol?.ToUpperInvariant() == "AES128")
+            {
+                if (!AESPrivacyProviderBase.IsSupported)
+                {
+                    System.Console.WriteLine("AESPrivacyProviderBase not Supported");
+                }
+                return new AESPrivacyProvider(new OctetString(privPwd), auth);
+            }
+            // Any other privacy name, including null, yields no encryption but keeps the chosen
+            // authentication.
+            return new DefaultPrivacyProvider(auth);
+        }
+
+    }
+}
