@@ -6,7 +6,7 @@ using TalraTra.HPLFP.Interfaces;
 
 namespace Microsoft.Extensions.DependencyInjection;
 
-public static class ServicesConfiguration
+public static partial class ServicesConfiguration
 {
     public static void AddHpLfpCollectorWithoutAccounting(this IServiceCollection services)
     {
@@ -29,9 +29,9 @@ public static class ServicesConfiguration
         services.TryAddSingleton<IWakeUp, DesignJetWakeup>();
         services.TryAddSingleton<IWakeUpHandler, WakeUpHandler>();
         services.TryAddSingleton<IDesignJetWithWakeup, DesignJetWithWakeup>();
-        services.TryAddSingleton<IDateRangeSplitter>(new DateRangeSplitter(FromOffsetInDays: 30));
+        services.TryAddSingleton<IDateRangeSplitter>(new DateRangeSplitter(daysPerRange: 30));
         services.TryAddSingleton<IAccountingDateRangeExtender>(
-            new AccountingDateRangeExtender(StartOfArchive: firstAccountingToCollect));
+            new AccountingDateRangeExtender(firstDate: firstAccountingToCollect));
 
         services.TryAddSingleton<IHpLfpCollector, HpLfpCollector>();
         services.TryAddSingleton<IHpLfpCollectorParts, HpLfpCollectorParts>();

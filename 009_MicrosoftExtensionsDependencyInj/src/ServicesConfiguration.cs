@@ -8,7 +8,7 @@ using TalraTra.Common.Services.Definition;
 
 namespace Microsoft.Extensions.DependencyInjection
 {
-    public static class ServicesConfiguration
+    public static partial class ServicesConfiguration
     {
         public static void UseTryGetMacFromMibService(this IServiceCollection services)
         {

@@ -1,11 +1,11 @@
 namespace TalraTra.HPLFP.Definition
 {
     /// <summary>
-    /// HTTPS is the first member, so default(HttpProtocol) is HTTPS.
+    /// Https is the first member, so default(HttpProtocol) is Https.
     /// </summary>
     public enum HttpProtocol
     {
-        HTTPS, HTTP
+        Https, Http
     }
 
 }

@@ -1,7 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Text.Json.Serialization;
-using TalraTra.Zebra.Definition.Analytics;
-using TalraTra.Zebra.Definition.Analytics.Actual;
 
 namespace TalraTra.Zebra.Definition;
 

@@ -11,6 +11,12 @@ namespace TalraTra.Zebra.Definition
     /// </summary>
     public abstract class ZbrCommandBase : IEquatable<ZbrCommandBase>, IEqualityComparer<ZbrCommandBase>
     {
+        protected ZbrCommandBase(string commandText, ZbrCommandType commandType)
+        {
+            CommandText = commandText;
+            CommandType = commandType;
+        }
+
         public virtual string CommandText { get; init; }
         public ZbrCommandType CommandType { get; init; }
         /// <summary>

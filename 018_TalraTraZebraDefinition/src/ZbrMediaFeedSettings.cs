@@ -1,4 +1,3 @@
-using TalraTra.Zebra.Definition.Analytics;
 
 namespace TalraTra.Zebra.Definition;
 

@@ -1,5 +1,3 @@
-using TalraTra.Zebra.Definition.Analytics;
-using TalraTra.Zebra.Definition.Analytics.Actual;
 
 namespace TalraTra.Zebra.Definition;
 

@@ -106,9 +106,9 @@ public class ZbrTcpClient : IZbrClient
         TimeSpan timeout, CancellationToken ct)
     {
         var results = new ZbrCommandsResult(commands);
-        // Set commands run before Do commands, each group on its own connection, so actions see
+        // SGD commands run before ZPL commands, each group on its own connection, so ZPL sees
         // the settings already applied.
-        foreach (var commandType in new[] { ZbrCommandType.Set, ZbrCommandType.Do })
+        foreach (var commandType in new[] { ZbrCommandType.SGD, ZbrCommandType.ZPL })
         {
             var typeCommands = commands.Where(c => c.CommandType == commandType).ToHashSet();
             if (typeCommands.Any())

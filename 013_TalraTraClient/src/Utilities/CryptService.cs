@@ -30,7 +30,7 @@ public class CryptService : ICryptService
     /// Generates a new key and IV for the AES algorithm.
     /// </summary>
     /// <returns>A tuple containing the generated key and IV as base64 encoded strings.</returns>
-    public (string CryptKey, string CryptIv) GenerateCryptKeyAndCryptIV()
+    public (string key, string iv) GenerateCryptKeyAndCryptIV()
     {
         using var aes = Aes.Create();
         aes.GenerateKey();

@@ -11,6 +11,11 @@ namespace TalraTra.Zebra.Definition.Commands
     {
         protected readonly ZbrSettingToSet Setting;
 
+        public SetSGDCommand(ZbrSettingToSet setting) : base(setting.Name, ZbrCommandType.SGD)
+        {
+            Setting = setting;
+        }
+
         public override async Task<bool> Send(ZebraComms stream, TimeSpan timeout, CancellationToken ct)
         {
             return await stream.SendZebraSetSetting(Setting, ct);

@@ -1,0 +1,9 @@
+namespace TalraTra.HPLFP.Definition
+{
+    /// <summary>
+    /// Reply of a collection: CollectHttpReplyOk or CollectHttpReplyFail.
+    /// </summary>
+    public interface ICollectHttpReply
+    {
+    }
+}
