@@ -1,3 +1,5 @@
+using TalraTra.Client.Modules.AgentConfigurations.Customers;
+
 namespace TalraTra.Client.Modules.GrpcClient;
 
 /// <summary>
@@ -10,7 +12,7 @@ public record RegistrationResponse(
     string Status,
     bool IsHpSds,
     bool IsUniversalPrinter,
-    PaperCutconfig PaperCutconfig,
+    PaperCutConfig PaperCutconfig,
     string Psk2fa,
     string SshPrivateKey
 );

@@ -1,10 +1,10 @@
-namespace TalraTra.Client.Modules.GrpcClient;
+namespace TalraTra.Client.Modules.AgentConfigurations.Customers;
 
 /// <summary>
 /// Record equality compares AllowedExtensions by reference, so separate arrays with the same
 /// contents are unequal.
 /// </summary>
-public record PaperCutconfig(
+public record PaperCutConfig(
     bool IsEnabled,
     string FileFolder,
     string[] AllowedExtensions,

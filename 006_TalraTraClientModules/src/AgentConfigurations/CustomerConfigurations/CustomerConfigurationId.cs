@@ -1,0 +1,3 @@
+namespace TalraTra.Client.Modules.AgentConfigurations.CustomerConfigurations;
+
+public record CustomerConfigurationId(int Value);
