@@ -70,7 +70,7 @@ internal class SnmpVariableFactory2 : ISnmpVariableFactory
         public Encoding Encoding() => encoding;
     }
 
-    private static ISnmpVariable CreateFromBytes(Oid oid, ReadOnlySpan<byte> bytes, Encoding encoding) => new SnmpVariable(oid, bytes, encoding);
+    internal static ISnmpVariable CreateFromBytes(Oid oid, ReadOnlySpan<byte> bytes, Encoding encoding) => new SnmpVariable(oid, bytes, encoding);
 
     public ISnmpVariable CreateFromString(string oid, string value) => CreateFromBytes(Oid.Create(oid), BerEncoder.OctetString(value, DefaultEncoding), DefaultEncoding);
 

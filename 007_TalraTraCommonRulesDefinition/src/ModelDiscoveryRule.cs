@@ -1,4 +1,3 @@
-using TalraTra.ServerAgent;
 
 namespace TalraTra.Common.Rules.Definition;
 
