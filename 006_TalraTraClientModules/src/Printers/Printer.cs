@@ -3,6 +3,7 @@ using TalraTra.Client.Modules.Credentials;
 using TalraTra.Client.Modules.Printers.Sqlite;
 using TalraTra.Client.Utilities;
 using TalraTra.Snmp.Definition;
+using TalraTra.Snmp.IO.Definition.Address;
 
 namespace TalraTra.Client.Modules.Printers;
 
@@ -43,19 +44,18 @@ public record Printer(
     public const int SnmpPort = 161;
 
     /// <summary>
-    /// The printer's own SNMP credentials under the given version name; missing credentials give
-    /// empty values.
+    /// The printer's own SNMP credentials under the given version name.
     /// </summary>
     public IProtocolSettings Protocol(string versionName) =>
         ProtocolSettings.Factory.Create(
             versionName,
-            CredentialsV2?.Community ?? string.Empty,
-            CredentialsV3?.Username ?? string.Empty,
-            CredentialsV3?.ContextName ?? string.Empty,
-            CredentialsV3?.AuthenticationProtocol ?? string.Empty,
-            CredentialsV3?.AuthenticationPassword ?? string.Empty,
-            CredentialsV3?.PrivacyProtocol ?? string.Empty,
-            CredentialsV3?.PrivacyPassword ?? string.Empty);
+            CredentialsV2?.Community,
+            CredentialsV3?.AuthenticationPassword,
+            CredentialsV3?.AuthenticationProtocol,
+            CredentialsV3?.PrivacyPassword,
+            CredentialsV3?.PrivacyProtocol,
+            CredentialsV3?.Username,
+            CredentialsV3?.ContextName);
 
     public IProtocolSettings Protocol() => Protocol(Environment.GetVersionName());
 
