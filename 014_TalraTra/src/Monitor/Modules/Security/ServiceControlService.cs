@@ -1,5 +1,6 @@
 using TalraTra.Client.Infrastructure;
 using System.Runtime.InteropServices;
+using Microsoft.Extensions.Logging;
 using System.ServiceProcess;
 
 namespace TalraTra.Monitor.Modules.Security;
