@@ -4,6 +4,7 @@ using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Serilog;
 using TalraTra.Client.Infrastructure;
+using TalraTra.Client.Modules.HttpLocalClient;
 using TalraTra.Client.Modules.HttpProxyClient;
 using TalraTra.Zebra.ZbrTcpClient;
 
@@ -51,6 +52,7 @@ public static class Program
         services.AddHttpProxyComponents();
         services.AddHpLfpCollectorWithoutAccounting();
         services.AddZebraComponents();
+        services.AddHttpLocalClientComponents();
     }
 
     /// <summary>
