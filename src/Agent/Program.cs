@@ -3,7 +3,20 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Serilog;
+using Akka.Actor;
 using TalraTra.Client.Infrastructure;
+using TalraTra.Client.Infrastructure.DbUp;
+using TalraTra.Client.Modules.AgentConfigurations;
+using TalraTra.Client.Modules.CommandsBuffer;
+using TalraTra.Client.Modules.Connectors;
+using TalraTra.Client.Modules.Credentials;
+using TalraTra.Client.Modules.FirmwareRepo;
+using TalraTra.Client.Modules.GrpcClient;
+using TalraTra.Client.Modules.Mqtt;
+using TalraTra.Client.Modules.OidRegistries;
+using TalraTra.Client.Modules.PrinterOids;
+using TalraTra.Client.Modules.Printers;
+using TalraTra.Client.Modules.RemoteCommands;
 using TalraTra.Client.Modules.HttpLocalClient;
 using TalraTra.Client.Modules.HttpProxyClient;
 using TalraTra.Zebra.ZbrTcpClient;
@@ -41,6 +54,7 @@ public static class Program
             .WriteTo.Console());
 
         AddComponents(builder.Services, builder.Configuration);
+        builder.Services.AddHostedService<AgentService>();
         return builder.Build();
     }
 
@@ -49,6 +63,20 @@ public static class Program
     /// </summary>
     public static void AddComponents(IServiceCollection services, IConfiguration configuration)
     {
+        services.AddSingleton(_ => ActorSystem.Create("agent"));
+        services.AddInfrastructureComponents();
+        services.AddDbUpComponents();
+        services.AddAgentConfigurationsComponents(configuration);
+        services.AddPrintersComponents();
+        services.AddCredentialsComponents();
+        services.AddOidRegistriesComponents();
+        services.AddPrinterOidsComponents();
+        services.AddCommandsBufferComponents();
+        services.AddGrpcClientComponents();
+        services.AddRemoteCommandsComponents();
+        services.AddConnectorsComponents();
+        services.AddMqttComponents();
+        services.AddFirmwareFileRepoComponents();
         services.AddHttpProxyComponents();
         services.AddHpLfpCollectorWithoutAccounting();
         services.AddZebraComponents();

@@ -10,11 +10,6 @@ using JsonSerializer = System.Text.Json.JsonSerializer;
 
 namespace TalraTra.Client.Modules.AgentConfigurations
 {
-    public interface IWritableOptions<out T> : IOptions<T> where T : class
-    {
-        void Update(Action<T> applyChanges, JsonMergeSettings jsonMergeSettings = null);
-    }
-    
     public static class ServiceCollectionExtensions
     {
         /// <summary>

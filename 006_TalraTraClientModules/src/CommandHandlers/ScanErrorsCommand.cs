@@ -1,6 +1,5 @@
 using TalraTra.Client.Modules.AgentConfigurations.Tenants;
 
-using static TalraTra.Client.Modules.CommandHandlers.Events.ScanStartedEvent;
 
 namespace TalraTra.Client.Modules.CommandHandlers;
 

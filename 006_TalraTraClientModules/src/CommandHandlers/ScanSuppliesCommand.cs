@@ -2,7 +2,6 @@ namespace TalraTra.Client.Modules.CommandHandlers;
 
 using TalraTra.Client.Modules.AgentConfigurations.Tenants;
 
-using static Events.ScanStartedEvent;
 
 public record ScanSuppliesCommand(CommandId Id, TenantId TenantId, string PrinterId, int Priority = 0)
     : ScanCommand(Id, TenantId, PrinterId, Priority)

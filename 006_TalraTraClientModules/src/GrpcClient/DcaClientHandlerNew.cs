@@ -3,7 +3,7 @@ using Grpc.Net.Client;
 using Grpc.Net.Client.Web;
 using TalraTra.Client.Modules.AgentConfigurations.Customers;
 using TalraTra.Client.Utilities;
-using TalraTra.Server.DTO.Protos.Dca;
+using static TalraTra.Server.DTO.Protos.Dca;
 using System.Net;
 
 namespace TalraTra.Client.Modules.GrpcClient;

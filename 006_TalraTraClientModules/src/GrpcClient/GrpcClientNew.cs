@@ -1,6 +1,6 @@
 using Grpc.Core;
 using TalraTra.Server.DTO.Protos;
-using TalraTra.Server.DTO.Protos.Dca;
+using static TalraTra.Server.DTO.Protos.Dca;
 
 namespace TalraTra.Client.Modules.GrpcClient
 {
@@ -49,7 +49,7 @@ namespace TalraTra.Client.Modules.GrpcClient
         #endregion
 
         #region GrpcClientQuery
-        public async Task<RegistrationResponse> PostRegistrationAsync(RegistrationRequest request, CallOptions options)
+        public async Task<Server.DTO.Protos.RegistrationResponse> PostRegistrationAsync(RegistrationRequest request, CallOptions options)
         {
             // The request and options are captured unchanged, so the caller's deadline, headers
             // and cancellation token govern the call.

@@ -1,3 +1,5 @@
+using static TalraTra.Server.DTO.Protos.Dca;
+
 namespace TalraTra.Client.Modules.GrpcClient;
 
 public interface IDcaClientHandler : IDisposable

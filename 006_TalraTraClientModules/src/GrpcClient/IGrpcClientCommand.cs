@@ -1,6 +1,6 @@
 using Grpc.Core;
 using TalraTra.Server.DTO.Protos;
-using TalraTra.Server.DTO.Protos.Dca;
+using static TalraTra.Server.DTO.Protos.Dca;
 
 namespace TalraTra.Client.Modules.GrpcClient;
 

@@ -1,6 +1,6 @@
 using Grpc.Core;
 using TalraTra.Server.DTO.Protos;
-using TalraTra.Server.DTO.Protos.Dca;
+using static TalraTra.Server.DTO.Protos.Dca;
 
 namespace TalraTra.Client.Modules.GrpcClient;
 
@@ -9,7 +9,7 @@ public interface IGrpcClientQuery
     /// <summary>
     /// Request and response calls to the central server; each returns the server's reply.
     /// </summary>
-    Task<RegistrationResponse> PostRegistrationAsync(RegistrationRequest request, CallOptions options);
+    Task<Server.DTO.Protos.RegistrationResponse> PostRegistrationAsync(RegistrationRequest request, CallOptions options);
     Task<DiscoveryRulesResponse> GetDiscoveryRulesAsync(DiscoveryRulesRequest request, CallOptions options);
     /// <summary>
     /// These three calls take no request message; the server identifies the caller some other way.
@@ -34,4 +34,11 @@ public interface IGrpcClientQuery
     /// </summary>
     Task<HealthResponse> HealthAsync(VoidRequest request, CallOptions options);
     Task<MqttConfigurationResponse> GetRemoteMqttConfigurationAsync(MqttConfigurationRequest request, CallOptions options);
+}
+
+/// <summary>
+/// Both sides of the backend client, disposed with the channel it holds.
+/// </summary>
+public interface IGrpcClient : IGrpcClientCommand, IGrpcClientQuery, IDisposable
+{
 }

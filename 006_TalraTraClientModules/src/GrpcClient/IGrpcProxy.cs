@@ -10,6 +10,9 @@ using TalraTra.Client.Modules.OidRegistries;
 using TalraTra.Client.Modules.Printers;
 using TalraTra.Client.Modules.Snmp;
 using TalraTra.Client.Modules.Mqtt;
+using CustomerConfiguration = TalraTra.Client.Modules.AgentConfigurations.CustomerConfigurations.CustomerConfiguration;
+using CustomerExclusion = TalraTra.Client.Modules.AgentConfigurations.DiscoveryRules.CustomerExclusion;
+using CustomerOverride = TalraTra.Client.Modules.AgentConfigurations.DiscoveryRules.CustomerOverride;
 
 namespace TalraTra.Client.Modules.GrpcClient;
 

@@ -26,7 +26,7 @@ public interface IPrinterOidsService
     /// Returns the values that changed together with the ids of OIDs that are now missing; both are
     /// passed to Upsert.
     /// </summary>
-    Task<(OidValue[], string[])> CalculateChangedOids(
+    Task<(OidValue[] Values, string[] Missing)> CalculateChangedOids(
         PrinterOid printerOids,
         OidRegistryCategories category,
         CancellationToken ct
@@ -64,5 +64,5 @@ public interface IPrinterOidsService
     Task<int> DeleteAllByPrinterId(string printerId, CancellationToken ct, OidRegistryCategories category = OidRegistryCategories.All);
     Task<int> Delete(string brand, string model, OidRegistryCategories category, CancellationToken ct);
     Task<int> DeleteAll(CancellationToken ct);
-    (PrinterScanIndex, Int32, int) CalculatePrinterScanIndex(Printer printer, OidValue[] changedValues, OidRegistryCategories category, CancellationToken ct);
+    (PrinterScanIndex Index, Int32 Full, int NoChange) CalculatePrinterScanIndex(Printer printer, OidValue[] changedValues, OidRegistryCategories category, CancellationToken ct);
 }

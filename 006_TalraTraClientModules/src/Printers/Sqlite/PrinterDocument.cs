@@ -1,4 +1,5 @@
 using TalraTra.Client.Modules.Credentials;
+using TalraTra.Client.Modules.Credentials.Sqlite;
 using TalraTra.Client.Utilities;
 
 namespace TalraTra.Client.Modules.Printers.Sqlite;

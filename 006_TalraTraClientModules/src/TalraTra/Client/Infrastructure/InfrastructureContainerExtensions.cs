@@ -1,5 +1,6 @@
 using Microsoft.Extensions.DependencyInjection;
 using TalraTra.Client.Infrastructure.Sqlite;
+using TalraTra.Client.Utilities;
 
 namespace TalraTra.Client.Infrastructure;
 
@@ -19,5 +20,7 @@ public static class InfrastructureContainerExtensions
             // underlying SQLite handles.
             return new SqliteConnectionFactory($"Data Source={dbFile};Pooling=True;");
         });
+        services.AddSingleton<ICryptService, CryptService>();
+        services.AddSingleton<ICipherService, CipherService>();
     }
 }
