@@ -1,10 +1,20 @@
+using System.Net;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using TalraTra.HPLFP;
 using TalraTra.HPLFP.Definition;
+using TalraTra.HPLFP.Interfaces;
 
 namespace TalraTra.Client.Tests;
 
+/// <summary>
+/// The collector tests start the HP LFP stand-in on port 80 (the port the agent always uses); the
+/// tests of one class run one after another.
+/// </summary>
 public class HpLfpTests
 {
+    private const string Marker = "<Current_Printer_Configuration>";
+
     [Fact]
     public void Date_range_is_split_into_chunks_and_the_last_one_is_clamped()
     {
@@ -19,5 +29,81 @@ public class HpLfpTests
                 new DateRange(new DateOnly(2024, 1, 9), new DateOnly(2024, 1, 11)),
             ],
             ranges);
+    }
+
+    [Fact]
+    public async Task Collect_reads_the_status_and_usage_pages()
+    {
+        using var printer = StandIn.Start("HpLfpPrinter");
+
+        var reply = await Collect(new ServiceCollection());
+
+        var data = Assert.IsType<CollectHttpReplyOk<LfpData>>(reply).Data;
+        Assert.Contains("<Printer_Status>", data.Status.XmlContent.Value);
+        Assert.Contains("<Printer_Usage>", data.Usage.XmlContent.Value);
+        Assert.Equal(TransferEncoding.NotCompressed, data.Status.XmlContent.Encoding);
+        Assert.Equal(data.Status.XmlContent.RemoveTimestamp().GetHash(), data.Status.UnCompressedXmlHash);
+    }
+
+    [Fact]
+    public async Task Collect_wakes_a_sleeping_printer_and_then_reads_it()
+    {
+        using var printer = StandIn.Start("HpLfpPrinter", "--asleep");
+
+        var reply = await Collect(new ServiceCollection());
+
+        var data = Assert.IsType<CollectHttpReplyOk<LfpData>>(reply).Data;
+        Assert.Contains(Marker, data.Status.XmlContent.Value);
+        Assert.Contains(Marker, data.Usage.XmlContent.Value);
+        Assert.Contains(printer.Output, line => line.StartsWith("POST /wakeup.htm/config"));
+    }
+
+    [Fact]
+    public async Task Collect_fails_when_the_printer_does_not_wake_up_in_time()
+    {
+        using var printer = StandIn.Start("HpLfpPrinter", "--never-wake");
+        var services = new ServiceCollection();
+        // Each reading of the clock moves it on a minute, so the 120 s limit passes at once.
+        services.AddSingleton<ITimeProvider>(new SteppingClock(TimeSpan.FromMinutes(1)));
+
+        var reply = await Collect(services);
+
+        Assert.IsType<CollectHttpReplyFail.WithException>(reply);
+        Assert.Contains(printer.Output, line => line.StartsWith("POST /wakeup.htm/config"));
+    }
+
+    [Fact]
+    public void Hash_ignores_the_timestamp_but_not_the_content()
+    {
+        static Hash HashOf(string xml) => XmlContent.Create(xml).RemoveTimestamp().GetHash();
+        const string body = "<Printer_Status>\n<Timestamp>{0}</Timestamp>\n<Status>{1}</Status>\n</Printer_Status>";
+
+        var first = HashOf(string.Format(body, "2026-01-01T10:00:00Z", "ready"));
+
+        Assert.Equal(first, HashOf(string.Format(body, "2026-01-01T10:05:00Z", "ready")));
+        Assert.NotEqual(first, HashOf(string.Format(body, "2026-01-01T10:00:00Z", "printing")));
+        Assert.Matches("^[0-9A-F]{40}$", first.Value);
+    }
+
+    /// <summary>
+    /// Collects from 127.0.0.1 through the collector the agent's container builds.
+    /// </summary>
+    private static async Task<ICollectHttpReply> Collect(ServiceCollection services)
+    {
+        services.AddLogging();
+        Program.AddComponents(services, new ConfigurationBuilder().Build());
+        await using var provider = services.BuildServiceProvider();
+        var collector = provider.GetRequiredService<IHpLfpCollector>();
+
+        return await collector.Collect(
+            new HpLfpParm(new IPEndPoint(IPAddress.Loopback, 80), null, DateOnly.FromDateTime(DateTime.UtcNow), false),
+            CancellationToken.None);
+    }
+
+    private sealed class SteppingClock(TimeSpan step) : ITimeProvider
+    {
+        private DateTime now = DateTime.UtcNow;
+
+        public DateTime Now => now += step;
     }
 }

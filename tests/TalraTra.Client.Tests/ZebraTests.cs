@@ -3,6 +3,7 @@ using System.Net.Sockets;
 using System.Text;
 using Microsoft.Extensions.Logging.Abstractions;
 using TalraTra.Zebra.Definition;
+using TalraTra.Zebra.Definition.Commands;
 using TalraTra.Zebra.Definition.Commands.ZPL;
 using TalraTra.Zebra.ZbrTcpClient;
 
@@ -29,4 +30,67 @@ public class ZebraTests
         Assert.True(result.Success);
         Assert.Equal("^XA\r\n^~SD07\r\n^JUS\r\n^XZ\r\n", await received.WaitAsync(TimeSpan.FromSeconds(5)));
     }
+
+    [Fact]
+    public async Task GetSettings_reads_the_printer_values_and_marks_an_unknown_name_not_found()
+    {
+        using var printer = StandIn.Start("ZebraPrinter", "--port", "0");
+        var client = new ZbrTcpClient(NullLogger<IZbrClient>.Instance);
+
+        var result = await client.GetSettings(printer.EndPoint,
+            [Sgd("ezpl.print_method"), Sgd("no.such.setting"), Sgd("media.printmode")],
+            TimeSpan.FromSeconds(5), CancellationToken.None);
+
+        Assert.True(result.Result, result.Message);
+        var values = result.Settings!.ToDictionary(s => s.CommandText);
+        Assert.Equal("thermal trans", values["ezpl.print_method"].Value);
+        Assert.Equal("tear off", values["media.printmode"].Value);
+        Assert.False(values["no.such.setting"].Found);
+    }
+
+    [Fact]
+    public async Task DoCommands_sets_the_printer_values_and_a_refused_setting_fails_validation()
+    {
+        using var printer = StandIn.Start("ZebraPrinter", "--port", "0", "--refuse", "ip.telnet.enable");
+        var client = new ZbrTcpClient(NullLogger<IZbrClient>.Instance);
+        var timeout = TimeSpan.FromSeconds(5);
+
+        var set = await client.DoCommands(printer.EndPoint,
+            [new SetRelativeDarknessCommand("12"), new SetPrintModeCommand(PrintMode_Values.PeelOff)],
+            timeout, CancellationToken.None);
+        var refused = await client.DoCommands(printer.EndPoint, [new SetTelnetStateCommand(false)],
+            timeout, CancellationToken.None);
+        var read = await client.GetSettings(printer.EndPoint,
+            [Sgd("zpl.relative_darkness"), Sgd("media.printmode")], timeout, CancellationToken.None);
+
+        Assert.True(set.Success, set.ToString());
+        Assert.Equal(["12", "peel off"], read.Settings!.Select(s => s.Value));
+        Assert.False(refused.Success);
+        Assert.Contains("New value does not match", refused.ToString());
+    }
+
+    [Fact]
+    public async Task GetSettings_reports_a_reply_with_the_wrong_number_of_values_as_an_exception()
+    {
+        using var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var printer = Task.Run(async () =>
+        {
+            using var peer = await listener.AcceptTcpClientAsync();
+            var stream = peer.GetStream();
+            await stream.ReadAtLeastAsync(new byte[512], 1);
+            await stream.WriteAsync(Encoding.UTF8.GetBytes("\"on\"\"off\"\"1\""));
+            await Task.Delay(500);
+        });
+        var client = new ZbrTcpClient(NullLogger<IZbrClient>.Instance);
+
+        var result = await client.GetSettings((IPEndPoint)listener.LocalEndpoint,
+            [Sgd("ip.ftp.enable"), Sgd("ip.telnet.enable")], TimeSpan.FromSeconds(5), CancellationToken.None);
+        await printer;
+
+        Assert.False(result.Result);
+        Assert.Equal("requested 2 settings but got 3 settings", result.Message);
+    }
+
+    private static ZbrSettingBase Sgd(string name) => new(name, ZbrCommandType.SGD);
 }
