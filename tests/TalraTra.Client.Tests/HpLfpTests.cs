@@ -32,17 +32,20 @@ public class HpLfpTests
     }
 
     [Fact]
-    public async Task Collect_reads_the_status_and_usage_pages()
+    public async Task Collect_reads_the_status_and_usage_pages_and_hashes_them_without_the_timestamp()
     {
         using var printer = StandIn.Start("HpLfpPrinter");
 
-        var reply = await Collect(new ServiceCollection());
+        var first = Assert.IsType<CollectHttpReplyOk<LfpData>>(await Collect(new ServiceCollection())).Data;
+        var second = Assert.IsType<CollectHttpReplyOk<LfpData>>(await Collect(new ServiceCollection())).Data;
 
-        var data = Assert.IsType<CollectHttpReplyOk<LfpData>>(reply).Data;
-        Assert.Contains("<Printer_Status>", data.Status.XmlContent.Value);
-        Assert.Contains("<Printer_Usage>", data.Usage.XmlContent.Value);
-        Assert.Equal(TransferEncoding.NotCompressed, data.Status.XmlContent.Encoding);
-        Assert.Equal(data.Status.XmlContent.RemoveTimestamp().GetHash(), data.Status.UnCompressedXmlHash);
+        Assert.Contains("<Printer_Status>", first.Status.XmlContent.Value);
+        Assert.Contains("<Printer_Usage>", first.Usage.XmlContent.Value);
+        Assert.Equal(TransferEncoding.NotCompressed, first.Status.XmlContent.Encoding);
+        // The printer stamps each page with the time it was read; unchanged pages keep their hash.
+        Assert.NotEqual(first.Status.XmlContent, second.Status.XmlContent);
+        Assert.Equal(first.Status.UnCompressedXmlHash, second.Status.UnCompressedXmlHash);
+        Assert.Equal(first.Usage.UnCompressedXmlHash, second.Usage.UnCompressedXmlHash);
     }
 
     [Fact]

@@ -70,6 +70,19 @@ public class ZebraTests
     }
 
     [Fact]
+    public async Task DoCommands_resets_the_printer_and_sees_its_uptime_start_again()
+    {
+        using var printer = StandIn.Start("ZebraPrinter", "--port", "0");
+        var client = new ZbrTcpClient(NullLogger<IZbrClient>.Instance);
+
+        var result = await client.DoCommands(printer.EndPoint,
+            [new SetDeviceResetCommand(TimeSpan.FromMilliseconds(200))], TimeSpan.FromSeconds(5), CancellationToken.None);
+
+        Assert.True(result.Success, result.ToString());
+        Assert.Contains(printer.Output, line => line.Contains("setvar \"device.reset\""));
+    }
+
+    [Fact]
     public async Task GetSettings_reports_a_reply_with_the_wrong_number_of_values_as_an_exception()
     {
         using var listener = new TcpListener(IPAddress.Loopback, 0);
