@@ -24,7 +24,7 @@ public class DbUpRunner : IDbUpRunner
         // disposes.
         var upgrader =
             DeployChanges.To
-                .SQLiteDatabase(new global::DbUp.SQLite.Helpers.SharedConnection(connection))
+                .SqliteDatabase(new global::DbUp.Sqlite.Helpers.SharedConnection(connection))
                 .WithScriptsEmbeddedInAssembly(Assembly.GetExecutingAssembly())
                 .LogToConsole()
                 .Build();
