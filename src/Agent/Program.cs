@@ -38,7 +38,10 @@ public static class Program
         logger.LogInformation("Agent stopped");
     }
 
-    public static IHost CreateHost(string[] args)
+    /// <summary>
+    /// The agent's host; configure, when given, adjusts the registrations after the parts' own.
+    /// </summary>
+    public static IHost CreateHost(string[] args, Action<IServiceCollection>? configure = null)
     {
         PrepareSettingsFiles();
 
@@ -55,6 +58,7 @@ public static class Program
 
         AddComponents(builder.Services, builder.Configuration);
         builder.Services.AddHostedService<AgentService>();
+        configure?.Invoke(builder.Services);
         return builder.Build();
     }
 

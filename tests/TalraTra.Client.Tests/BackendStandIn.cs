@@ -29,6 +29,24 @@ internal sealed class BackendStandIn : IDisposable
     public string QueueFolder => Path.Combine(folder, "queue");
     public string PostLog => Path.Combine(folder, "posted.log");
 
+    /// <summary>
+    /// The logged calls of one RPC, oldest first.
+    /// </summary>
+    public IEnumerable<Newtonsoft.Json.Linq.JObject> Posted(string rpc) =>
+        (File.Exists(PostLog) ? File.ReadAllLines(PostLog) : [])
+        .Select(Newtonsoft.Json.Linq.JObject.Parse)
+        .Where(x => (string?)x["rpc"] == rpc);
+
+    /// <summary>
+    /// Queues a remote command message for the next GetPing.
+    /// </summary>
+    public void Queue(string command, object args)
+    {
+        Directory.CreateDirectory(QueueFolder);
+        File.WriteAllText(Path.Combine(QueueFolder, $"{DateTime.UtcNow:yyyyMMddHHmmssfff}-{Guid.NewGuid():N}.json"),
+            Newtonsoft.Json.JsonConvert.SerializeObject(new { Command = command, Args = args }));
+    }
+
     public static async Task<BackendStandIn> Start()
     {
         var binFolder = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
