@@ -9,7 +9,7 @@ using TalraTra.Snmp.SharpSnmp.Internal.Optimized.Senders.Fast;
 using TalraTra.Snmp.SharpSnmp.Internal.Optimized.Senders.Fast.BufferSenders;
 using TalraTra.Snmp.SharpSnmp.Internal.Optimized.Senders.Fast.Channels;
 using TalraTra.Snmp.SharpSnmp.Internal.Optimized.Senders.Fast.Pending;
-using TalraTra.Snmp.SharpSnmp.Internal.Optimized.Senders.Fast.Pending.ReplyInfo;
+using static TalraTra.Snmp.SharpSnmp.Internal.Optimized.Senders.Fast.Pending.ReplyInfo;
 using TalraTra.Snmp.SharpSnmp.Internal.Optimized.Walk;
 using TalraTra.Snmp.SharpSnmp.Priv;
 using ISnmpPacketsStatistics = TalraTra.Snmp.SharpSnmp.Internal.Optimized.Senders.Fast.ISnmpPacketsStatistics;
@@ -25,7 +25,7 @@ public static class SnmpContainerExtensions
 	private static void AddSocketSenderFast(this IServiceCollection services)
 	{
 		services.AddSingleton<ISocketSender, SocketSenderFast>();
-		services.AddSingleton<IReplyInfoFactory, Factory>();
+		services.AddSingleton<IReplyInfoFactory, ReplyInfo.Factory>();
 		services.AddSingleton<IPendingRequestsForAllAgents.IFactory, PendingRequestsForAllAgents.Factory>();
 		services.AddSingleton<IPendingRequestForAgent.IFactory, PendingRequestForAgentFactory>();
 		services.AddSingleton<IMessageParser, MessageParser>();
@@ -103,6 +103,7 @@ public static class SnmpContainerExtensions
 		services.AddSingleton<IMessageToResultConverter, MessageToResultConverter>();
 		services.AddSingleton<ISendAndReceiveParmFactory, SendAndReceiveParmFactory>();
 		services.AddSocketSenderFast();
+		services.AddSnmpPacketStatistics();
 		services.AddSingleton<ISnmpWalker, SnmpWalker>();
 		services.AddSingleton<ISnmpWalkerByNext, SnmpWalkerByNext>();
 		services.AddSingleton<IHasNext, HasNext>();

@@ -5,6 +5,7 @@ using Microsoft.Extensions.Logging;
 using Serilog;
 using TalraTra.Client.Infrastructure;
 using TalraTra.Client.Modules.HttpProxyClient;
+using TalraTra.Snmp.SharpSnmp;
 using TalraTra.Zebra.ZbrTcpClient;
 
 namespace TalraTra.Client;
@@ -51,6 +52,8 @@ public static class Program
         services.AddHttpProxyComponents();
         services.AddHpLfpCollectorWithoutAccounting();
         services.AddZebraComponents();
+        services.AddSnmpService();
+        services.AddTryGetMacFromMibService();
     }
 
     /// <summary>

@@ -7,10 +7,6 @@ using Lextm.SharpSnmpLib.Security;
 using Microsoft.Extensions.Logging;
 using SyriVik.Snmp;
 using TalraTra.Snmp.Definition;
-using TalraTra.Snmp.Definition.CommandsAndQueries.Commands;
-using TalraTra.Snmp.Definition.CommandsAndQueries.Queries;
-using TalraTra.Snmp.SharpSnmp.Internal.Optimized.Once;
-using static TalraTra.Snmp.Definition.Result;
 
 namespace TalraTra.Snmp.SharpSnmp.Internal.Optimized.Walk;
 

@@ -208,7 +208,7 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
         if (r2 is null)
         {
             logger.LogDebug("No initial reportEnvelop in WalkV3 GetReport", "BulkWalkV3", 275);
-            return new WalkResultAndError(Array.Empty<IVariable>(), OperationResult.FailErrorMessage.Create_No_Report);
+            return new WalkResultAndError(Array.Empty<IVariable>(), TalraTra.Snmp.Definition.OperationResult.FailErrorMessage.Create_No_Report);
         }
 
         var report = r2.ReportMessage;

@@ -4,7 +4,7 @@ using Microsoft.Extensions.Logging.Abstractions;
 using TalraTra.Snmp.SharpSnmp.Internal.Optimized.Senders.Fast.BufferSenders; 
 using TalraTra.Snmp.SharpSnmp.Internal.Optimized.Senders.Fast.Channels;
 using TalraTra.Snmp.SharpSnmp.Internal.Optimized.Senders.Fast.Pending;
-using TalraTra.Snmp.SharpSnmp.Internal.Optimized.Senders.Fast.Pending.ReplyInfo;
+using static TalraTra.Snmp.SharpSnmp.Internal.Optimized.Senders.Fast.Pending.ReplyInfo;
 
 namespace TalraTra.Snmp.SharpSnmp.Internal.Optimized.Senders.Fast;
 
