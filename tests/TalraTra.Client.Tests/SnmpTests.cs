@@ -1,0 +1,121 @@
+using Lextm.SharpSnmpLib;
+using Lextm.SharpSnmpLib.Security;
+using Microsoft.Extensions.DependencyInjection;
+using SyriVik.Snmp;
+using SyriVik.Snmp.Command;
+using TalraTra.Common.Rules.Definition;
+using TalraTra.Common.Services;
+using TalraTra.Common.Services.Definition;
+using TalraTra.Snmp.Definition;
+using TalraTra.Snmp.Definition.OperationResult;
+
+namespace TalraTra.Client.Tests;
+
+/// <summary>
+/// Reading a printer over SNMP through ISnmpLibService as the agent registers it, against the
+/// snmpsim stand-in.
+/// </summary>
+public class SnmpTests(SnmpSimFixture sim) : IClassFixture<SnmpSimFixture>
+{
+    private const string SysDescr = "1.3.6.1.2.1.1.1.0";
+    private const string IfTable = "1.3.6.1.2.1.2.2";
+
+    private Task<IGetResult> Get(ICommonParm common, string oid)
+        => sim.Snmp.Get(new ISnmpLibService.GetParm(common, SnmpOid.Factory.Create(oid)), CancellationToken.None);
+
+    private Task<IWalkResult> Walk(ICommonParm common, string oid, SnmpWalkOptions options)
+        => sim.Snmp.Walk(new ISnmpLibService.WalkParm(common, SnmpOid.Factory.Create(oid), options), CancellationToken.None);
+
+    [Theory]
+    [InlineData("V1")]
+    [InlineData("V2C")]
+    [InlineData("V3")]
+    public async Task Get_reads_sysDescr(string version)
+    {
+        var result = Assert.IsAssignableFrom<IGetResultOk>(await Get(SnmpSimFixture.Common(version), SysDescr));
+
+        Assert.Equal(SysDescr, result.Variable.ToDottedString());
+        Assert.StartsWith("RICOH IM C3000", result.Variable.AsString());
+    }
+
+    [Theory]
+    [InlineData("V1", false, false)]
+    [InlineData("V2C", false, false)]
+    [InlineData("V2C", true, false)]
+    [InlineData("V3", true, false)]
+    [InlineData("V3", false, true)]
+    public async Task Walk_reads_the_ifTable(string version, bool bulk, bool v3ByNext)
+    {
+        var options = new SnmpWalkOptions(bulk, 5, true, v3ByNext);
+
+        var result = Assert.IsAssignableFrom<IWalkResultOk>(await Walk(SnmpSimFixture.Common(version), IfTable, options));
+
+        Assert.Null(result.FailError);
+        Assert.Equal(18, result.Variables.Count);
+        Assert.All(result.Variables, v => Assert.StartsWith(IfTable + ".", v.ToDottedString()));
+        Assert.Equal("1.3.6.1.2.1.2.2.1.1.1", result.Variables[0].ToDottedString());
+        Assert.Equal("00-26-73-A1-B2-C3", result.Variables.Single(v => v.ToDottedString() == "1.3.6.1.2.1.2.2.1.6.2").ToMacAddress().Value);
+    }
+
+    [Fact]
+    public async Task Negative_integers_and_Counter64_values_keep_their_value()
+    {
+        var level = Assert.IsAssignableFrom<IGetResultOk>(await Get(SnmpSimFixture.Common("V2C"), "1.3.6.1.2.1.43.11.1.1.9.1.1"));
+        var octets = Assert.IsAssignableFrom<IGetResultOk>(await Get(SnmpSimFixture.Common("V2C"), "1.3.6.1.2.1.31.1.1.1.6.2"));
+
+        Assert.Equal(-3, level.Variable.GetValueAsInteger());
+        Assert.Equal(SnmpDataType.Counter64, octets.Variable.DataType);
+        Assert.Equal(12345678901234, octets.Variable.GetValueAsInteger());
+    }
+
+    [Fact]
+    public async Task Wrong_credentials_give_failure_results()
+    {
+        var community = Assert.IsAssignableFrom<IGetResultFail>(await Get(SnmpSimFixture.Common("V2C", community: "wrong", timeout: 300, retries: 0), SysDescr));
+        var password = Assert.IsAssignableFrom<IGetResultFail>(await Get(SnmpSimFixture.Common("V3", authPassword: "wrongpass123"), SysDescr));
+        var walk = await Walk(SnmpSimFixture.Common("V3", authPassword: "wrongpass123"), IfTable, SnmpWalkOptions.Factory.Create(true, 5, true));
+
+        Assert.Same(FailErrorTimeout.Instance, community.FailError);
+        Assert.Equal(UsmStat.WrongDigests, Assert.IsType<FailErrorUserbasedSecurityModel>(password.FailError).UsmStat);
+        Assert.IsAssignableFrom<IWalkResultFail>(walk);
+    }
+
+    [Fact]
+    public async Task IsPrinterOnline_is_true_for_the_printer_and_false_for_a_closed_port()
+    {
+        var oids = SnmpOid.Factory.CreateList(["1.3.6.1.2.1.25.3.2.1.3.1", SysDescr]);
+
+        Assert.True(await sim.Snmp.IsPrinterOnline(new ISnmpLibService.IsPrinterOnlineParm(SnmpSimFixture.Common("V2C"), oids), CancellationToken.None));
+        Assert.False(await sim.Snmp.IsPrinterOnline(new ISnmpLibService.IsPrinterOnlineParm(SnmpSimFixture.Common("V2C", port: 1, timeout: 300, retries: 0), oids), CancellationToken.None));
+    }
+
+    [Theory]
+    [InlineData("public", "00-26-73-A1-B2-C3")]
+    [InlineData("zebra", "00-07-4D-5E-6F-70")]
+    public async Task TryGetMacFromMib_returns_the_printers_MAC(string community, string mac)
+    {
+        var common = SnmpSimFixture.Common("V2C", community);
+        var options = SnmpWalkOptions.Factory.Create(true, 10, false);
+        var performer = new SnmpCommandPerformer(
+            async (oid, ct) => (await sim.Snmp.Walk(new ISnmpLibService.WalkParm(common, SnmpOid.Factory.Create(oid.Value), options), ct)) is IWalkResultOk ok ? ok.Variables : [],
+            async (oid, ct) => (await sim.Snmp.Get(new ISnmpLibService.GetParm(common, SnmpOid.Factory.Create(oid.Value)), ct)) is IGetResultOk ok ? ok.Variable : null);
+        var service = sim.Host.Services.GetRequiredService<ITryGetMacFromMibService>();
+
+        var found = await service.TryGetMacFromMibAsync(new MacAddressDiscoveryRules(SetupMacAdressDiscoveryRules.GetRules()), _ => false, performer, CancellationToken.None);
+
+        Assert.Equal(mac, found?.Value);
+    }
+
+    /// <summary>
+    /// RFC 3414 A.3.1 and A.3.2: password "maplesyrup", engine id 00...02.
+    /// </summary>
+    [Fact]
+    public void Usm_key_localisation_matches_RFC_3414()
+    {
+        byte[] engineId = [0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 2];
+        var password = "maplesyrup"u8.ToArray();
+
+        Assert.Equal("526F5EED9FCCE26F8964C2930787D82B", Convert.ToHexString(new MD5AuthenticationProvider(new OctetString(password)).PasswordToKey(password, engineId)));
+        Assert.Equal("6695FEBC9288E36282235FC7151F128497B38F3F", Convert.ToHexString(new SHA1AuthenticationProvider(new OctetString(password)).PasswordToKey(password, engineId)));
+    }
+}
