@@ -68,15 +68,13 @@ internal static class MessageCodec
     }
 
     /// <summary>
-    /// A v3 request built on a report (or an earlier request) from the same engine: its engine id,
-    /// boots and time; authenticated and encrypted as the privacy provider says.
+    /// A v3 request to the engine with this id, boots and time; authenticated and encrypted as the
+    /// privacy provider says.
     /// </summary>
-    public static (Header, SecurityParameters, Scope, ISnmpData, byte[]) BuildV3(int messageId, OctetString userName,
-        OctetString contextName, ISnmpPdu pdu, IPrivacyProvider privacy, int maxMessageSize, ISnmpMessage report)
+    public static (Header, SecurityParameters, Scope, ISnmpData, byte[]) BuildV3(int messageId, OctetString engineId,
+        Integer32 boots, Integer32 time, OctetString userName, OctetString contextName, ISnmpPdu pdu, IPrivacyProvider privacy,
+        int maxMessageSize)
     {
-        var engineId = report.Parameters.EngineId ?? OctetString.Empty;
-        var boots = report.Parameters.EngineBoots ?? new Integer32(0);
-        var time = report.Parameters.EngineTime ?? new Integer32(0);
         var auth = privacy.AuthenticationProvider;
         var level = Levels.Reportable;
         if (auth.DigestLength > 0)
@@ -123,15 +121,23 @@ public abstract class SnmpMessageBase : ISnmpMessage
     }
 
     /// <summary>
-    /// A v3 request to the engine that sent report.
+    /// A v3 request to the engine that sent report (or an earlier request to it): its engine id,
+    /// boots and time.
     /// </summary>
     protected SnmpMessageBase(int messageId, OctetString userName, OctetString contextName, ISnmpPdu pdu,
         IPrivacyProvider privacy, int maxMessageSize, ISnmpMessage report)
+        : this(messageId, report.Parameters.EngineId ?? OctetString.Empty, report.Parameters.EngineBoots ?? new Integer32(0),
+            report.Parameters.EngineTime ?? new Integer32(0), userName, contextName, pdu, privacy, maxMessageSize)
+    {
+    }
+
+    protected SnmpMessageBase(int messageId, OctetString engineId, Integer32 engineBoots, Integer32 engineTime,
+        OctetString userName, OctetString contextName, ISnmpPdu pdu, IPrivacyProvider privacy, int maxMessageSize)
     {
         Version = VersionCode.V3;
         Privacy = privacy;
-        (Header, Parameters, Scope, data, bytes) = MessageCodec.BuildV3(messageId, userName, contextName ?? OctetString.Empty,
-            pdu, privacy, maxMessageSize, report);
+        (Header, Parameters, Scope, data, bytes) = MessageCodec.BuildV3(messageId, engineId, engineBoots, engineTime, userName,
+            contextName ?? OctetString.Empty, pdu, privacy, maxMessageSize);
     }
 
     /// <summary>
@@ -273,10 +279,6 @@ public sealed class MalformedMessage : ISnmpMessage
 /// </summary>
 public sealed class Discovery
 {
-    private static readonly ISnmpMessage NoEngine = new GetRequestMessage(VersionCode.V1, Header.Empty,
-        new SecurityParameters(OctetString.Empty, new Integer32(0), new Integer32(0), OctetString.Empty, OctetString.Empty, OctetString.Empty),
-        new Scope(new Pdu(SnmpType.GetRequestPdu, 0, 0, 0, [])), DefaultPrivacyProvider.DefaultPair, null);
-
     public Discovery(int messageId, int requestId, int maxMessageSize, SnmpType type)
     {
         var pdu = new Pdu(type, requestId, 0, 0, []);
@@ -291,7 +293,8 @@ public sealed class Discovery
     public ISnmpMessage TheDiscoveryMessage { get; }
 
     private sealed class DiscoveryMessage(int messageId, ISnmpPdu pdu, int maxMessageSize)
-        : SnmpMessageBase(messageId, OctetString.Empty, OctetString.Empty, pdu, DefaultPrivacyProvider.DefaultPair, maxMessageSize, NoEngine);
+        : SnmpMessageBase(messageId, OctetString.Empty, new Integer32(0), new Integer32(0), OctetString.Empty, OctetString.Empty,
+            pdu, DefaultPrivacyProvider.DefaultPair, maxMessageSize);
 }
 
 public static class Messenger

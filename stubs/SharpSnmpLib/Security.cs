@@ -74,9 +74,14 @@ public sealed class DefaultAuthenticationProvider : IAuthenticationProvider
 /// </summary>
 public abstract class HashAuthenticationProvider : IAuthenticationProvider
 {
+    /// <summary>
+    /// Localised keys by algorithm, password and engine: a key costs a megabyte of hashing, and
+    /// providers are made for each request.
+    /// </summary>
+    private static readonly System.Collections.Concurrent.ConcurrentDictionary<(string, string, string), byte[]> Keys = new();
+
     private readonly byte[] password;
     private readonly HashAlgorithmName algorithm;
-    private readonly Dictionary<string, byte[]> keys = new();
 
     protected HashAuthenticationProvider(OctetString phrase, HashAlgorithmName algorithm, int digestLength)
     {
@@ -94,6 +99,11 @@ public abstract class HashAuthenticationProvider : IAuthenticationProvider
     {
         if (secret.Length == 0)
             throw new ArgumentException("empty password", nameof(secret));
+        return Keys.GetOrAdd((algorithm.Name!, Convert.ToHexString(secret), Convert.ToHexString(engineId)), _ => Localize(secret, engineId));
+    }
+
+    private byte[] Localize(byte[] secret, byte[] engineId)
+    {
         using var hash = IncrementalHash.CreateHash(algorithm);
         var block = new byte[64];
         var index = 0;
@@ -112,14 +122,7 @@ public abstract class HashAuthenticationProvider : IAuthenticationProvider
 
     public byte[] ComputeHash(ReadOnlySpan<byte> message, byte[] engineId)
     {
-        byte[] key;
-        lock (keys)
-        {
-            var name = Convert.ToHexString(engineId);
-            if (!keys.TryGetValue(name, out key!))
-                keys[name] = key = PasswordToKey(password, engineId);
-        }
-        using var hmac = IncrementalHash.CreateHMAC(algorithm, key);
+        using var hmac = IncrementalHash.CreateHMAC(algorithm, PasswordToKey(password, engineId));
         hmac.AppendData(message);
         return hmac.GetHashAndReset()[..DigestLength];
     }
@@ -161,7 +164,6 @@ public sealed class DefaultPrivacyProvider(IAuthenticationProvider auth) : IPriv
 public abstract class CipherPrivacyProvider : IPrivacyProvider
 {
     private readonly byte[] password;
-    private readonly Dictionary<string, byte[]> keys = new();
     private long salt = Random.Shared.NextInt64();
 
     protected CipherPrivacyProvider(OctetString phrase, IAuthenticationProvider auth)
@@ -192,16 +194,10 @@ public abstract class CipherPrivacyProvider : IPrivacyProvider
     /// </summary>
     protected byte[] Key(byte[] engineId)
     {
-        lock (keys)
-        {
-            var name = Convert.ToHexString(engineId);
-            if (keys.TryGetValue(name, out var key))
-                return key;
-            key = AuthenticationProvider.PasswordToKey(password, engineId);
-            while (key.Length < KeyMaterialLength)
-                key = [.. key, .. ExtendKey(key, engineId)];
-            return keys[name] = key;
-        }
+        var key = AuthenticationProvider.PasswordToKey(password, engineId);
+        while (key.Length < KeyMaterialLength)
+            key = [.. key, .. ExtendKey(key, engineId)];
+        return key;
     }
 
     /// <summary>
