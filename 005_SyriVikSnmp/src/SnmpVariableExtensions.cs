@@ -58,8 +58,10 @@ public static class SnmpVariableExtensions
         }
     }
 
-    public static long? GetValueAsInteger(this ISnmpVariable variable)
-        => variable.DataType == SnmpDataType.TimeTicks ? (long)ReadUnsigned(variable.AsData()) : variable.AsInteger();
+    /// <summary>
+    /// The number of an integer-type value (see BerDataExtensions.AsInteger); null for other types.
+    /// </summary>
+    public static long? GetValueAsInteger(this ISnmpVariable variable) => variable.AsInteger();
 
     /// <summary>
     /// Like AsString, but a MAC address is given in colon-separated hex and other octet strings
