@@ -19,6 +19,7 @@ using TalraTra.Client.Modules.Printers;
 using TalraTra.Client.Modules.RemoteCommands;
 using TalraTra.Client.Modules.HttpLocalClient;
 using TalraTra.Client.Modules.HttpProxyClient;
+using TalraTra.Snmp.SharpSnmp;
 using TalraTra.Zebra.ZbrTcpClient;
 
 namespace TalraTra.Client;
@@ -85,6 +86,8 @@ public static class Program
         services.AddHpLfpCollectorWithoutAccounting();
         services.AddZebraComponents();
         services.AddHttpLocalClientComponents();
+        services.AddSnmpService();
+        services.AddTryGetMacFromMibService();
     }
 
     /// <summary>
