@@ -53,6 +53,7 @@ internal sealed class AgentHarness : IDisposable
         common["CustomerCodeProvider"]!["CustomerCodes"] = new JArray(customerCodes);
         common["CustomerCodeProvider"]!["BackendUrl"] = backendUrl;
         common["CustomerCodeProvider"]!["Identifier"] = "6c0b4ad1-5d6e-4c42-9f0e-4a1f7d0c2b11";
+        common["CustomerCodeProvider"]!["PollingInterval"] = 1;
         File.WriteAllText(AppDirectory.CommonSettingsFile, common.ToString());
         File.WriteAllText(AppDirectory.SecuritySettingsFile, new JObject
         {
