@@ -8,9 +8,9 @@ public static class HttpProxyContainerExtensions
 {
     public static void AddHttpProxyComponents(this IServiceCollection services)
     {
-        // The interface resolves to a singleton, so it keeps one HttpClient and one handler for
-        // the whole process life.
-        services.AddSingleton<IHttpProxy, HttpProxy>();
+        // The interface resolves to the typed client below, so its HttpClient carries the proxy
+        // handler.
+        services.AddTransient<IHttpProxy>(provider => provider.GetRequiredService<HttpProxy>());
 
         services.AddTransient<HttpProxyClientHandler>();
 
