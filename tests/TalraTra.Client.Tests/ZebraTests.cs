@@ -5,6 +5,7 @@ using Microsoft.Extensions.Logging.Abstractions;
 using TalraTra.Zebra.Definition;
 using TalraTra.Zebra.Definition.Commands;
 using TalraTra.Zebra.Definition.Commands.ZPL;
+using TalraTra.Client.Modules.CommandHandlers;
 using TalraTra.Zebra.ZbrTcpClient;
 
 namespace TalraTra.Client.Tests;
@@ -106,4 +107,21 @@ public class ZebraTests
     }
 
     private static ZbrSettingBase Sgd(string name) => new(name, ZbrCommandType.SGD);
+
+    [Fact]
+    public void Remote_zebra_commands_become_only_the_commands_they_set_with_reboot_at_least_two_minutes()
+    {
+        var parameters = Newtonsoft.Json.JsonConvert.DeserializeObject<DoZebraCommandsParameters>(
+            """{"SetFtpState": false, "SetPrintMode": 1, "SetDarkness": 20, "Reboot": 30, "SetPassword": null}""")!;
+
+        var commands = parameters.GetZbrCommands(new ZbrTcpClient(NullLogger<IZbrClient>.Instance)).ToList();
+
+        Assert.Equal([typeof(SetFtpStateCommand), typeof(SetPrintModeCommand), typeof(SetDeviceResetCommand), typeof(SetDarknessCommand)],
+            commands.Select(x => x.GetType()));
+        Assert.Equal("ip.ftp.enable", commands[0].CommandText);
+        Assert.Equal("^XA\r\n^~SD20\r\n^JUS\r\n^XZ\r\n", commands[3].CommandText);
+        Assert.Equal(120, parameters.Reboot);
+        Assert.Equal(("ip.ftp.enable", ZbrCommandType.SGD), ZebraSetting.FromStorage("ip.ftp.enable"));
+        Assert.Equal(("^XA^HH^XZ", ZbrCommandType.ZPL), ZebraSetting.FromStorage("ZPL:^XA^HH^XZ"));
+    }
 }

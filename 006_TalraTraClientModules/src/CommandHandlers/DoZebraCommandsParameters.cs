@@ -200,7 +200,7 @@ namespace TalraTra.Client.Modules.CommandHandlers
             if (SetWifi != null)
             {
                 // Wi-Fi, firmware upload and password are emitted after the reboot command.
-                yield return new SetWifiCommand(SetWifi, true);
+                yield return new ZPLSetWifiCommand_BOL(SetWifi, true);
             }
 
             if (UploadFirmware != null)
