@@ -7,6 +7,8 @@ using Akka.Actor;
 using TalraTra.Client.Infrastructure;
 using TalraTra.Client.Infrastructure.DbUp;
 using TalraTra.Client.Modules.AgentConfigurations;
+using TalraTra.Client.Modules.CommandHandlers;
+using TalraTra.Client.Modules.CommandHandlers.HpLfpComponents;
 using TalraTra.Client.Modules.CommandsBuffer;
 using TalraTra.Client.Modules.Connectors;
 using TalraTra.Client.Modules.Credentials;
@@ -88,6 +90,10 @@ public static class Program
         services.AddHttpLocalClientComponents();
         services.AddSnmpService();
         services.AddTryGetMacFromMibService();
+        // HP LFP and PaperCut (until CommandHandlersContainerExtensions builds)
+        services.AddSingleton<IHpLfpConfigService, HpLfpConfigService>();
+        services.AddSingleton<IOnHpLfpCollectSuccessService, OnHpLfpCollectSuccess>();
+        services.AddSingleton<ICommandHandler, ScanHpLfpCommandHandler>();
     }
 
     /// <summary>

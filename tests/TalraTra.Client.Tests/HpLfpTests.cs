@@ -1,6 +1,17 @@
+using System.IO.Compression;
 using System.Net;
+using System.Text;
+using Akka.Actor;
+using ITimeProvider = TalraTra.HPLFP.Interfaces.ITimeProvider;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using Newtonsoft.Json.Linq;
+using TalraTra.Client.Modules.AgentConfigurations;
+using TalraTra.Client.Modules.AgentConfigurations.Tenants;
+using TalraTra.Client.Modules.CommandHandlers;
+using TalraTra.Client.Modules.CommandsBuffer;
+using TalraTra.Client.Modules.Printers;
 using TalraTra.HPLFP;
 using TalraTra.HPLFP.Definition;
 using TalraTra.HPLFP.Interfaces;
@@ -86,6 +97,69 @@ public class HpLfpTests
         Assert.Equal(first, HashOf(string.Format(body, "2026-01-01T10:05:00Z", "ready")));
         Assert.NotEqual(first, HashOf(string.Format(body, "2026-01-01T10:00:00Z", "printing")));
         Assert.Matches("^[0-9A-F]{40}$", first.Value);
+    }
+
+    [Fact]
+    public async Task ScanHpLfp_through_the_buffer_posts_status_and_usage_and_then_no_change()
+    {
+        using var backend = await BackendStandIn.Start();
+        using var agent = await AgentHarness.Start(backend.Url, ["ACME"]);
+        using var device = StandIn.Start("HpLfpPrinter");
+        var configurations = agent.Get<IAgentConfigurationsService>();
+        await configurations.Execute(new ActivateAgentCommand(), default);
+        await configurations.Execute(new ActivateConfigurationsCommand(), default);
+        var tenant = (await agent.Get<ITenantsService>().GetAll(default)).Single();
+        await agent.Get<IPrintersService>().Upsert(new Printer(new PrinterId("501"), tenant.CustomerId, 1, "HP", "DesignJet",
+            PrinterStatus.Managed, new PrinterEnvironment("127.0.0.1", "02-00-00-00-00-05", "SNLFP", [80], "lfp", "lfp", ["V2C"],
+                false, [], [], "", "", IsHPLFP: true), null, null, PrinterScanIndex.EMPTY), default);
+
+        // The buffer and handler actors as ConfigurationAgentActor and AgentService join them.
+        var system = agent.Get<ActorSystem>();
+        var handlers = new CommandsHandlerActor.Configuration(agent.Services.GetServices<ICommandHandler>(), NullLogger.Instance);
+        var handler = system.ActorOf(Props.Create(() => new CommandsHandlerActor(handlers)));
+        var bufferConfiguration = new CommandsBufferActor.Configuration(agent.Get<ICommandsBufferService>(), agent.Get<IPrintersService>(),
+            handler, tenant, 1, TimeSpan.FromMilliseconds(200), NullLogger.Instance);
+        var buffer = system.ActorOf(Props.Create(() => new CommandsBufferActor(bufferConfiguration)));
+
+        var first = await ScanUntilPosted(backend, buffer, 1);
+        var second = await ScanUntilPosted(backend, buffer, 2);
+
+        Assert.Equal("501", (string)first["deviceId"]!);
+        Assert.Equal("HP", (string)first["brand"]!);
+        Assert.Null(first["noChange"]);
+        Assert.Equal("Zip64", (string)first["lfpData"]!["status"]!["encoding"]!);
+        Assert.Contains("<Printer_Status>", Unzip(first["lfpData"]!["status"]!));
+        Assert.Contains("<Printer_Usage>", Unzip(first["lfpData"]!["usage"]!));
+        // Only the timestamps changed: the backend hears NoChange with empty pages.
+        Assert.True((bool)second["noChange"]!);
+        Assert.Null(second["lfpData"]!["status"]?["content"]);
+        Assert.Null(second["lfpData"]!["usage"]?["content"]);
+    }
+
+    /// <summary>
+    /// Asks the buffer for an HP LFP scan (a scan still buffered is not scheduled twice) until the
+    /// backend has the given number of PostHPLFPData calls; returns the last request.
+    /// </summary>
+    private static async Task<JObject> ScanUntilPosted(BackendStandIn backend, IActorRef buffer, int count)
+    {
+        for (var attempt = 0; attempt < 100 && backend.Posted("PostHPLFPData").Count() < count; attempt++)
+        {
+            buffer.Tell(ScheduleScanHPLFPCommand.Instance);
+            await Task.Delay(300);
+        }
+
+        return (JObject)backend.Posted("PostHPLFPData").ElementAt(count - 1)["request"]!;
+    }
+
+    /// <summary>
+    /// The page of a posted XmlData: protobuf bytes holding the base64 of a zip with one entry.
+    /// </summary>
+    private static string Unzip(JToken xmlData)
+    {
+        var zip64 = Encoding.UTF8.GetString(Convert.FromBase64String((string)xmlData["content"]!));
+        using var archive = new ZipArchive(new MemoryStream(Convert.FromBase64String(zip64)));
+        using var reader = new StreamReader(archive.Entries.Single().Open());
+        return reader.ReadToEnd();
     }
 
     /// <summary>

@@ -54,7 +54,7 @@ namespace TalraTra.Client.Modules.CommandHandlers.HpLfpComponents
                 printer.Model,
                 customerConfiguration.ContentType,
                 customerConfiguration.LocalAgentMode,
-                hideAgentAnonymization: false,
+                PrinterIsOffLine: false,
                 printer.Environment.MacAddress,
                 printer.Environment.Ip,
                 printer.Environment.SerialNumber
