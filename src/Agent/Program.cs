@@ -94,6 +94,8 @@ public static class Program
         services.AddSingleton<IHpLfpConfigService, HpLfpConfigService>();
         services.AddSingleton<IOnHpLfpCollectSuccessService, OnHpLfpCollectSuccess>();
         services.AddSingleton<ICommandHandler, ScanHpLfpCommandHandler>();
+        services.AddSingleton<ICommandHandler, LoadPaperCutCommandHandler>();
+        services.AddSingleton<ICommandHandler, ScanPaperCutCommandHandler>();
     }
 
     /// <summary>

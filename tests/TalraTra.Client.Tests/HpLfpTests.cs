@@ -2,19 +2,15 @@ using System.IO.Compression;
 using System.Net;
 using System.Text;
 using Akka.Actor;
-using ITimeProvider = TalraTra.HPLFP.Interfaces.ITimeProvider;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging.Abstractions;
 using Newtonsoft.Json.Linq;
-using TalraTra.Client.Modules.AgentConfigurations;
-using TalraTra.Client.Modules.AgentConfigurations.Tenants;
-using TalraTra.Client.Modules.CommandHandlers;
 using TalraTra.Client.Modules.CommandsBuffer;
 using TalraTra.Client.Modules.Printers;
 using TalraTra.HPLFP;
 using TalraTra.HPLFP.Definition;
 using TalraTra.HPLFP.Interfaces;
+using ITimeProvider = TalraTra.HPLFP.Interfaces.ITimeProvider;
 
 namespace TalraTra.Client.Tests;
 
@@ -105,21 +101,12 @@ public class HpLfpTests
         using var backend = await BackendStandIn.Start();
         using var agent = await AgentHarness.Start(backend.Url, ["ACME"]);
         using var device = StandIn.Start("HpLfpPrinter");
-        var configurations = agent.Get<IAgentConfigurationsService>();
-        await configurations.Execute(new ActivateAgentCommand(), default);
-        await configurations.Execute(new ActivateConfigurationsCommand(), default);
-        var tenant = (await agent.Get<ITenantsService>().GetAll(default)).Single();
+        var tenant = await TenantActors.Activate(agent);
         await agent.Get<IPrintersService>().Upsert(new Printer(new PrinterId("501"), tenant.CustomerId, 1, "HP", "DesignJet",
             PrinterStatus.Managed, new PrinterEnvironment("127.0.0.1", "02-00-00-00-00-05", "SNLFP", [80], "lfp", "lfp", ["V2C"],
                 false, [], [], "", "", IsHPLFP: true), null, null, PrinterScanIndex.EMPTY), default);
 
-        // The buffer and handler actors as ConfigurationAgentActor and AgentService join them.
-        var system = agent.Get<ActorSystem>();
-        var handlers = new CommandsHandlerActor.Configuration(agent.Services.GetServices<ICommandHandler>(), NullLogger.Instance);
-        var handler = system.ActorOf(Props.Create(() => new CommandsHandlerActor(handlers)));
-        var bufferConfiguration = new CommandsBufferActor.Configuration(agent.Get<ICommandsBufferService>(), agent.Get<IPrintersService>(),
-            handler, tenant, 1, TimeSpan.FromMilliseconds(200), NullLogger.Instance);
-        var buffer = system.ActorOf(Props.Create(() => new CommandsBufferActor(bufferConfiguration)));
+        var buffer = TenantActors.Buffer(agent, tenant);
 
         var first = await ScanUntilPosted(backend, buffer, 1);
         var second = await ScanUntilPosted(backend, buffer, 2);

@@ -71,11 +71,11 @@ namespace TalraTra.Client.Modules.CommandHandlers
             {
                 Directory.CreateDirectory(workingFolder);
             }
-            // Any path containing "\Working" or "\Error" anywhere is skipped, including matching
+            // Any path containing "Working" or "Error" after a separator is skipped, including matching
             // subfolder names deeper down. Files are taken oldest first, at most
             // MaxDegreeOfParallelism per run. A value of zero or less takes nothing.
             var files = root.EnumerateFiles("*.csv", SearchOption.AllDirectories)
-                .Where(f => !f.FullName.Contains(@"\Working") && !f.FullName.Contains(@"\Error"))
+                .Where(f => !f.FullName.Contains(Path.DirectorySeparatorChar + "Working") && !f.FullName.Contains(Path.DirectorySeparatorChar + "Error"))
                 .OrderBy(p => p.CreationTime).Take(maxParallelLoad).ToArray();
 
             var filesSkip = new List<FileInfo>();
