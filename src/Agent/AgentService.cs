@@ -9,6 +9,7 @@ using TalraTra.Client.Modules.AgentConfigurations.Customers;
 using TalraTra.Client.Modules.AgentConfigurations.Tenants;
 using TalraTra.Client.Modules.CommandHandlers;
 using TalraTra.Client.Modules.CommandsBuffer;
+using TalraTra.Client.Modules.Environment;
 using TalraTra.Client.Modules.GrpcClient;
 using TalraTra.Client.Modules.Printers;
 using TalraTra.Client.Modules.RemoteCommands;
@@ -126,6 +127,9 @@ public class AgentService : IHostedService
             services.GetRequiredService<ICustomersService>(),
             Logger<SystemCheckUpActor>());
         system.ActorOf(Props.Create(() => new SystemCheckUpActor(checkUpConfiguration)), "system-check-up");
+
+        var remoteWsConfiguration = new RemoteWsSupervisor.Configuration(settings, services.GetRequiredService<IGrpcProxy>());
+        system.ActorOf(Props.Create(() => new RemoteWsSupervisor(remoteWsConfiguration, services)), RemoteWsSupervisor.Name);
         logger.LogInformation("Actors started");
     }
 }

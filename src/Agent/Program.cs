@@ -88,6 +88,9 @@ public static class Program
         services.AddHttpLocalClientComponents();
         services.AddSnmpService();
         services.AddTryGetMacFromMibService();
+        // Remote commands: operation reports and the Jamc connector
+        services.AddSingleton<TalraTra.Client.Modules.OperationWorkflow.IOperationWorkflow, TalraTra.Client.Modules.OperationWorkflow.OperationWorkflowService>();
+        services.AddSingleton<TalraTra.Client.Modules.Jamc.IJamcService, TalraTra.Client.Modules.Jamc.JamcService>();
     }
 
     /// <summary>

@@ -30,6 +30,8 @@ public class RemoteWsActor : ReceiveActor
 
     private string GetServerSshByStack(string stack)
     {
+        if (!string.IsNullOrEmpty(configuration.Relay?.RelayHost))
+            return configuration.Relay.RelayHost;
         if (stack != null && stack.Equals("US", StringComparison.InvariantCultureIgnoreCase))
             return "ssh-us.relay.example";
         else
@@ -38,6 +40,8 @@ public class RemoteWsActor : ReceiveActor
 
     private string GetServerThumbprint(string stack)
     {
+        if (!string.IsNullOrEmpty(configuration.Relay?.RelayHostKey))
+            return configuration.Relay.RelayHostKey;
         if (stack != null && stack.Equals("US", StringComparison.InvariantCultureIgnoreCase))
             return "ecdsa-sha2-nistp256 AAAAE2VjZHNhLXNoYTItbmlzdHAyNTYAAAAIbmlzdHAyNTYAAABBBJ4dX7qx8ZzW8ubHXNtDXSqq24vducZyesyUKUi8OTkPN+4rjxWhJ1Y3WSfyGAVfrknn4Mc29EJEYxHJnWBBFNU=";
         else
@@ -53,14 +57,18 @@ public class RemoteWsActor : ReceiveActor
 
     private async Task Handle(Activate a, CancellationToken ct)
     {
-        OpenSshClient openSshClient = new OpenSshClient(GetServerSshByStack(configuration.MpsStack), serverSshPort, GetServerThumbprint(configuration.MpsStack),
+        int relayPort = configuration.Relay?.RelayPort > 0 ? configuration.Relay.RelayPort : serverSshPort;
+        OpenSshClient openSshClient = new OpenSshClient(GetServerSshByStack(configuration.MpsStack), relayPort, GetServerThumbprint(configuration.MpsStack),
                                                         configuration.CompactSessionId, new FileInfo(AppDirectory.PrivateKeyFile).FullName);
 
         try
         {
             configuration.Logger.LogInformation("RemoteWsActor.Handle -> Check Fingerprint - ipaddress: {ipaddress}", configuration.PrinterIp);
 
-            string hostRecord = $"{GetServerSshByStack(configuration.MpsStack)},{GetServerSshIpAddressByStack(configuration.MpsStack)} {GetServerThumbprint(configuration.MpsStack)}";
+            // A relay of the settings is known by its name alone, with its port when that is not 22.
+            string hostRecord = string.IsNullOrEmpty(configuration.Relay?.RelayHost)
+                ? $"{GetServerSshByStack(configuration.MpsStack)},{GetServerSshIpAddressByStack(configuration.MpsStack)} {GetServerThumbprint(configuration.MpsStack)}"
+                : $"{(relayPort == serverSshPort ? configuration.Relay.RelayHost : $"[{configuration.Relay.RelayHost}]:{relayPort}")} {GetServerThumbprint(configuration.MpsStack)}";
             string knowHostsFile = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), ".ssh", "known_hosts");
             FileInfo fileInfo = new FileInfo(knowHostsFile);
             bool appendRecord = false;
@@ -226,5 +234,6 @@ public class RemoteWsActor : ReceiveActor
                                 string MpsStack,
                                 ICustomerSettingsProvider CustomerCodeProvider,
                                 IGrpcProxy GrpcProxy,
-                                ILogger<RemoteWsActor> Logger);
+                                ILogger<RemoteWsActor> Logger,
+                                RemoteWsSettings Relay = null);
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Akka.Actor;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using TalraTra.Client.Infrastructure;
@@ -11,6 +12,12 @@ namespace TalraTra.Client.Modules.Environment;
 
 public class RemoteWsSupervisor : ReceiveActor
 {
+    /// <summary>
+    /// The supervisor's name under /user; the RemoteWs remote command finds it by it.
+    /// </summary>
+    public const string Name = "remote-ws-supervisor";
+
+
     private Configuration configuration;
     private readonly IServiceProvider provider;
 
@@ -32,7 +39,8 @@ public class RemoteWsSupervisor : ReceiveActor
             message.MpsStack,
             configuration.CustomerCodeProvider,
             configuration.GrpcProxy,
-            provider.GetRequiredService<ILogger<RemoteWsActor>>()
+            provider.GetRequiredService<ILogger<RemoteWsActor>>(),
+            provider.GetService<IConfiguration>()?.GetSection(RemoteWsSettings.SectionName).Get<RemoteWsSettings>()
         );
 
         Props myProps = Props.Create(() => new RemoteWsActor(conf));

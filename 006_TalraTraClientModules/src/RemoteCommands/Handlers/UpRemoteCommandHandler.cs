@@ -1,18 +1,23 @@
+using System;
+using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
+using TalraTra.Client.Infrastructure;
 using TalraTra.Client.Modules.AgentConfigurations.Customers;
 using TalraTra.Client.Modules.GrpcClient;
 using TalraTra.Client.Modules.HttpLocalClient;
 using TalraTra.Client.Modules.HttpProxyClient;
 using TalraTra.Client.Modules.RemoteCommands.Commands;
+using TalraTra.Security;
 
 namespace TalraTra.Client.Modules.RemoteCommands.Handlers
 {
     /// <summary>
-    /// Accepts the Up command and finishes straight away. The injected dependencies are stored but
-    /// never used in Handle.
+    /// Updates the module Command names as the Dca command does: asks the backend for the package
+    /// (UpCommand), downloads it, extracts it to downloads/&lt;module&gt;/extract and asks the monitor
+    /// to install it.
     /// </summary>
     public class UpRemoteCommandHandler : RemoteCommandHandler<UpRemoteCommand>
     {
@@ -34,9 +39,26 @@ namespace TalraTra.Client.Modules.RemoteCommands.Handlers
             this.monitorClient = monitorClient;
             this.logger = logger ?? new NullLogger<UpRemoteCommandHandler>();
         }
-        public override Task Handle(UpRemoteCommand command, CancellationToken ct)
+        public override async Task Handle(UpRemoteCommand command, CancellationToken ct)
         {
-            return Task.CompletedTask;
+            logger.LogInformation("Handle Up RemoteCommand - command: {command}", command.Command);
+            var customer = await customerRepository.Get(command.CustomerId)
+                ?? throw new InvalidOperationException($"Customer {command.CustomerId} not found");
+
+            var url = await grpcProxy.UpCommand(command.Command, command.DateRequest, customer, ct);
+            if (string.IsNullOrEmpty(url))
+            {
+                throw new InvalidOperationException($"No download for {command.Command}");
+            }
+
+            var fileName = Path.GetFileName(new Uri(url).LocalPath);
+            var file = await httpProxy.DownloadFile(command.Command, url, string.IsNullOrEmpty(fileName) ? command.Command + ".zip" : fileName);
+            if (string.IsNullOrEmpty(file) || !FileSystemHelpers.UnzipFile(file, Path.Combine(AppDirectory.DownloadsFolder, command.Command, AppDirectory.DownloadsExtractRelativePath)))
+            {
+                throw new InvalidOperationException($"The download of {command.Command} is empty or not a zip: {url}");
+            }
+
+            await monitorClient.DcaUpdate(command.Command, command.Otp);
         }
     }
 }
