@@ -246,7 +246,7 @@ public class RemoteCommandsTests
         {
             var done = backend.Posted("UpdateRemoteCommand").Select(x => (JObject)x["request"]!)
                 .Where(x => (string)x["status"] is "Complete" or "Error")
-                .ToDictionary(x => (string)x["commandId"]!);
+                .GroupBy(x => (string)x["commandId"]!).ToDictionary(x => x.Key, x => x.First());
             if (ids.All(done.ContainsKey))
             {
                 return ids.Select(x => done[x]).ToArray();
