@@ -96,6 +96,9 @@ public static class Program
         services.AddSingleton<ICommandHandler, ScanHpLfpCommandHandler>();
         services.AddSingleton<ICommandHandler, LoadPaperCutCommandHandler>();
         services.AddSingleton<ICommandHandler, ScanPaperCutCommandHandler>();
+        // Remote commands: operation reports and the Jamc connector
+        services.AddSingleton<TalraTra.Client.Modules.OperationWorkflow.IOperationWorkflow, TalraTra.Client.Modules.OperationWorkflow.OperationWorkflowService>();
+        services.AddSingleton<TalraTra.Client.Modules.Jamc.IJamcService, TalraTra.Client.Modules.Jamc.JamcService>();
     }
 
     /// <summary>
