@@ -180,16 +180,20 @@ public class RemoteCommandsTests
         File.WriteAllText(Path.Combine(data, "upcommand.json"), $$"""{"url":"http://dl.syrivik.com:{{port}}/up.zip"}""");
         Directory.CreateDirectory(Path.Combine(backend.DataFolder, "OTHER"));
         File.WriteAllText(Path.Combine(backend.DataFolder, "OTHER", "dcacommand.json"), $$"""{"url":"http://127.0.0.1:{{port}}/client.zip"}""");
-        using var agent = await AgentHarness.Start(backend.Url, [Code, "OTHER"], services =>
-            services.ConfigureHttpClientDefaults(x => x.ConfigurePrimaryHttpMessageHandler(() => new SocketsHttpHandler
+        HttpMessageHandler ToWebApp() => new SocketsHttpHandler
+        {
+            ConnectCallback = async (_, ct) =>
             {
-                ConnectCallback = async (_, ct) =>
-                {
-                    var socket = new Socket(SocketType.Stream, ProtocolType.Tcp);
-                    await socket.ConnectAsync(IPAddress.Loopback, port, ct);
-                    return new NetworkStream(socket, ownsSocket: true);
-                }
-            })));
+                var socket = new Socket(SocketType.Stream, ProtocolType.Tcp);
+                await socket.ConnectAsync(IPAddress.Loopback, port, ct);
+                return new NetworkStream(socket, ownsSocket: true);
+            }
+        };
+        using var agent = await AgentHarness.Start(backend.Url, [Code, "OTHER"], services =>
+        {
+            services.ConfigureHttpClientDefaults(x => x.ConfigurePrimaryHttpMessageHandler(ToWebApp));
+            services.AddHttpClient<TalraTra.Client.Modules.HttpProxyClient.HttpProxy>().ConfigurePrimaryHttpMessageHandler(ToWebApp);
+        });
         var customerId = await Activate(agent);
         var other = (await agent.Get<ICustomersService>().GetByCode("OTHER", default)).Id.Value;
         var date = DateTime.UtcNow;
