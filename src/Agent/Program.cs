@@ -7,6 +7,7 @@ using Akka.Actor;
 using TalraTra.Client.Infrastructure;
 using TalraTra.Client.Infrastructure.DbUp;
 using TalraTra.Client.Modules.AgentConfigurations;
+using TalraTra.Client.Modules.CommandHandlers;
 using TalraTra.Client.Modules.CommandsBuffer;
 using TalraTra.Client.Modules.Connectors;
 using TalraTra.Client.Modules.Credentials;
@@ -19,6 +20,7 @@ using TalraTra.Client.Modules.Printers;
 using TalraTra.Client.Modules.RemoteCommands;
 using TalraTra.Client.Modules.HttpLocalClient;
 using TalraTra.Client.Modules.HttpProxyClient;
+using TalraTra.Client.Modules.Snmp;
 using TalraTra.Snmp.SharpSnmp;
 using TalraTra.Zebra.ZbrTcpClient;
 
@@ -88,6 +90,15 @@ public static class Program
         services.AddHttpLocalClientComponents();
         services.AddSnmpService();
         services.AddTryGetMacFromMibService();
+        services.AddSnmpProxyComponents();
+        // Scans and discovery (until CommandHandlersContainerExtensions builds)
+        services.AddSingleton<ICommandHandler, ScanAttributesCommandHandler>();
+        services.AddSingleton<ICommandHandler, ScanErrorsCommandHandler>();
+        services.AddSingleton<ICommandHandler, ScanMetersCommandHandler>();
+        services.AddSingleton<ICommandHandler, ScanSuppliesCommandHandler>();
+        services.AddSingleton<ICommandHandler, ScanAllCommandHandler>();
+        services.AddSingleton<ICommandHandler, ScanAllNotManagedCommandHandler>();
+        services.AddSingleton<ICommandHandler, DiscoverPrintersCommandHandler>();
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 using TalraTra.Client.Modules.Credentials;
 using TalraTra.Client.Modules.Snmp.PridaNor;
 using TalraTra.Snmp.Definition;
+using TalraTra.Snmp.IO.Definition.Address;
 using TalraTra.Client.Modules.AgentConfigurations.DiscoveryRules;
 
 namespace TalraTra.Client.Modules.CommandHandlers;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Threading;
 using TalraTra.Snmp.Definition;
+using TalraTra.Snmp.IO.Definition.Address;
 using TalraTra.Client.Modules.AgentConfigurations.CustomerConfigurations;
 using TalraTra.Client.Modules.AgentConfigurations.Customers;
 using TalraTra.Client.Modules.AgentConfigurations.Tenants;

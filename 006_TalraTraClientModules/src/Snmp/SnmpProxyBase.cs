@@ -78,7 +78,7 @@ namespace TalraTra.Client.Modules.Snmp
 
 		public Task<bool> IsPrinterOnlineAsync(ICommonParm common, IEnumerable<SnmpOid> oids, CancellationToken ct)
 		{
-			return this.snmpLibService.IsPrinterOnline(new IsPrinterOnlineParm(common, oids), ct);
+			return this.snmpLibService.IsPrinterOnline(new ISnmpLibService.IsPrinterOnlineParm(common, oids), ct);
 		}
 
 		protected async IAsyncEnumerable<ISnmpVariable> GetOrWalk(
@@ -92,7 +92,7 @@ namespace TalraTra.Client.Modules.Snmp
 				logger.LogTrace($"\tSnmpGet  - {common.AsLogMessage()}, oid: {oid}");
 				// A GET is tried first. Only when it does not return a value is the same OID
 				// walked, so a leaf OID is not walked needlessly.
-				var oidGetResult = await snmpLibService.Get(new GetParm(common, oid), ct).ConfigureAwait(false);
+				var oidGetResult = await snmpLibService.Get(new ISnmpLibService.GetParm(common, oid), ct).ConfigureAwait(false);
 				if (oidGetResult is IGetResultOk ok)
 				{
 					yield return ok.Variable;
@@ -101,7 +101,7 @@ namespace TalraTra.Client.Modules.Snmp
 
 				// oid not found. perform walk
 				logger.LogTrace("\tOid not found - Try walk");
-				var walkResult = await snmpLibService.Walk(new WalkParm(common, oid, walkOptions), ct).ConfigureAwait(false);
+				var walkResult = await snmpLibService.Walk(new ISnmpLibService.WalkParm(common, oid, walkOptions), ct).ConfigureAwait(false);
 				// A failed walk is skipped so that the remaining OIDs are still tried.
 				if (walkResult is not IWalkResultOk walkOk)
 				{

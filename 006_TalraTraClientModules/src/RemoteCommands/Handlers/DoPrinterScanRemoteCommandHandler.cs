@@ -13,6 +13,7 @@ using TalraTra.Client.Modules.PrinterOids;
 using TalraTra.Client.Modules.OidRegistries;
 using TalraTra.Client.Modules.RemoteCommands.Commands;
 using Microsoft.Extensions.Logging;
+using CustomerConfiguration = TalraTra.Client.Modules.AgentConfigurations.CustomerConfigurations.CustomerConfiguration;
 
 namespace TalraTra.Client.Modules.RemoteCommands.Handlers
 {

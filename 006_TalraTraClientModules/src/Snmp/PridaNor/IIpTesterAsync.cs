@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using TalraTra.Snmp.Definition;
+using TalraTra.Snmp.IO.Definition.Address;
 using TalraTra.Client.Modules.Credentials;
 using TalraTra.Client.Modules.AgentConfigurations.CustomerConfigurations;
 

@@ -1,0 +1,33 @@
+using TalraTra.Client.Modules.AgentConfigurations.CustomerConfigurations;
+using TalraTra.Client.Modules.AgentConfigurations.DiscoveryRules;
+using TalraTra.Client.Modules.AgentConfigurations.Tenants;
+using TalraTra.Client.Modules.OidRegistries;
+using TalraTra.Client.Modules.PrinterOids;
+using TalraTra.Client.Modules.Printers;
+using TalraTra.Client.Modules.Snmp;
+using Microsoft.Extensions.Logging;
+
+
+namespace TalraTra.Client.Modules.CommandHandlers;
+
+public class ScanErrorsCommandHandler : ScanCommandHandler<ScanErrorsCommand>
+{
+
+
+    public ScanErrorsCommandHandler(IPrintersService printersService,
+        IOidRegistriesService registriesService,
+        ISnmpProxy snpmProxy,
+        IPrinterOidsService printerOidsService,
+        ITenantsService tenantsService,
+        ICustomerConfigurationsService customerConfigurationService,
+        IDiscoveryRulesService discoveryRulesService,
+        ILogger<ScanCommandHandler<ScanErrorsCommand>> logger) :
+        base(printersService, registriesService, snpmProxy, printerOidsService, tenantsService, customerConfigurationService, discoveryRulesService, logger)
+    {
+    }
+
+
+    protected override OidRegistryCategories Category => OidRegistryCategories.Errors;
+
+
+}
