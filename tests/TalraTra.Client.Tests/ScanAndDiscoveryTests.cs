@@ -225,6 +225,25 @@ public class ScanAndDiscoveryTests(SnmpSimFixture sim) : IClassFixture<SnmpSimFi
     }
 
     [Fact]
+    public async Task DoDiscovery_queues_a_discovery_in_the_tenant_buffer()
+    {
+        using var agent = await Start();
+        agent.Backend.Queue("DoDiscovery", new { CommandId = "remote-2", agent.Tenant.CustomerId, CustomerConfigurationId = 1, Otp = "" });
+
+        await agent.Get<IRemoteCommandsGrpcPoller>().Poll(default);
+
+        var buffer = agent.Get<ICommandsBufferService>();
+        Command[] ready = [];
+        for (var i = 0; i < 50 && ready.Length == 0; i++)
+        {
+            await Task.Delay(100);
+            ready = await buffer.GetReadyCommands(agent.Tenant.Id, 10);
+        }
+
+        Assert.IsType<DiscoverPrintersCommand>(Assert.Single(ready));
+    }
+
+    [Fact]
     public async Task DoPrinterScan_for_meters_reaches_the_scan_through_the_buffer()
     {
         using var agent = await Start();
