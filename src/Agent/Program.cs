@@ -21,6 +21,7 @@ using TalraTra.Client.Modules.Printers;
 using TalraTra.Client.Modules.RemoteCommands;
 using TalraTra.Client.Modules.HttpLocalClient;
 using TalraTra.Client.Modules.HttpProxyClient;
+using TalraTra.Client.Modules.Snmp;
 using TalraTra.Snmp.SharpSnmp;
 using TalraTra.Zebra.ZbrTcpClient;
 
@@ -99,6 +100,15 @@ public static class Program
         // Remote commands: operation reports and the Jamc connector
         services.AddSingleton<TalraTra.Client.Modules.OperationWorkflow.IOperationWorkflow, TalraTra.Client.Modules.OperationWorkflow.OperationWorkflowService>();
         services.AddSingleton<TalraTra.Client.Modules.Jamc.IJamcService, TalraTra.Client.Modules.Jamc.JamcService>();
+        services.AddSnmpProxyComponents();
+        // Scans and discovery (until CommandHandlersContainerExtensions builds)
+        services.AddSingleton<ICommandHandler, ScanAttributesCommandHandler>();
+        services.AddSingleton<ICommandHandler, ScanErrorsCommandHandler>();
+        services.AddSingleton<ICommandHandler, ScanMetersCommandHandler>();
+        services.AddSingleton<ICommandHandler, ScanSuppliesCommandHandler>();
+        services.AddSingleton<ICommandHandler, ScanAllCommandHandler>();
+        services.AddSingleton<ICommandHandler, ScanAllNotManagedCommandHandler>();
+        services.AddSingleton<ICommandHandler, DiscoverPrintersCommandHandler>();
     }
 
     /// <summary>
