@@ -109,6 +109,9 @@ public static class Program
         services.AddSingleton<ICommandHandler, ScanAllCommandHandler>();
         services.AddSingleton<ICommandHandler, ScanAllNotManagedCommandHandler>();
         services.AddSingleton<ICommandHandler, DiscoverPrintersCommandHandler>();
+        // Zebra (until CommandHandlersContainerExtensions builds)
+        services.AddSingleton<ICommandHandler, ScanZebraSettingsCommandHandler>();
+        services.AddSingleton<ICommandHandler, DoZebraCommandsCommandHandler>();
     }
 
     /// <summary>

@@ -2,6 +2,11 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using Microsoft.Extensions.Logging.Abstractions;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using TalraTra.Client.Modules.AgentConfigurations.Tenants;
+using TalraTra.Client.Modules.Credentials;
+using TalraTra.Client.Modules.Printers;
 using TalraTra.Zebra.Definition;
 using TalraTra.Zebra.Definition.Commands;
 using TalraTra.Zebra.Definition.Commands.ZPL;
@@ -123,5 +128,95 @@ public class ZebraTests
         Assert.Equal(120, parameters.Reboot);
         Assert.Equal(("ip.ftp.enable", ZbrCommandType.SGD), ZebraSetting.FromStorage("ip.ftp.enable"));
         Assert.Equal(("^XA^HH^XZ", ZbrCommandType.ZPL), ZebraSetting.FromStorage("ZPL:^XA^HH^XZ"));
+    }
+}
+
+/// <summary>
+/// The Zebra jobs through the remote commands, the buffer and the handlers as the agent's container
+/// builds them, against the Zebra stand-in (TCP), snmpsim (community zebra) and the backend stand-in.
+/// </summary>
+public class ZebraJobTests(SnmpSimFixture sim) : IClassFixture<SnmpSimFixture>
+{
+    private sealed record Agent(StandIn Printer, BackendStandIn Backend, AgentHarness Harness, int CustomerId) : IDisposable
+    {
+        public async Task<JObject> WaitFor(string rpc, Func<JObject, bool> match)
+        {
+            for (var i = 0; i < 150; i++, await Task.Delay(200))
+            {
+                if (Backend.Posted(rpc).Select(x => (JObject)x["request"]!).FirstOrDefault(match) is { } found)
+                {
+                    return found;
+                }
+            }
+
+            throw new TimeoutException($"No {rpc} posted");
+        }
+
+        public void Dispose()
+        {
+            Harness.Dispose();
+            Backend.Dispose();
+            Printer.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// The Zebra stand-in, the configuration's Zebra port pointed at it, the agent activated with its
+    /// tenant's buffer running, and the Zebra printer of zebra.snmprec stored as printer 51.
+    /// </summary>
+    private static async Task<Agent> Start(params string[] printerArgs)
+    {
+        var printer = StandIn.Start("ZebraPrinter", ["--port", "0", .. printerArgs]);
+        var backend = await BackendStandIn.Start();
+        var file = Path.Combine(backend.DataFolder, "default", "configurations.json");
+        var configurations = JObject.Parse(File.ReadAllText(file));
+        configurations["customerConfigurations"]![0]!["zebraConfig"]!["port"] = printer.EndPoint.Port;
+        File.WriteAllText(file, configurations.ToString());
+        var harness = await AgentHarness.Start(backend.Url, ["ACME"]);
+        var customerId = await RemoteCommandsTests.Activate(harness);
+        TenantActors.Buffer(harness, (await harness.Get<ITenantsService>().GetAll(default)).Single());
+        await harness.Get<IPrintersService>().Upsert(new Printer(new PrinterId("51"), customerId, 1, "ZEBRA", "ZT410", PrinterStatus.Managed,
+            new PrinterEnvironment("127.0.0.1", "00-07-4D-5E-6F-70", "18J123456789", [], "", "label-printer-1", ["V2C"], false, ["1.3.6.1.2.1.1.1.0"], [], null, null, false),
+            new CredentialsV2("zebra"), null, PrinterScanIndex.EMPTY), default);
+        return new Agent(printer, backend, harness, customerId);
+    }
+
+    [Fact]
+    public async Task DoZebraSettingsCollect_posts_the_printers_settings()
+    {
+        using var agent = await Start();
+
+        await RemoteCommandsTests.Run(agent.Backend, agent.Harness,
+            ("DoZebraSettingsCollect", new { agent.CustomerId, CustomerConfigurationId = 1, DeviceId = 51 }));
+
+        var posted = await agent.WaitFor("PostPrinterData", x => (string?)x["category"] == "ZebraSettings");
+        Assert.Equal("tear off", (string)posted["oids"]!["media.printmode"]!);
+        Assert.Equal("thermal trans", (string)posted["oids"]!["ezpl.print_method"]!);
+        Assert.Equal("hybrid_xml_zpl", (string)posted["oids"]!["device.languages"]!);
+    }
+
+    [Fact]
+    public async Task DoZebraRemoteCommands_sets_the_printer_and_reports_the_operation_and_a_refused_setting_fails_it()
+    {
+        using var agent = await Start("--refuse", "ip.telnet.enable");
+        var expires = DateTime.UtcNow.AddHours(1);
+        var operation = Guid.NewGuid().ToString();
+        var refused = Guid.NewGuid().ToString();
+
+        await RemoteCommandsTests.Run(agent.Backend, agent.Harness,
+            ("DoZebraRemoteCommands", new { agent.CustomerId, PrinterId = 51, OperationId = operation,
+                JsonCommands = JsonConvert.SerializeObject(new { OperationExpires = expires, SetDarkness = 20, SetPrintMode = 1 }) }));
+        var done = await agent.WaitFor("UpdateOperation", x => (string?)x["operationId"] == operation && (string?)x["statusCode"] != "100" && (string?)x["statusCode"] != "104");
+        await RemoteCommandsTests.Run(agent.Backend, agent.Harness,
+            ("DoZebraRemoteCommands", new { agent.CustomerId, PrinterId = 51, OperationId = refused,
+                JsonCommands = JsonConvert.SerializeObject(new { OperationExpires = expires, SetTelnetState = false }) }));
+        var failed = await agent.WaitFor("UpdateOperation", x => (string?)x["operationId"] == refused && (string?)x["statusCode"] != "100" && (string?)x["statusCode"] != "104");
+
+        Assert.Equal(("Success", "101"), ((string)done["status"]!, (string)done["statusCode"]!));
+        var read = await new ZbrTcpClient(NullLogger<IZbrClient>.Instance).GetSettings(agent.Printer.EndPoint,
+            [new("zpl.relative_darkness", ZbrCommandType.SGD), new("media.printmode", ZbrCommandType.SGD)], TimeSpan.FromSeconds(5), default);
+        Assert.Equal(["20", "peel off"], read.Settings!.Select(s => s.Value));
+        Assert.Equal(("Failure", "105"), ((string)failed["status"]!, (string)failed["statusCode"]!));
+        Assert.Contains("ip.telnet.enable: Failure: Validation failed: New value does not match", (string)failed["statusDetails"]!);
     }
 }

@@ -52,7 +52,8 @@ namespace TalraTra.Client.Modules.RemoteCommands.Handlers
                 throw new InvalidOperationException(message);
             }
 
-            await bufferService.Schedule(new DoZebraCommandsCommand(CommandId.New(), tenant.Id, printer.Id.Value, command.JsonCommands, 1));
+            // The command carries the operation: its id is the operation id.
+            await bufferService.Schedule(new DoZebraCommandsCommand(new CommandId(operation.Id), tenant.Id, printer.Id.Value, command.JsonCommands, 1));
             await operationWorkflow.Update(operation, OperationStatusCode_Values.OperationReceived, "Commands queued for the printer", ct);
         }
     }
