@@ -16,6 +16,7 @@ using TalraTra.Client.Modules.RemoteCommands.Commands;
 using TalraTra.Client.Modules.Snmp;
 using TalraTra.Client.Modules.Snmp.PridaNor.Abstraction;
 using TalraTra.Snmp.Definition;
+using TalraTra.Snmp.IO.Definition.Address;
 
 namespace TalraTra.Client.Modules.RemoteCommands.Handlers
 {
