@@ -109,6 +109,10 @@ public static class Program
         services.AddSingleton<ICommandHandler, ScanAllCommandHandler>();
         services.AddSingleton<ICommandHandler, ScanAllNotManagedCommandHandler>();
         services.AddSingleton<ICommandHandler, DiscoverPrintersCommandHandler>();
+        // Embedded mode (until CommandHandlersContainerExtensions builds)
+        services.AddSingleton<IEmbeddedSnmpProxyFactory, EmbeddedSnmpProxyFactory>();
+        services.AddSingleton<ICommandHandler, LoadEmbeddedCommandHandler>();
+        services.AddSingleton<ICommandHandler, ScanEmbeddedCommandHandler>();
     }
 
     /// <summary>

@@ -146,9 +146,22 @@ public class SnmpProxy : SnmpProxyBase, ISnmpProxy
             return new DiscoveryPrinter(address, null);
         }
 
+        var printer = NewPrinter(configuration, ip, device, brandAndModel);
+        var posted = await grpcProxy.Upload(new RegisterPrinterInfoEnvelope(printer), discoveryBasis.Customer, ct);
+        await printersService.Upsert(posted, ct);
+        logger.LogInformation("Printer posted - ipaddress: {ip}, id: {id}, brand: {brand}, model: {model}", ip, posted.Id?.Value, posted.Brand, posted.Model);
+        return new DiscoveryPrinter(address, posted);
+    }
+
+    /// <summary>
+    /// The printer the rules found at the address; id, status, host name, HP LFP mark and scan
+    /// index of the stored printer with its MAC, when there is one.
+    /// </summary>
+    internal static Printer NewPrinter(CustomerConfiguration configuration, string ip, IpTesterResult device, BrandAndModel brandAndModel)
+    {
         var local = brandAndModel.LocalPrinter;
         var credential = brandAndModel.Credential ?? device.Credential;
-        var printer = new Printer(
+        return new Printer(
             local?.Id ?? PrinterId.EMPTY,
             configuration.CustomerId,
             configuration.Id.Value,
@@ -161,17 +174,12 @@ public class SnmpProxy : SnmpProxyBase, ISnmpProxy
             credential?.CredentialsV2,
             credential?.CredentialsV3,
             local?.PrinterScanIndex ?? PrinterScanIndex.EMPTY);
-
-        var posted = await grpcProxy.Upload(new RegisterPrinterInfoEnvelope(printer), discoveryBasis.Customer, ct);
-        await printersService.Upsert(posted, ct);
-        logger.LogInformation("Printer posted - ipaddress: {ip}, id: {id}, brand: {brand}, model: {model}", ip, posted.Id?.Value, posted.Brand, posted.Model);
-        return new DiscoveryPrinter(address, posted);
     }
 
     /// <summary>
     /// Any non-empty field of an exclusion that equals the device's excludes it.
     /// </summary>
-    private static bool IsExcluded(CustomerExclusion[] excluded, string ip, string? mac, string? serialNumber)
+    internal static bool IsExcluded(CustomerExclusion[] excluded, string ip, string? mac, string? serialNumber)
     {
         static bool Same(string? rule, string? value) =>
             !string.IsNullOrEmpty(rule) && !string.IsNullOrEmpty(value) && string.Equals(rule.Trim(), value.Trim(), StringComparison.OrdinalIgnoreCase);
