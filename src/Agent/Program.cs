@@ -8,7 +8,8 @@ using TalraTra.Client.Infrastructure;
 using TalraTra.Client.Infrastructure.DbUp;
 using TalraTra.Client.Modules.AgentConfigurations;
 using TalraTra.Client.Modules.CommandHandlers;
-using TalraTra.Client.Modules.CommandHandlers.HpLfpComponents;
+using TalraTra.Client.Modules.Jamc;
+using TalraTra.Client.Modules.OperationWorkflow;
 using TalraTra.Client.Modules.CommandsBuffer;
 using TalraTra.Client.Modules.Connectors;
 using TalraTra.Client.Modules.Credentials;
@@ -91,27 +92,10 @@ public static class Program
         services.AddHttpLocalClientComponents();
         services.AddSnmpService();
         services.AddTryGetMacFromMibService();
-        // HP LFP and PaperCut (until CommandHandlersContainerExtensions builds)
-        services.AddSingleton<IHpLfpConfigService, HpLfpConfigService>();
-        services.AddSingleton<IOnHpLfpCollectSuccessService, OnHpLfpCollectSuccess>();
-        services.AddSingleton<ICommandHandler, ScanHpLfpCommandHandler>();
-        services.AddSingleton<ICommandHandler, LoadPaperCutCommandHandler>();
-        services.AddSingleton<ICommandHandler, ScanPaperCutCommandHandler>();
-        // Remote commands: operation reports and the Jamc connector
-        services.AddSingleton<TalraTra.Client.Modules.OperationWorkflow.IOperationWorkflow, TalraTra.Client.Modules.OperationWorkflow.OperationWorkflowService>();
-        services.AddSingleton<TalraTra.Client.Modules.Jamc.IJamcService, TalraTra.Client.Modules.Jamc.JamcService>();
         services.AddSnmpProxyComponents();
-        // Scans and discovery (until CommandHandlersContainerExtensions builds)
-        services.AddSingleton<ICommandHandler, ScanAttributesCommandHandler>();
-        services.AddSingleton<ICommandHandler, ScanErrorsCommandHandler>();
-        services.AddSingleton<ICommandHandler, ScanMetersCommandHandler>();
-        services.AddSingleton<ICommandHandler, ScanSuppliesCommandHandler>();
-        services.AddSingleton<ICommandHandler, ScanAllCommandHandler>();
-        services.AddSingleton<ICommandHandler, ScanAllNotManagedCommandHandler>();
-        services.AddSingleton<ICommandHandler, DiscoverPrintersCommandHandler>();
-        // Zebra (until CommandHandlersContainerExtensions builds)
-        services.AddSingleton<ICommandHandler, ScanZebraSettingsCommandHandler>();
-        services.AddSingleton<ICommandHandler, DoZebraCommandsCommandHandler>();
+        services.AddCommandHandlersComponents();
+        services.AddSingleton<IOperationWorkflow, OperationWorkflowService>();
+        services.AddSingleton<IJamcService, JamcService>();
     }
 
     /// <summary>

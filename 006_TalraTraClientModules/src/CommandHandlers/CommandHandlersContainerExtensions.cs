@@ -31,6 +31,8 @@ public static class CommandHandlersContainerExtensions
         services.AddSingleton<ICommandHandler, ScanZebraSettingsCommandHandler>();
         
         services.AddSingleton<ICommandHandler, ScanHpLfpCommandHandler>();
+        services.AddSingleton<ICommandHandler, DiscoverPrintersCommandHandler>();
+        services.AddSingleton<ICommandHandler, DoZebraCommandsCommandHandler>();
         services.AddSingleton<IHpLfpConfigService, HpLfpConfigService>();
         services.AddSingleton<IOnHpLfpCollectSuccessService, OnHpLfpCollectSuccess>();
         
