@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
@@ -11,7 +10,6 @@ using TalraTra.Client.Modules.HttpLocalClient;
 using TalraTra.Client.Modules.HttpProxyClient;
 using TalraTra.Client.Modules.Jamc;
 using TalraTra.Client.Modules.RemoteCommands.Commands;
-using TalraTra.Security;
 
 namespace TalraTra.Client.Modules.RemoteCommands.Handlers
 {
@@ -48,12 +46,7 @@ namespace TalraTra.Client.Modules.RemoteCommands.Handlers
             var url = await grpcProxy.JamcCommand(command.Command, command.DateRequest, command.SdsStack, customer, ct);
             if (!string.IsNullOrEmpty(url))
             {
-                var fileName = Path.GetFileName(new Uri(url).LocalPath);
-                var file = await httpProxy.DownloadFile(AppDirectory.JamcModuleName, url, string.IsNullOrEmpty(fileName) ? AppDirectory.JamcModuleName + ".zip" : fileName);
-                if (string.IsNullOrEmpty(file) || !FileSystemHelpers.UnzipFile(file, Path.Combine(AppDirectory.DownloadsFolder, AppDirectory.JamcModuleName, AppDirectory.DownloadsExtractRelativePath)))
-                {
-                    throw new InvalidOperationException($"The Jamc download is empty or not a zip: {url}");
-                }
+                await ModulePackage.DownloadAndExtract(httpProxy, AppDirectory.JamcModuleName, url);
             }
 
             await monitorClient.JamcUpdate(command.Command, command.RegistrationKey, command.SdsStack, command.Otp);

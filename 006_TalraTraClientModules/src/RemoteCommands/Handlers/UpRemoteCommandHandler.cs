@@ -1,16 +1,13 @@
 using System;
-using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
-using TalraTra.Client.Infrastructure;
 using TalraTra.Client.Modules.AgentConfigurations.Customers;
 using TalraTra.Client.Modules.GrpcClient;
 using TalraTra.Client.Modules.HttpLocalClient;
 using TalraTra.Client.Modules.HttpProxyClient;
 using TalraTra.Client.Modules.RemoteCommands.Commands;
-using TalraTra.Security;
 
 namespace TalraTra.Client.Modules.RemoteCommands.Handlers
 {
@@ -51,13 +48,7 @@ namespace TalraTra.Client.Modules.RemoteCommands.Handlers
                 throw new InvalidOperationException($"No download for {command.Command}");
             }
 
-            var fileName = Path.GetFileName(new Uri(url).LocalPath);
-            var file = await httpProxy.DownloadFile(command.Command, url, string.IsNullOrEmpty(fileName) ? command.Command + ".zip" : fileName);
-            if (string.IsNullOrEmpty(file) || !FileSystemHelpers.UnzipFile(file, Path.Combine(AppDirectory.DownloadsFolder, command.Command, AppDirectory.DownloadsExtractRelativePath)))
-            {
-                throw new InvalidOperationException($"The download of {command.Command} is empty or not a zip: {url}");
-            }
-
+            await ModulePackage.DownloadAndExtract(httpProxy, command.Command, url);
             await monitorClient.DcaUpdate(command.Command, command.Otp);
         }
     }
