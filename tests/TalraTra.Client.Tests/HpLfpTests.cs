@@ -6,6 +6,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using TalraTra.Client.Modules.CommandsBuffer;
+using TalraTra.Client.Modules.GrpcClient;
 using TalraTra.Client.Modules.Printers;
 using TalraTra.HPLFP;
 using TalraTra.HPLFP.Definition;
@@ -96,7 +97,7 @@ public class HpLfpTests
     }
 
     [Fact]
-    public async Task ScanHpLfp_through_the_buffer_posts_status_and_usage_and_then_no_change()
+    public async Task A_queued_DoPrinterScan_of_the_LFP_printer_posts_status_and_usage_and_a_second_scan_no_change()
     {
         using var backend = await BackendStandIn.Start();
         using var agent = await AgentHarness.Start(backend.Url, ["ACME"]);
@@ -107,8 +108,10 @@ public class HpLfpTests
                 false, [], [], "", "", IsHPLFP: true), null, null, PrinterScanIndex.EMPTY), default);
 
         var buffer = TenantActors.Buffer(agent, tenant);
+        backend.Queue("DoPrinterScan", new { CommandId = "c-lfp", CustomerId = tenant.CustomerId, CustomerConfigurationId = 1, DeviceId = 501, ScanFunction = "All", Otp = "" });
+        await agent.Get<IRemoteCommandsGrpcPoller>().Poll(default);
 
-        var first = await ScanUntilPosted(backend, buffer, 1);
+        var first = await ScanUntilPosted(backend, null, 1);
         var second = await ScanUntilPosted(backend, buffer, 2);
 
         Assert.Equal("501", (string)first["deviceId"]!);
@@ -124,14 +127,14 @@ public class HpLfpTests
     }
 
     /// <summary>
-    /// Asks the buffer for an HP LFP scan (a scan still buffered is not scheduled twice) until the
+    /// Asks the buffer, when given, for an HP LFP scan (a scan still buffered is not scheduled twice) until the
     /// backend has the given number of PostHPLFPData calls; returns the last request.
     /// </summary>
-    private static async Task<JObject> ScanUntilPosted(BackendStandIn backend, IActorRef buffer, int count)
+    private static async Task<JObject> ScanUntilPosted(BackendStandIn backend, IActorRef? buffer, int count)
     {
         for (var attempt = 0; attempt < 100 && backend.Posted("PostHPLFPData").Count() < count; attempt++)
         {
-            buffer.Tell(ScheduleScanHPLFPCommand.Instance);
+            buffer?.Tell(ScheduleScanHPLFPCommand.Instance);
             await Task.Delay(300);
         }
 
