@@ -103,7 +103,10 @@ public class RemoteCommandsTests
     {
         using var backend = await BackendStandIn.Start();
         File.WriteAllText(Path.Combine(backend.DataFolder, "default", "mqtt.json"), """{"clientId":"agent","host":"127.0.0.1","port":1883}""");
-        using var agent = await AgentHarness.Start(backend.Url, [Code]);
+        // The endpoints CheckEndpoints tests are outside this machine: their connections fail here.
+        using var agent = await AgentHarness.Start(backend.Url, [Code], services =>
+            services.AddHttpClient<TalraTra.Client.Modules.HttpProxyClient.HttpProxy>().ConfigurePrimaryHttpMessageHandler(() =>
+                new SocketsHttpHandler { ConnectCallback = (_, _) => throw new HttpRequestException("no network") }));
         var customerId = await Activate(agent);
         Directory.CreateDirectory(AppDirectory.LogFolderPath);
         File.WriteAllText(Path.Combine(AppDirectory.LogFolderPath, "old.log"), "old");

@@ -31,8 +31,8 @@ public class TenantsService : ITenantsService
     public Task<Tenant[]> GetAll(CancellationToken ct) => repository.GetAll();
 
     /// <summary>
-    /// A configuration keeps its tenant id across activations, so commands buffered for it stay
-    /// valid; tenants whose configuration is gone are removed.
+    /// A tenant's id follows from its configuration's id, so the commands buffered for it stay valid
+    /// across activations and restarts; tenants whose configuration is gone are removed.
     /// </summary>
     public async Task Execute(ActivateTenantsCommand command, CancellationToken ct)
     {
@@ -47,7 +47,7 @@ public class TenantsService : ITenantsService
 
         foreach (var configuration in configurations)
         {
-            var id = tenants.FirstOrDefault(t => t.CustomerConfigurationId == configuration.Id)?.Id ?? new TenantId(Guid.NewGuid());
+            var id = new TenantId(new Guid(configuration.Id.Value, 0, 0, new byte[8]));
             await repository.Upsert(new Tenant(id, configuration.CustomerId, configuration.Id,
                 new DiscoveryRulesConfigurationId(configuration.CustomerId)));
         }
