@@ -59,7 +59,9 @@ public static class Program
 
         builder.Services.AddSerilog((_, configuration) => configuration
             .ReadFrom.Configuration(builder.Configuration)
-            .WriteTo.Console());
+            .WriteTo.Console()
+            .WriteTo.File(Path.Combine(AppDirectory.LogFolderPath, "client-.log"), rollingInterval: RollingInterval.Day,
+                shared: true));
 
         AddComponents(builder.Services, builder.Configuration);
         builder.Services.AddHostedService<AgentService>();

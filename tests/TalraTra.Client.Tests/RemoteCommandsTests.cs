@@ -125,8 +125,9 @@ public class RemoteCommandsTests
         Assert.Equal(30, (int)settings["CustomerCodeProvider"]!["PollingInterval"]!);
         Assert.True((bool)settings["SnmpAgent"]!["UseBlocking"]!);
         Assert.Equal("127.0.0.1", (await agent.Get<IMqttConfigurationsRepository>().Get(new MqttConfigurationId("mqtt"))).Host);
-        Assert.Equal(["new.log", "old.log"], ZipEntries((string)backend.Posted("UploadLogs").Single()["request"]!["chunkData"]!));
-        Assert.Equal(["new.log"], ZipEntries((string)backend.Posted("PostLogs").Single()["request"]!["logsBase64"]!));
+        // The agent's own log (client-<date>.log) is in the folder too, and it is the newest file.
+        Assert.Superset(new HashSet<string> { "new.log", "old.log" }, ZipEntries((string)backend.Posted("UploadLogs").Single()["request"]!["chunkData"]!).ToHashSet());
+        Assert.StartsWith("client-", Assert.Single(ZipEntries((string)backend.Posted("PostLogs").Single()["request"]!["logsBase64"]!)));
         Assert.Contains("KO", backend.Posted("PostCheckEndpoints").Single()["request"]!.ToString());
     }
 
