@@ -64,15 +64,14 @@ public static class SnmpVariableExtensions
     public static long? GetValueAsInteger(this ISnmpVariable variable) => variable.AsInteger();
 
     /// <summary>
-    /// Like AsString, but a MAC address is given in colon-separated hex and other octet strings
-    /// that are not printable text in dash-separated hex.
+    /// Like AsString, but an octet string that is not printable text (text may end in NUL padding;
+    /// only zero octets are no text) is given in hex: a MAC address colon-separated, others
+    /// dash-separated.
     /// </summary>
     public static string GetValueAsString(this ISnmpVariable variable)
     {
-        if (variable.IsMacAddress())
-            return variable.ToHexString(':');
         if (variable.IsOctetString() && !IsPrintable(variable.AsData()))
-            return variable.ToHexString('-');
+            return variable.ToHexString(variable.IsMacAddress() ? ':' : '-');
         return variable.AsString();
     }
 
@@ -87,9 +86,12 @@ public static class SnmpVariableExtensions
 
     private static bool IsPrintable(ReadOnlySpan<byte> data)
     {
+        data = data.TrimEnd((byte)0);
+        if (data.IsEmpty)
+            return false;
         foreach (var b in data)
         {
-            if ((b < 0x20 && b != '\r' && b != '\n' && b != '\t' && b != 0) || b == 0x7f)
+            if ((b < 0x20 && b != '\r' && b != '\n' && b != '\t') || b == 0x7f)
                 return false;
         }
         return true;

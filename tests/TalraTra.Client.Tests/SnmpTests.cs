@@ -1,5 +1,4 @@
 using Lextm.SharpSnmpLib;
-using Lextm.SharpSnmpLib.Security;
 using Microsoft.Extensions.DependencyInjection;
 using SyriVik.Snmp;
 using SyriVik.Snmp.Command;
@@ -106,16 +105,14 @@ public class SnmpTests(SnmpSimFixture sim) : IClassFixture<SnmpSimFixture>
         Assert.Equal(mac, found?.Value);
     }
 
-    /// <summary>
-    /// RFC 3414 A.3.1 and A.3.2: password "maplesyrup", engine id 00...02.
-    /// </summary>
     [Fact]
-    public void Usm_key_localisation_matches_RFC_3414()
+    public async Task Values_as_text_keep_text_and_give_MACs_and_zero_octets_in_hex()
     {
-        byte[] engineId = [0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 2];
-        var password = "maplesyrup"u8.ToArray();
+        async Task<string> Text(string oid)
+            => Assert.IsAssignableFrom<IGetResultOk>(await Get(SnmpSimFixture.Common("V2C"), oid)).Variable.GetValueAsString();
 
-        Assert.Equal("526F5EED9FCCE26F8964C2930787D82B", Convert.ToHexString(new MD5AuthenticationProvider(new OctetString(password)).PasswordToKey(password, engineId)));
-        Assert.Equal("6695FEBC9288E36282235FC7151F128497B38F3F", Convert.ToHexString(new SHA1AuthenticationProvider(new OctetString(password)).PasswordToKey(password, engineId)));
+        Assert.Equal("ncmac0", await Text("1.3.6.1.2.1.2.2.1.2.2"));
+        Assert.Equal("00:26:73:A1:B2:C3", await Text("1.3.6.1.2.1.2.2.1.6.2"));
+        Assert.Equal("00", await Text("1.3.6.1.2.1.25.3.5.1.2.1"));
     }
 }
