@@ -12,7 +12,7 @@ namespace TalraTra.Client.Tests;
 public class RemoteWsTests
 {
     [Fact]
-    public async Task RemoteWs_opens_a_reverse_tunnel_to_the_printers_web_port_and_reports_a_closed_printer_or_relay()
+    public async Task RemoteWs_opens_a_reverse_tunnel_to_the_printers_web_port_and_reports_a_refused_login_a_closed_printer_or_relay()
     {
         using var printer = StandIn.Start("HpLfpPrinter", "--port", FreePort().ToString());
         var relayPort = FreePort();
@@ -42,16 +42,18 @@ public class RemoteWsTests
         {
             await agent.Host.StartAsync();
             var forwardPort = FreePort();
-            object Command(string session, int printerPort) => new
+            object Command(string session, int printerPort, string compactSessionId = "relay") => new
             {
                 CustomerId = 1, CustomerConfigurationId = 1, DeviceId = 1, IpAddress = "127.0.0.1", Port = printerPort,
-                Ports = new[] { printerPort }, SessionId = session, CompactSessionId = "relay", SshServerForwardPort = forwardPort,
+                Ports = new[] { printerPort }, SessionId = session, CompactSessionId = compactSessionId, SshServerForwardPort = forwardPort,
                 SshTestRetries = 2, SshTestTimeout = 2, UseSsl = false, MpsStack = "EU"
             };
 
             var opened = await RemoteCommandsTests.Run(backend, agent, ("RemoteWs", Command("S1", printer.EndPoint.Port)));
             var open = (await WaitFor(backend, "SshTunnelSetAsOpen", "S1"))["request"]!;
             var page = await GetThroughTunnel(forwardPort);
+            await RemoteCommandsTests.Run(backend, agent, ("RemoteWs", Command("S4", printer.EndPoint.Port, "nosuchuser")));
+            var refused = (await WaitFor(backend, "SshTunnelSetInError", "S4"))["request"]!;
             relay.Kill(entireProcessTree: true);
             await RemoteCommandsTests.Run(backend, agent, ("RemoteWs", Command("S2", printer.EndPoint.Port)), ("RemoteWs", Command("S3", FreePort())));
             var relayDown = (await WaitFor(backend, "SshTunnelSetInError", "S2"))["request"]!;
@@ -61,6 +63,7 @@ public class RemoteWsTests
             Assert.Equal("Complete", (string)opened[0]["status"]);
             Assert.Equal(printer.EndPoint.Port, (int)open["printerPort"]!);
             Assert.Contains("<Current_Printer_Configuration>", page);
+            Assert.Equal("ssh ended with exit code 255", (string)refused["error"]);
             Assert.Equal("Check Ssh Port Open failed", (string)relayDown["error"]);
             Assert.StartsWith("Unable to access the printer web page", (string)printerClosed["error"]);
         }

@@ -57,6 +57,7 @@ public class OpenSshClient
     /// <summary>
     /// Runs ssh with the reverse tunnel and returns when it ends (the relay closes the session or
     /// stops answering keepAliveInterval-second keep-alives three times); its output is logged.
+    /// Throws when ssh ends with a non-zero exit code (login or forward refused, relay lost).
     /// </summary>
     public void OpenTunnel(string printerIp, int printerPort, int serverForwardPort, int keepAliveInterval, ILogger logger)
     {
@@ -85,6 +86,10 @@ public class OpenSshClient
         process.BeginErrorReadLine();
         process.WaitForExit();
         logger.LogInformation("ssh tunnel to {host}:{port} ended with exit code {code}", host, port, process.ExitCode);
+        if (process.ExitCode != 0)
+        {
+            throw new InvalidOperationException($"ssh ended with exit code {process.ExitCode}");
+        }
     }
 
     /// <summary>
