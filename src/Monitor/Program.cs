@@ -7,7 +7,7 @@ using TalraTra.Monitor.Modules.Security.Transports.Http;
 namespace TalraTra.Monitor;
 
 /// <summary>
-/// The monitor's start: settings from the AppData folder, the Dca endpoints on 127.0.0.1 at the
+/// The monitor's start: settings from the AppData folder, the Dca and Jamc endpoints on 127.0.0.1 at the
 /// port of the setting Monitor:Port.
 /// </summary>
 public static class Program

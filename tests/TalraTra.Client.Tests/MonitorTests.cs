@@ -88,4 +88,19 @@ public class MonitorTests : IClassFixture<MonitorFixture>
         Assert.Equal(HttpStatusCode.BadRequest, badName.StatusCode);
         await Assert.ThrowsAsync<InvalidOperationException>(() => client.DcaUpdate("client", MonitorFixture.ValidCode()));
     }
+
+    [Fact]
+    [System.Runtime.Versioning.SupportedOSPlatform("linux")]
+    public async Task Jamc_refuses_an_unknown_action_and_runs_the_actions_script_with_the_key_and_server()
+    {
+        var resources = Path.Combine(AppDirectory.AppDataPath, AppDirectory.ResourcesPath);
+        Directory.CreateDirectory(resources);
+        File.WriteAllText(Path.Combine(resources, "check.jamc.sh"), "echo \"$1 $2\" > jamc.log\n");
+
+        var badAction = await Assert.ThrowsAsync<HttpRequestException>(() => client.JamcUpdate("remove", "KEY-1", "sds.example", MonitorFixture.ValidCode()));
+        await client.JamcUpdate("check", "KEY-1", "sds.example", MonitorFixture.ValidCode());
+
+        Assert.Equal(HttpStatusCode.BadRequest, badAction.StatusCode);
+        Assert.Equal("KEY-1 sds.example", File.ReadAllText(Path.Combine(AppDirectory.AppDataPath, "jamc.log")).Trim());
+    }
 }

@@ -42,12 +42,20 @@ namespace TalraTra.Client.Modules.HttpLocalClient
             }
         }
 
+        /// <summary>
+        /// The monitor answers false when the action's script fails (or, for update, the identity
+        /// check); that refusal throws InvalidOperationException.
+        /// </summary>
         public async Task JamcUpdate(string action, string registrationKey, string sdsStack, string otpCode)
         {
             logger.LogInformation("Asking the monitor for Jamc action {Action}", action);
             using var response = await client.PostAsJsonAsync("Jamc/Update",
                 new { Action = action, RegistrationKey = registrationKey, SdsStack = sdsStack, OtpCode = otpCode });
             response.EnsureSuccessStatusCode();
+            if (!await response.Content.ReadFromJsonAsync<bool>())
+            {
+                throw new InvalidOperationException($"The monitor refused the Jamc action {action}");
+            }
         }
 
         public async Task<(string Monitor, string Build)> GetMonitorBuildVersion()

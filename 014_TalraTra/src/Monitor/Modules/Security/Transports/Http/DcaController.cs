@@ -83,7 +83,7 @@ namespace TalraTra.Monitor.Modules.Security.Transports.Http
             {
                 // The identity check always runs from the client folder, whichever module is being
                 // updated.
-                resultTrust = CallIdentity(model.Module, clientDestinationDirectory);
+                resultTrust = CallIdentity(model.Module, clientDestinationDirectory, logger);
                 logger.LogDebug($"Result Trust: {resultTrust}");
             }
             catch (Exception ex)
@@ -225,10 +225,10 @@ namespace TalraTra.Monitor.Modules.Security.Transports.Http
 
         /// <summary>
         /// Returns the exit code of the identity executable, passing the module name as its only
-        /// argument. Any exception propagates to Update, which then leaves the refusal value in
-        /// place.
+        /// argument. Any exception propagates to the caller (Update, Jamc/Update), which then
+        /// refuses.
         /// </summary>
-        private int CallIdentity(string module, string clientDestinationDirectory)
+        internal static int CallIdentity(string module, string clientDestinationDirectory, ILogger logger)
         {
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
             {
