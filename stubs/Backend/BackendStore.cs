@@ -4,6 +4,7 @@
 using System.Collections.Concurrent;
 using System.Text;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 using Google.Protobuf;
 
 namespace Backend;
@@ -38,6 +39,15 @@ public sealed class BackendStore
         return path is null ? new T() : JsonParser.Default.Parse<T>(File.ReadAllText(path));
     }
 
+    /// <summary>
+    /// A plain JSON data file (enums by name), found as Read finds its files; default when neither
+    /// exists.
+    /// </summary>
+    public T? ReadJson<T>(string customerCode, string fileName) =>
+        FindFile(customerCode, fileName) is { } path
+            ? JsonSerializer.Deserialize<T>(File.ReadAllText(path), new JsonSerializerOptions(JsonSerializerDefaults.Web) { Converters = { new JsonStringEnumConverter() } })
+            : default;
+
     public bool HasCustomerFolder(string customerCode) =>
         customerCode.Length > 0 && Directory.Exists(CustomerFolder(customerCode));
 
@@ -48,7 +58,7 @@ public sealed class BackendStore
             + $"\"request\":{JsonFormatter.Default.Format(request)}}}";
         lock (logLock)
         {
-            File.AppendAllText(PostLog, line + "\n", Encoding.UTF8);
+            File.AppendAllText(PostLog, line + "\n");
         }
     }
 

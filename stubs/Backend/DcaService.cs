@@ -94,7 +94,7 @@ public sealed class DcaService(BackendStore store) : Dca.DcaBase
             DeviceId = (request.DeviceId != 0 ? request.DeviceId : store.PrinterId(code, key)).ToString(),
             Status = PrinterStatus.Managed,
             ContentType = configuration?.ContentType ?? "",
-            PrinterType = PrinterType.Office
+            PrinterType = PrinterTypeOf(code, request.Brand, request.Model)
         });
     }
 
@@ -149,6 +149,20 @@ public sealed class DcaService(BackendStore store) : Dca.DcaBase
         }
         return response;
     }
+
+    /// <summary>
+    /// printertypes.json: the entry for the brand and model, else for the brand with model "*" (or
+    /// empty), else Office.
+    /// </summary>
+    private PrinterType PrinterTypeOf(string code, string brand, string model)
+    {
+        var types = store.ReadJson<PrinterTypeEntry[]>(code, "printertypes.json") ?? [];
+        var match = types.FirstOrDefault(t => Same(t.Brand, brand) && Same(t.Model, model))
+            ?? types.FirstOrDefault(t => Same(t.Brand, brand) && t.Model is "" or "*");
+        return match?.PrinterType ?? PrinterType.Office;
+    }
+
+    private sealed record PrinterTypeEntry(string Brand, string Model, PrinterType PrinterType);
 
     private Task<T> Answer<T>(ServerCallContext context, string fileName) where T : IMessage<T>, new() =>
         Task.FromResult(store.Read<T>(Code(context), fileName));

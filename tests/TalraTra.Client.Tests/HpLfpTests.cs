@@ -5,7 +5,9 @@ using Akka.Actor;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
+using TalraTra.Client.Modules.CommandHandlers;
 using TalraTra.Client.Modules.CommandsBuffer;
+using TalraTra.Client.Modules.Credentials;
 using TalraTra.Client.Modules.GrpcClient;
 using TalraTra.Client.Modules.Printers;
 using TalraTra.HPLFP;
@@ -19,7 +21,7 @@ namespace TalraTra.Client.Tests;
 /// The collector tests start the HP LFP stand-in on port 80 (the port the agent always uses); the
 /// tests of one class run one after another.
 /// </summary>
-public class HpLfpTests
+public class HpLfpTests(SnmpSimFixture sim) : IClassFixture<SnmpSimFixture>
 {
     private const string Marker = "<Current_Printer_Configuration>";
 
@@ -103,18 +105,22 @@ public class HpLfpTests
         using var agent = await AgentHarness.Start(backend.Url, ["ACME"]);
         using var device = StandIn.Start("HpLfpPrinter");
         var tenant = await TenantActors.Activate(agent);
-        await agent.Get<IPrintersService>().Upsert(new Printer(new PrinterId("501"), tenant.CustomerId, 1, "HP", "DesignJet",
-            PrinterStatus.Managed, new PrinterEnvironment("127.0.0.1", "02-00-00-00-00-05", "SNLFP", [80], "lfp", "lfp", ["V2C"],
-                false, [], [], "", "", IsHPLFP: true), null, null, PrinterScanIndex.EMPTY), default);
+        // snmpsim's DesignJet answers discovery with its community; the backend stand-in's
+        // printertypes.json makes it an HP LFP printer.
+        await agent.Get<ICredentialsService>().Upsert(new Credential(new CredentialId(1), tenant.CustomerId, new CredentialsV2("designjet"), null));
+        var discovery = new DiscoverPrintersCommand(CommandId.New(), tenant.Id);
+        await agent.Services.GetServices<ICommandHandler>().Single(h => h.CanHandle(discovery)).Handle(discovery, default);
+        var printer = Assert.Single(await agent.Get<IPrintersService>().GetAllByCustomerConfigurationId(tenant.CustomerId, 1).ToArrayAsync());
+        Assert.True(printer.Environment.IsHPLFP);
 
         var buffer = TenantActors.Buffer(agent, tenant);
-        backend.Queue("DoPrinterScan", new { CommandId = "c-lfp", CustomerId = tenant.CustomerId, CustomerConfigurationId = 1, DeviceId = 501, ScanFunction = "All", Otp = "" });
+        backend.Queue("DoPrinterScan", new { CommandId = "c-lfp", CustomerId = tenant.CustomerId, CustomerConfigurationId = 1, DeviceId = int.Parse(printer.Id.Value), ScanFunction = "All", Otp = "" });
         await agent.Get<IRemoteCommandsGrpcPoller>().Poll(default);
 
         var first = await ScanUntilPosted(backend, null, 1);
         var second = await ScanUntilPosted(backend, buffer, 2);
 
-        Assert.Equal("501", (string)first["deviceId"]!);
+        Assert.Equal(printer.Id.Value, (string)first["deviceId"]!);
         Assert.Equal("HP", (string)first["brand"]!);
         Assert.Null(first["noChange"]);
         Assert.Equal("Zip64", (string)first["lfpData"]!["status"]!["encoding"]!);
