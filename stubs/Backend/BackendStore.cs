@@ -11,6 +11,7 @@ namespace Backend;
 
 public sealed class BackendStore
 {
+    private static readonly JsonSerializerOptions JsonOptions = new(JsonSerializerDefaults.Web) { Converters = { new JsonStringEnumConverter() } };
     private readonly object logLock = new();
     private readonly object queueLock = new();
     private readonly ConcurrentDictionary<string, int> printerIds = new();
@@ -45,7 +46,7 @@ public sealed class BackendStore
     /// </summary>
     public T? ReadJson<T>(string customerCode, string fileName) =>
         FindFile(customerCode, fileName) is { } path
-            ? JsonSerializer.Deserialize<T>(File.ReadAllText(path), new JsonSerializerOptions(JsonSerializerDefaults.Web) { Converters = { new JsonStringEnumConverter() } })
+            ? JsonSerializer.Deserialize<T>(File.ReadAllText(path), JsonOptions)
             : default;
 
     public bool HasCustomerFolder(string customerCode) =>
