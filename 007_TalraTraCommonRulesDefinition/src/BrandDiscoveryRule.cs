@@ -57,9 +57,9 @@ public class BrandDiscoveryRules : IBrandDiscoveryRules
 
     public bool AnyBrandUseThisMac(MacAddress deviceMac)
     {
-        // SingleOrDefault throws if two rules match the address, so a prefix must belong to one
-        // brand only. The address itself is compared as given, only the prefix is upper-cased.
-        var brandDiscoveryRule = brandDiscoveryRules.Where(p => p.MacAddresses.Any(y => deviceMac.Value.StartsWith(y.ToUpper()))).SingleOrDefault();
+        // Any matching rule counts, also when several brands list the prefix. The address itself
+        // is compared as given, only the prefix is upper-cased.
+        var brandDiscoveryRule = brandDiscoveryRules.Where(p => p.MacAddresses.Any(y => deviceMac.Value.StartsWith(y.ToUpper()))).FirstOrDefault();
 
         if (brandDiscoveryRule == null)
         {

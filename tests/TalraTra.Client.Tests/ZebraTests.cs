@@ -1,3 +1,4 @@
+using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -11,6 +12,8 @@ using TalraTra.Zebra.Definition;
 using TalraTra.Zebra.Definition.Commands;
 using TalraTra.Zebra.Definition.Commands.ZPL;
 using TalraTra.Client.Modules.CommandHandlers;
+using TalraTra.Client.Modules.FirmwareRepo;
+using TalraTra.Client.Infrastructure;
 using TalraTra.Zebra.ZbrTcpClient;
 
 namespace TalraTra.Client.Tests;
@@ -112,6 +115,29 @@ public class ZebraTests
     }
 
     private static ZbrSettingBase Sgd(string name) => new(name, ZbrCommandType.SGD);
+
+    [Fact]
+    public async Task Firmware_repo_reads_the_image_of_a_zip_and_refuses_two_images_and_leaves_neither_zip_open()
+    {
+        var folder = Path.Combine(AppDirectory.FirmwareFolderPath, "ZEBRA");
+        Directory.CreateDirectory(folder);
+        using (var zip = ZipFile.Open(Path.Combine(folder, "one.zip"), ZipArchiveMode.Create))
+            using (var entry = new StreamWriter(zip.CreateEntry("v1.zpl").Open())) entry.Write("^XA^XZ");
+        using (var zip = ZipFile.Open(Path.Combine(folder, "two.zip"), ZipArchiveMode.Create))
+        {
+            zip.CreateEntry("a.zpl");
+            zip.CreateEntry("b.zpl");
+        }
+        var repo = new FirmwareFileRepo();
+
+        using (var image = new StreamReader(await repo.GetStream(new FirmwareFile("ZEBRA", "one.zip"), ".zpl", default)))
+            Assert.Equal("^XA^XZ", await image.ReadToEndAsync());
+        await Assert.ThrowsAsync<InvalidOperationException>(() => repo.GetStream(new FirmwareFile("ZEBRA", "two.zip"), ".zpl", default));
+
+        // A zip still open in the agent cannot be opened alone, as when the firmware is replaced.
+        foreach (var name in new[] { "one.zip", "two.zip" })
+            using (File.Open(Path.Combine(folder, name), FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+    }
 
     [Fact]
     public void Remote_zebra_commands_become_only_the_commands_they_set_with_reboot_at_least_two_minutes()

@@ -90,8 +90,8 @@ namespace TalraTra.Client.Modules.AgentConfigurations
             // [1,2,3].
             jsonMergeSettings ??= new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Union };
 
-            // A relative path resolves against the current working directory.
-            var fileInfo = new FileInfo(_file);
+            // A relative path resolves against the application's content root.
+            var fileInfo = new FileInfo(Path.Combine(_environment.ContentRootPath, _file));
             var physicalPath = fileInfo.FullName;
             
             var jObject = JsonConvert.DeserializeObject<JObject>(File.ReadAllText(physicalPath));

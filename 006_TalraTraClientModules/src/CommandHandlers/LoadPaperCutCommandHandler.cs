@@ -82,6 +82,7 @@ namespace TalraTra.Client.Modules.CommandHandlers
 
             foreach (var file in files)
             {
+                var source = file.FullName;
                 try
                 {
                     // Files from subfolders all land flat in Working by name. A same-named file
@@ -94,6 +95,12 @@ namespace TalraTra.Client.Modules.CommandHandlers
                 }
                 catch (Exception ex)
                 {
+                    // A file moved into Working but not scheduled goes back, so a later load takes it.
+                    logger.LogError(ex, $"LoadPaperCutCommandHandler.Handle -> file not scheduled - tenantid: {command.TenantId}, file: {source}");
+                    if (file.FullName != source && !File.Exists(source))
+                    {
+                        file.MoveTo(source);
+                    }
                 }
             }
 		}

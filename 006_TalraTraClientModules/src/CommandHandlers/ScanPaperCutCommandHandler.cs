@@ -53,8 +53,9 @@ public class ScanPaperCutCommandHandler : CommandHandler<ScanPaperCutCommand>
             ClearFolder(new[] { command.PrinterId, zipName });
 
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            logger.LogError(ex, $"ScanPaperCutCommandHandler.Handle -> file not posted - tenantid: {command.TenantId}, file: {command.PrinterId}");
             var inputFolder = customer.PaperCutConfig.FileFolder;
             var folderError = Path.Combine(inputFolder, "Error");
             if (File.Exists(command.PrinterId))

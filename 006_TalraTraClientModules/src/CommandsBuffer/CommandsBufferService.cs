@@ -24,7 +24,9 @@ public class CommandsBufferService : ICommandsBufferService
     {
         var envelopes = await repository.GetNext(tenantId, limit);
 
-        var readyEnvelopes = envelopes.Where(x => x.IsReady());
+        // Read once, so the commands handed out are the ones whose attempts were raised. A command
+        // read at 5 attempts or more is only removed below.
+        var readyEnvelopes = envelopes.Where(x => x.IsReady() && x.Attempts < 5).ToArray();
 
         // Each command handed out gets one more attempt and a new UpdatedAt, which restarts its
         // retry delay.
@@ -35,7 +37,7 @@ public class CommandsBufferService : ICommandsBufferService
 
         // These deletes run after the attempt upserts; in the reverse order an upsert could write
         // a deleted row back. The counts are the values that were read, so a command read at 4
-        // attempts is stored as 5 and removed the next time it is read.
+        // attempts is stored as 5 and removed, not handed out, the next time it is read.
         var taskRemoveOvertriedCommands = envelopes
             .Where(envelope => envelope.Attempts >= 5)
             .Select(envelope => repository.Delete(envelope.Command.Id));

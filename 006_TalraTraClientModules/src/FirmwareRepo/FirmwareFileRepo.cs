@@ -25,7 +25,7 @@ public class FirmwareFileRepo : IFirmwareRepo {
             throw new NotSupportedException("Invalid brand name");
         }
         
-        if (!AllowedExtensions.Contains(Path.GetExtension(filename))) {
+        if (!AllowedExtensions.Contains(Path.GetExtension(filename).ToLower())) {
             throw new NotSupportedException("File extension " + Path.GetExtension(filename) + " is not supported");
         }
         
@@ -38,10 +38,11 @@ public class FirmwareFileRepo : IFirmwareRepo {
 
     /// <summary>
     /// Opens the archive read-only with shared read and requires exactly one entry ending with the
-    /// expected extension. Zero or several matches throw.
+    /// expected extension. Zero or several matches throw. The entry is copied into memory, so the
+    /// archive and its file are closed when this returns or throws.
     /// </summary>
     private static async Task<Stream> GetZipStream(string path, string expectedFileExtension, CancellationToken ct) {
-        var zipFile = new ZipArchive(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read), ZipArchiveMode.Read);
+        using var zipFile = new ZipArchive(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read), ZipArchiveMode.Read);
         var firmwareFiles = zipFile.Entries.Where(p => p.Name.EndsWith(expectedFileExtension)).ToList();
         
         if (firmwareFiles.Count == 0) {
@@ -51,7 +52,12 @@ public class FirmwareFileRepo : IFirmwareRepo {
             throw new InvalidOperationException("The zip files has more than one " + expectedFileExtension + " file");
         }
         
-        return await Task.FromResult(firmwareFiles.First().Open());
+        var firmware = new MemoryStream();
+        await using (var entry = firmwareFiles.First().Open()) {
+            await entry.CopyToAsync(firmware, ct);
+        }
+        firmware.Position = 0;
+        return firmware;
     }
 
     /// <summary>
@@ -65,7 +71,7 @@ public class FirmwareFileRepo : IFirmwareRepo {
         
         var path = GetPath(firmwareFile);
 
-        return Path.GetExtension(path) switch {
+        return Path.GetExtension(path).ToLower() switch {
             ".zip" => await GetZipStream(path, expectedFileExtension, ct),
             _ => throw new NotSupportedException("File extensions " + Path.GetExtension(path) + " is not supported"),
         };

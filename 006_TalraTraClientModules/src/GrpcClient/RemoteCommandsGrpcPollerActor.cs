@@ -93,7 +93,7 @@ namespace TalraTra.Client.Modules.GrpcClient
          {
             // Only cancellation is caught here. Any other exception from Poll leaves this handler
             // and goes to the actor's supervisor.
-            var cancelPollSource = new CancellationTokenSource(pollingTimeoutInterval);
+            using var cancelPollSource = new CancellationTokenSource(pollingTimeoutInterval);
             await poller.Poll(cancelPollSource.Token);
          }
          catch (OperationCanceledException)

@@ -252,7 +252,7 @@ namespace TalraTra.Client.Modules.Snmp
 					var modelRule = brandRule.ModelDiscoveryRules.FirstOrDefault(p => p.Model?.ToLower() == deviceModel.ToLower());
 					if (modelRule == null)
 					{
-						foreach (var ixsmodel in brandRule.ModelDiscoveryRules.Where(p => p.Model.Contains("*")).Select(p => p.Model).OrderByDescending(p => p.Length))
+						foreach (var ixsmodel in brandRule.ModelDiscoveryRules.Where(p => p.Model?.Contains("*") == true).Select(p => p.Model).OrderByDescending(p => p.Length))
 						{
 							// A device model of literally "*" takes the first, longest wildcard
 							// rule.

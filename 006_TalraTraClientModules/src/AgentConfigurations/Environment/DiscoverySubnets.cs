@@ -127,8 +127,9 @@ public static class DiscoverySubnets
 
         // The default route, loopback and the multicast block are never scan targets.
         string[] invalidAdresses = new string[] { "0.0.0.0", "127.0.0.0", "127.0.0.1", "224.0.0.0" };
-        var search = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_IP4RouteTable");
-        foreach (ManagementObject o in search.Get())
+        using var search = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_IP4RouteTable");
+        using var routes = search.Get();
+        foreach (ManagementObject o in routes)
         {
             string destination = o["Destination"].ToString();
             string mask = o["Mask"].ToString();

@@ -47,7 +47,8 @@ public static class EnvironmentDetector
             // rows of 8 cores give "16".
             int numberOfCores = 0;
 
-            foreach (var item in new ManagementObjectSearcher("select NumberOfCores from Win32_Processor").Get())
+            using var processors = new ManagementObjectSearcher("select NumberOfCores from Win32_Processor");
+            foreach (var item in processors.Get())
             {
                 numberOfCores += int.Parse(item["NumberOfCores"].ToString());
             }
@@ -58,7 +59,7 @@ public static class EnvironmentDetector
             result.Add("CurrentDirectory", System.Environment.CurrentDirectory);
             result.Add("DotNetCoreVersion", RuntimeInformation.FrameworkDescription);
 
-            var wmiRam = new ManagementObjectSearcher("select Capacity from Win32_PhysicalMemory");
+            using var wmiRam = new ManagementObjectSearcher("select Capacity from Win32_PhysicalMemory");
             // Capacity is in bytes per memory module. For example, two 8 GiB modules give
             // "17179869184".
             UInt64 totalSize = 0;

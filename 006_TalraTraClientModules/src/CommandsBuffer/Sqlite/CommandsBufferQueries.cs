@@ -13,7 +13,7 @@ CREATE TABLE IF NOT EXISTS CommandsBuffer
     Attempts int not null,
     CreatedAt text not null,
     UpdatedAt text not null,
-    Parameters text not null
+    Parameters text null
 )";
 
     /// <summary>

@@ -83,7 +83,7 @@ namespace TalraTra.Client.Modules.RemoteCommands.Handlers
                 try
                 {
                     byte[] buffer = new byte[32];
-                    Ping pingSender = new Ping();
+                    using Ping pingSender = new Ping();
 
                     PingReply result = pingSender.Send(ipAddress, 50, buffer);
 
@@ -103,9 +103,14 @@ namespace TalraTra.Client.Modules.RemoteCommands.Handlers
             // Each line gets a leading dot, matching the line format of the walk files.
             File.WriteAllLines(filename, pingList.Select(x => "." + x).ToArray());
 
-            await proxy.SendPing($"{customerInfo?.CustomerCode}_{command.IpAddress}", filename, customerInfo, ct);
-
-            ClearFolder(filename);
+            try
+            {
+                await proxy.SendPing($"{customerInfo?.CustomerCode}_{command.IpAddress}", filename, customerInfo, ct);
+            }
+            finally
+            {
+                ClearFolder(filename);
+            }
         }
 
         private static void ClearFolder(string filename)

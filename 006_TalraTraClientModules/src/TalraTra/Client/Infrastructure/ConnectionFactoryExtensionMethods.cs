@@ -11,7 +11,15 @@ public static class ConnectionFactoryExtensionMethods
     {
         var connection = factory.GetConnection();
 
-        await connection.OpenAsync();
+        try
+        {
+            await connection.OpenAsync();
+        }
+        catch
+        {
+            await connection.DisposeAsync();
+            throw;
+        }
 
         return connection;
     }
@@ -23,7 +31,15 @@ public static class ConnectionFactoryExtensionMethods
     {
         var connection = factory.GetConnection();
 
-        await connection.OpenAsync(ct);
+        try
+        {
+            await connection.OpenAsync(ct);
+        }
+        catch
+        {
+            await connection.DisposeAsync();
+            throw;
+        }
 
         return connection;
     }
