@@ -10,8 +10,7 @@ namespace TalraTra.Zebra.Definition;
     }
 
     /// <summary>
-    /// All ZPL settings share the key "ZPL". Two ZPL entries make ToDictionary throw on the
-    /// duplicate key.
+    /// A ZPL setting's key is "ZPL" followed by its name, so each setting keeps its own entry.
     /// </summary>
     public ZbrCommandResult(IDictionary<ZbrSettingToSet, ZbrResultState> result) :
         base(result.ToDictionary(x => GetDisplayName(x.Key), x => x.Value))
@@ -20,7 +19,7 @@ namespace TalraTra.Zebra.Definition;
 
     private static string GetDisplayName(ZbrSettingToSet set)
     {
-        return set.CommandType == ZbrCommandType.ZPL ? "ZPL" : set.CommandText;
+        return set.CommandType == ZbrCommandType.ZPL ? "ZPL " + set.CommandText : set.CommandText;
     }
 
     public static ZbrCommandResult FromSingle(ZbrCommandBase command, ZbrResultState result) =>

@@ -69,9 +69,9 @@ namespace TalraTra.Zebra.Definition
 
         public string ToJson(JsonSerializerOptions options = null)
         {
-            // Keys are type names, so two commands of the same type make ToDictionary throw.
-            return JsonSerializer.Serialize(Results.ToDictionary(x =>
-                x.Key.GetType().Name, x => x.Value.Select(s => new { s.Key, s.Value })), options);
+            // Keys are type names; the results of commands of the same type share one entry.
+            return JsonSerializer.Serialize(Results.GroupBy(x => x.Key.GetType().Name).ToDictionary(g =>
+                g.Key, g => g.SelectMany(x => x.Value).Select(s => new { s.Key, s.Value })), options);
         }
     }
 }

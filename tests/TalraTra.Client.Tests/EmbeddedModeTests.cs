@@ -119,6 +119,25 @@ public class EmbeddedModeTests
         Assert.Equal(posted ? "office-mfp-1\nsecond line" : null, (string?)values?["oids"]?["1.3.6.1.2.1.1.5.0"]);
     }
 
+    [Fact]
+    public async Task A_blank_serial_number_is_passed_over_for_the_rules_next_serial_number_oid()
+    {
+        using var backend = await BackendStandIn.Start();
+        var rules = JObject.Parse(File.ReadAllText(Path.Combine(backend.DataFolder, "default", "rules.json")));
+        rules["discoveryBrandRules"]![2]!["discoveryModelRules"]![0]!["serialNumberOids"] = new JArray("1.3.6.1.4.1.367.3.2.1.2.1.4.0", "1.3.6.1.2.1.43.5.1.1.17.1");
+        File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(backend.DataFolder, "ACME")).FullName, "rules.json"), rules.ToString());
+        var folder = NewFolder();
+        using var agent = await Start(backend, folder);
+        var tenant = await TenantActors.Activate(agent);
+        var file = Path.Combine(Directory.CreateDirectory(Path.Combine(folder, "Working")).FullName, $"{CustomerId}_127.0.0.1_get_or_walk.wlk");
+        File.WriteAllText(file, OfficeWalk.Replace(".1.3.6.1.4.1.367.3.2.1.2.1.4.0 = 3100R012345", ".1.3.6.1.4.1.367.3.2.1.2.1.4.0 = "));
+
+        await TenantActors.Handler(agent).Ask<CommandHandled>(
+            new ExecuteCommand(new ScanEmbeddedCommand(CommandId.New(), tenant.Id, file)), TimeSpan.FromSeconds(30));
+
+        Assert.Equal("3100R012345", (string)backend.Posted("PostDiscoveredPrinter").Single()["request"]!["serialNumber"]!);
+    }
+
     private static string NewFolder() =>
         Directory.CreateDirectory(Path.Combine(TestEnvironment.Home, "embedded-" + Guid.NewGuid().ToString("N"))).FullName;
 

@@ -114,6 +114,27 @@ public class ZebraTests
     private static ZbrSettingBase Sgd(string name) => new(name, ZbrCommandType.SGD);
 
     [Fact]
+    public void The_summary_of_two_settings_set_by_the_same_command_type_becomes_json()
+    {
+        var summary = new ZbrCommandsResult([new SetSGDCommand(new("ip.ftp.enable", ZbrCommandType.SGD, "off")),
+            new SetSGDCommand(new("ip.telnet.enable", ZbrCommandType.SGD, "off"))]);
+
+        Assert.Equal(["ip.ftp.enable", "ip.telnet.enable"], JObject.Parse(summary.ToJson())["SetSGDCommand"]!.Select(x => (string)x["Key"]!));
+    }
+
+    [Fact]
+    public void A_result_of_two_ZPL_settings_keeps_both()
+    {
+        var result = new ZbrCommandResult(new Dictionary<ZbrSettingToSet, ZbrResultState>
+        {
+            [new("~SD", ZbrCommandType.ZPL, "20")] = ZbrResultState.Succeeded(),
+            [new("^MM", ZbrCommandType.ZPL, "P")] = ZbrResultState.Succeeded()
+        });
+
+        Assert.Equal(2, result.Count);
+    }
+
+    [Fact]
     public void Remote_zebra_commands_become_only_the_commands_they_set_with_reboot_at_least_two_minutes()
     {
         var parameters = Newtonsoft.Json.JsonConvert.DeserializeObject<DoZebraCommandsParameters>(

@@ -271,9 +271,9 @@ namespace TalraTra.Client.Modules.Snmp
 							{
 								// Serial number and system name use the same HP-specific hex
 								// conversion as the model, so the same brand sees consistent
-								// decoding.
+								// decoding. A blank value moves on to the next OID.
 								deviceSerialNumber = SnmpHelpers.ConvertFromHexToString(snmpVar, deviceBrand.ToUpper() == "HP", customerConfiguration.ContentType);
-								break;
+								if (!string.IsNullOrWhiteSpace(deviceSerialNumber)) { break; }
 							}
 						}
 						deviceSerialNumber = StringHelper.RemoveStartingAndEndingQuotes(deviceSerialNumber);

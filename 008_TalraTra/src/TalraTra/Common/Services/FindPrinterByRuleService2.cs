@@ -305,7 +305,7 @@ namespace TalraTra.Common.Services
 
         private bool AcceptableSerialNumber(string v)
         {
-            if (v == "?")
+            if (string.IsNullOrWhiteSpace(v) || v == "?")
             {
                 return false;
             }
