@@ -30,9 +30,9 @@ namespace TalraTra.HPLFP
 
         public static string RemoveTimestamp(this string xmlStr)
         {
-            // Greedy match: with several Timestamp elements on one line, everything from the first
-            // opening tag to the last closing tag is removed.
-            return Regex.Replace(xmlStr, "<Timestamp[ >].*</Timestamp>", "");
+            // Lazy match across lines: each Timestamp element is removed on its own, also one that
+            // spans lines.
+            return Regex.Replace(xmlStr, "<Timestamp[ >].*?</Timestamp>", "", RegexOptions.Singleline);
         }
 
         public static XmlContent RemoveTimestamp(this XmlContent xml)

@@ -34,11 +34,13 @@ public class ZbrTcpClient : IZbrClient
         catch (TimeoutException)
         {
             logger.LogError("Timeout connecting to {EndPoint}, after {Timeout}.", endPoint, timeout);
+            client.Dispose();
             return null;
         }
         catch (Exception e)
         {
             logger.LogError(e, "Connection failed to {EndPoint}", endPoint);
+            client.Dispose();
             return null;
         }
 

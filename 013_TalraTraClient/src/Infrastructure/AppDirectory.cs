@@ -58,8 +58,8 @@ public static class AppDirectory
         SshCommandPath = string.Empty;
         DbPathAndFileName = string.Empty;
 
-        // Location is empty for single-file apps, so the combined path may also come out empty.
-        ExecutionPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+        // Location is empty for single-file apps; the app's base folder is taken then.
+        ExecutionPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) ?? Path.GetDirectoryName(AppContext.BaseDirectory)!;
 
         if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
         {
@@ -90,9 +90,8 @@ public static class AppDirectory
             AppDataPath = Path.Combine(Environment.GetEnvironmentVariable("HOME")!, "SyriVik", "DcaConnector");
         }
 
-        // AppDataPath was set to an empty string, so this is always true; on an unknown platform
-        // CreateDirectory receives an empty path and throws, failing type initialization.
-        if (AppDataPath != null)
+        // On an unknown platform AppDataPath stays empty, and so do the paths below.
+        if (!string.IsNullOrEmpty(AppDataPath))
         {
             // Creating the folder here means later file writes into AppDataPath do not need to
             // create it.

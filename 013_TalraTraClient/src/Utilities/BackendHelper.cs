@@ -18,7 +18,7 @@ public static class BackendHelper
                 serviceNameRunner = AppDirectory.TalraTraMonitorServiceName;
             }
             logger.LogInformation($"Stopping Windows service {serviceNameRunner}...");
-            var service = new ServiceController(serviceNameRunner);
+            using var service = new ServiceController(serviceNameRunner);
             if (service.Status != ServiceControllerStatus.Stopped)
             {
                 service.Stop();
@@ -142,7 +142,7 @@ public static class BackendHelper
             {
                 counter++;
                 logger.LogInformation($"Starting Windows service {serviceNameRunner}...attempt {counter}");
-                var service = new ServiceController(serviceNameRunner);
+                using var service = new ServiceController(serviceNameRunner);
                 if (service.Status != ServiceControllerStatus.Running)
                 {
                     try
@@ -207,7 +207,7 @@ public static class BackendHelper
                     process.Start();
                     process.BeginErrorReadLine();
                     process.BeginOutputReadLine();
-                    process.WaitForExit((int)TimeSpan.FromMinutes(2).TotalMilliseconds);
+                    started = process.WaitForExit((int)TimeSpan.FromMinutes(2).TotalMilliseconds) && process.ExitCode == 0;
                     process.Kill();
                 }
                 catch (Exception e)
@@ -215,7 +215,6 @@ public static class BackendHelper
                     logger.LogError(e, $"Running {fileName} - {e.Message}");
                 }
 
-                started = true;
                 logger.LogInformation($"Unix {serviceName} service ...attempt {loopCounter}");
             }
 
@@ -262,7 +261,7 @@ public static class BackendHelper
                     process.Start();
                     process.BeginErrorReadLine();
                     process.BeginOutputReadLine();
-                    process.WaitForExit((int)TimeSpan.FromMinutes(2).TotalMilliseconds);
+                    started = process.WaitForExit((int)TimeSpan.FromMinutes(2).TotalMilliseconds) && process.ExitCode == 0;
                     process.Kill();
                 }
                 catch (Exception e)
@@ -270,7 +269,6 @@ public static class BackendHelper
                     logger.LogError(e, $"Running {fileName} - {e.Message}");
                 }
 
-                started = true;
                 logger.LogInformation($"OSX {serviceName} service ...attempt {loopCounter}");
             }
 

@@ -34,12 +34,12 @@ namespace TalraTra.Zebra.Definition.Commands
             {
                 throw new InvalidOperationException("FirmwareStream has not been set");
             }
-            // The result of setting the timeout is ignored, so the upload proceeds even if that
-            // setting failed.
-            await base.Send(stream, timeout, ct);
-
             using (var fs = FirmwareStream)
             {
+                // The result of setting the timeout is ignored, so the upload proceeds even if that
+                // setting failed.
+                await base.Send(stream, timeout, ct);
+
                 return await stream.CopyFromAsync(fs, UploadTimeout, ct);
             }
         }

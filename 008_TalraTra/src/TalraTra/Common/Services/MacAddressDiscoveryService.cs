@@ -66,9 +66,9 @@ namespace TalraTra.Common.Services
             if (macRule.OidToSearchValues.Length > 0)
             {
                 // Values that do not parse as integers count as 0, so 0 in the search values
-                // matches them, and the sort below can then throw on them.
+                // matches them, and the sort below orders them as 0.
                 List<ISnmpVariable> variables = found.Where(v => macRule.OidToSearchValues.Contains(v.AsString().TryGetIntOrDefault()))
-                    .OrderBy(v => int.Parse(v.AsString()))
+                    .OrderBy(v => v.AsString().TryGetIntOrDefault())
                     .ToList();
 
                 // The first walked entry is always tried as well, even when it is already in the

@@ -68,7 +68,7 @@ public class ServiceControlService : IServiceControlService
         if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows) == true)
         {
             logger.LogInformation("Stopping Windows service " + serviceName + "...");
-            var service = new ServiceController(serviceName);
+            using var service = new ServiceController(serviceName);
             if (service.Status != ServiceControllerStatus.Stopped)
             {
                 service.Stop();
@@ -107,7 +107,7 @@ public class ServiceControlService : IServiceControlService
                 logger.LogInformation($"Starting Windows service {serviceName}...attempt {attempt}");
                 // A new controller is built on each attempt, so Status is read fresh and not from
                 // an earlier cached value.
-                var service = new ServiceController(serviceName);
+                using var service = new ServiceController(serviceName);
                 if (service.Status != ServiceControllerStatus.Running)
                 {
                     try

@@ -243,11 +243,11 @@ namespace TalraTra.Monitor.Modules.Security.Transports.Http
 
                 logger.LogDebug($"Calling {sProcessStartInfo.FileName} {sProcessStartInfo.Arguments}");
 
-                var process = Process.Start(sProcessStartInfo);
-                // This waits up to 30 seconds. If the process is still running, reading ExitCode
-                // throws InvalidOperationException, which Update catches as a refusal.
+                using var process = Process.Start(sProcessStartInfo);
+                // This waits up to 30 seconds. A process still running then is killed; its exit
+                // code, or the exception reading it, makes Update refuse.
                 process.WaitForExit(30 * 1000);
-                // This process object is not disposed here, unlike the one in the Unix branch.
+                process.Kill();
                 return process.ExitCode;
             }
             else
@@ -270,9 +270,14 @@ namespace TalraTra.Monitor.Modules.Security.Transports.Http
                 {
 
                     process.Start();
+                    // The redirected output is read, so a child that writes a lot does not block.
+                    process.BeginErrorReadLine();
+                    process.BeginOutputReadLine();
                     // Unix and macOS allow 60,000 ms, twice the Windows limit. A process still
-                    // running after that makes ExitCode throw, which Update catches.
+                    // running after that is killed; its exit code, or the exception reading it,
+                    // makes Update refuse.
                     process.WaitForExit((int)TimeSpan.FromMinutes(1).TotalMilliseconds); // wait for 1 minuti before kill
+                    process.Kill();
                     logger.LogDebug($"Exit Code trust: {process.ExitCode}");
                     return process.ExitCode;
                 }
@@ -369,8 +374,8 @@ namespace TalraTra.Monitor.Modules.Security.Transports.Http
             {
                 bool retry = false;
                 int count = 0;
-                // Allows up to 5 attempts, but retry becomes true after every pass whether or not
-                // the script succeeded, so the body runs once and count ends at 1.
+                // Allows up to 5 attempts; retry becomes true once the script exits with 0 within
+                // the limit.
                 while (!retry && count < 5)
                 {
                     count++;
@@ -415,7 +420,7 @@ namespace TalraTra.Monitor.Modules.Security.Transports.Http
                             process.BeginOutputReadLine();
 
                             // Wait for the script to execute for 2 minute. Kill it, if it not exits by itselfs
-                            process.WaitForExit((int)TimeSpan.FromMinutes(2).TotalMilliseconds);
+                            retry = process.WaitForExit((int)TimeSpan.FromMinutes(2).TotalMilliseconds) && process.ExitCode == 0;
                             process.Kill();
 
                         }
@@ -424,17 +429,11 @@ namespace TalraTra.Monitor.Modules.Security.Transports.Http
                     {
                         logger.LogError(e1, $"Running {shellCommandPath} - {e1.Message}");
                     }
-                    // Set unconditionally after the try/catch, which ends the loop after this
-                    // pass.
-                    retry = true;
-
                     logger.LogInformation($"Unix {service} service ...attempt {count}");
                 }
 
                 if (retry)
                 {
-                    // Because retry is always true once the loop has run, this message is logged
-                    // even when the script failed.
                     logger.LogInformation($"Unix {service} service started");
                 }
 
@@ -516,8 +515,7 @@ namespace TalraTra.Monitor.Modules.Security.Transports.Http
         }
 
         /// <summary>
-        /// The macOS counterpart of StartUnixService. The loop ends after one pass for the same
-        /// reason.
+        /// The macOS counterpart of StartUnixService.
         /// </summary>
         private void StartOSXService(string service)
         {
@@ -569,7 +567,7 @@ namespace TalraTra.Monitor.Modules.Security.Transports.Http
                             process.BeginOutputReadLine();
 
                             // Wait for the script to execute for 2 minute. Kill it, if it not exits by itselfs
-                            process.WaitForExit((int)TimeSpan.FromMinutes(2).TotalMilliseconds);
+                            retry = process.WaitForExit((int)TimeSpan.FromMinutes(2).TotalMilliseconds) && process.ExitCode == 0;
                             process.Kill();
 
                         }
@@ -578,8 +576,6 @@ namespace TalraTra.Monitor.Modules.Security.Transports.Http
                     {
                         logger.LogError(e1, $"Running {shellCommandPath} - {e1.Message}");
                     }
-                    retry = true;
-
                     logger.LogInformation($"OSX {service} service ...attempt {count}");
                 }
 
@@ -627,7 +623,7 @@ namespace TalraTra.Monitor.Modules.Security.Transports.Http
                     logger.LogDebug(string.Format("Running {0} {1}{2}", sProcessStartInfo.FileName, serviceCommand, commandLine));
 
                     // This call is not waited on, so 0 means only that the updater was launched.
-                    Process.Start(sProcessStartInfo);
+                    Process.Start(sProcessStartInfo)?.Dispose();
                     return 0;
                 }
                 catch (Exception ex)
