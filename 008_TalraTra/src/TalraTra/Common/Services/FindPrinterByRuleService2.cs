@@ -265,7 +265,7 @@ namespace TalraTra.Common.Services
             {
                 // Wildcard models are compared as prefixes with '*' removed, longest first; for
                 // example "ABC*" is tried before "AB*" for the model "ABC100".
-                foreach (string ixsmodel in rule.ModelDiscoveryRules.Where(p => p.Model.Contains("*"))
+                foreach (string ixsmodel in rule.ModelDiscoveryRules.Where(p => p.Model?.Contains("*") == true)
                                         .Select(p => p.Model)
                                         .OrderByDescending(p => p.Length))
                 {
@@ -305,7 +305,7 @@ namespace TalraTra.Common.Services
 
         private bool AcceptableSerialNumber(string v)
         {
-            if (v == "?")
+            if (string.IsNullOrWhiteSpace(v) || v == "?")
             {
                 return false;
             }
