@@ -34,8 +34,8 @@ public interface IProtocolSettingsV1V2 : IProtocolSettings
 }
 
 /// <summary>
-/// Protocol names are matched as written: MD5, SHA1, SHA256, SHA384, SHA512; DES, 3DES, AES128,
-/// AES192, AES256.
+/// Protocol names are matched in any case: MD5, SHA1, SHA256, SHA384, SHA512; DES, 3DES, AES128,
+/// AES192, AES256. Another name fails the request.
 /// </summary>
 public interface IProtocolSettingsV3 : IProtocolSettings
 {

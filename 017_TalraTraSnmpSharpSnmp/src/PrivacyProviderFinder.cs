@@ -6,8 +6,8 @@ namespace TalraTra.Snmp.SharpSnmp
 {
     /// <summary>
     /// Maps configured SNMPv3 protocol names to SharpSnmpLib providers; names are matched
-    /// case-insensitively, and null or unrecognised names fall back to no authentication or no
-    /// privacy.
+    /// case-insensitively, null names give no authentication or no privacy, and unrecognised names
+    /// fail.
     /// </summary>
     public sealed class PrivacyProviderFinder : IPrivacyProviderFinder
     {
@@ -21,7 +21,11 @@ namespace TalraTra.Snmp.SharpSnmp
             {
                 return new SHA1AuthenticationProvider(new OctetString(phrase));
             }
-            return DefaultAuthenticationProvider.Instance;
+            if (authentication is null)
+            {
+                return DefaultAuthenticationProvider.Instance;
+            }
+            throw new System.ArgumentException($"Unknown SNMPv3 authentication protocol '{authentication}'", nameof(authentication));
         }
 
         public IPrivacyProvider GetPrivacyProvider(IProtocolSettingsV3 protocolSettings)
@@ -52,9 +56,13 @@ namespace TalraTra.Snmp.SharpSnmp
                 }
                 return new AESPrivacyProvider(new OctetString(privPwd), auth);
             }
-            // Any other privacy name, including null, yields no encryption but keeps the chosen
-            // authentication.
-            return new DefaultPrivacyProvider(auth);
+            // No privacy name yields no encryption but keeps the chosen authentication; any other
+            // name fails.
+            if (privProtocol is null)
+            {
+                return new DefaultPrivacyProvider(auth);
+            }
+            throw new System.ArgumentException($"Unknown SNMPv3 privacy protocol '{privProtocol}'", nameof(privProtocol));
         }
 
     }

@@ -66,8 +66,8 @@ public static class SnmpContainerExtensions
 	}
 
 	/// <summary>
-	/// Ciphers the runtime cannot provide are left out, so asking for them falls back to the
-	/// default privacy provider instead of failing. Triple DES is always registered.
+	/// Ciphers the runtime cannot provide are left out, so asking for them fails as an unknown
+	/// privacy protocol. Triple DES is always registered.
 	/// </summary>
 	private static void AddPrivProviders(this IServiceCollection services)
 	{

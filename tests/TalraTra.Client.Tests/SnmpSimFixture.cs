@@ -49,12 +49,12 @@ public sealed class SnmpSimFixture : IDisposable
     }
 
     /// <summary>
-    /// version V1, V2C or V3; v3 with the stand-in's user (SHA/AES) unless other passwords are given.
+    /// version V1, V2C or V3; v3 with the stand-in's user (SHA/AES) unless other passwords or protocols are given.
     /// </summary>
     public static ICommonParm Common(string version, string community = "public", int port = Port, int timeout = 2000,
-        int retries = 1, string authPassword = "authpass123")
+        int retries = 1, string authPassword = "authpass123", string authProtocol = "SHA1", string privProtocol = "AES128")
     {
-        var settings = ProtocolSettings.Factory.Create(version, community, authPassword, "SHA1", "privpass123", "AES128", "talratra", community);
+        var settings = ProtocolSettings.Factory.Create(version, community, authPassword, authProtocol, "privpass123", privProtocol, "talratra", community);
         var sendTo = new SnmpSendToOptions.Builder()
             .With(OptionsSelector.Get, timeout, new SnmpRetry(retries))
             .With(OptionsSelector.Walk, timeout, new SnmpRetry(retries))

@@ -80,6 +80,16 @@ public class SnmpTests(SnmpSimFixture sim) : IClassFixture<SnmpSimFixture>
     }
 
     [Fact]
+    public async Task V3_protocol_names_match_in_any_case_and_unknown_names_fail()
+    {
+        var lowerCase = Assert.IsAssignableFrom<IGetResultOk>(await Get(SnmpSimFixture.Common("V3", authProtocol: "sha1", privProtocol: "aes128"), SysDescr));
+
+        Assert.StartsWith("RICOH IM C3000", lowerCase.Variable.AsString());
+        await Assert.ThrowsAsync<ArgumentException>(() => Get(SnmpSimFixture.Common("V3", authProtocol: "SHA2"), SysDescr));
+        await Assert.ThrowsAsync<ArgumentException>(() => Get(SnmpSimFixture.Common("V3", privProtocol: "AES"), SysDescr));
+    }
+
+    [Fact]
     public async Task IsPrinterOnline_is_true_for_the_printer_and_false_for_a_closed_port()
     {
         var oids = SnmpOid.Factory.CreateList(["1.3.6.1.2.1.25.3.2.1.3.1", SysDescr]);

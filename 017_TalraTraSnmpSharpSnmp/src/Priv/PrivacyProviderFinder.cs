@@ -13,15 +13,14 @@ internal sealed class PrivacyProviderFinder : IPrivacyProviderFinder
 	public PrivacyProviderFinder(IEnumerable<IAuthProvider> authProviders,
 		IEnumerable<IPrivProvider> privProviders)
 	{
-		// Keyed by exact provider name with the default ordinal comparer, so lookups are
-		// case-sensitive.
-		this.authProviders = authProviders.ToDictionary(p => p.AuthName);
-		this.privProviders = privProviders.ToDictionary(p => p.PrivName);
+		// Keyed by provider name without regard to case, so "sha1" finds SHA1.
+		this.authProviders = authProviders.ToDictionary(p => p.AuthName, StringComparer.OrdinalIgnoreCase);
+		this.privProviders = privProviders.ToDictionary(p => p.PrivName, StringComparer.OrdinalIgnoreCase);
 	}
 
 	/// <summary>
-	/// A null or unknown protocol name falls back to the default provider with no authentication,
-	/// without raising an error.
+	/// A null protocol name gives the default provider with no authentication; an unknown one fails
+	/// the settings.
 	/// </summary>
 	private IAuthenticationProvider GetAuthenticationProvider(string?
 			authentication, string? phrase)
@@ -31,13 +30,13 @@ internal sealed class PrivacyProviderFinder : IPrivacyProviderFinder
 		if (authProviders.TryGetValue(authentication, out var authProvider))
 			return authProvider.GetAuthenticationProvider(phrase);
 
-		return DefaultAuthenticationProvider.Instance;
+		throw new ArgumentException($"Unknown SNMPv3 authentication protocol '{authentication}'", nameof(authentication));
 	}
 
 
 	/// <summary>
-	/// A null or unknown privacy protocol gives the default provider with no encryption. The chosen
-	/// auth provider is still used.
+	/// A null privacy protocol gives the default provider with no encryption, with the chosen auth
+	/// provider; an unknown or unsupported one fails the settings.
 	/// </summary>
 	private IPrivacyProvider GetPrivacyProvider(IAuthenticationProvider auth, string?
 		privProtocol, string? privPwd)
@@ -47,7 +46,7 @@ internal sealed class PrivacyProviderFinder : IPrivacyProviderFinder
 		if (privProviders.TryGetValue(privProtocol, out var privProvider))
 			return privProvider.GetPrivacyProvider(auth, privPwd);
 
-		return new DefaultPrivacyProvider(auth);
+		throw new ArgumentException($"Unknown SNMPv3 privacy protocol '{privProtocol}'", nameof(privProtocol));
 	}
 
 	/// <summary>
