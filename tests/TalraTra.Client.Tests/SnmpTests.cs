@@ -1,4 +1,5 @@
 using Lextm.SharpSnmpLib;
+using Lextm.SharpSnmpLib.Messaging;
 using Microsoft.Extensions.DependencyInjection;
 using SyriVik.Snmp;
 using SyriVik.Snmp.Command;
@@ -7,6 +8,9 @@ using TalraTra.Common.Services;
 using TalraTra.Common.Services.Definition;
 using TalraTra.Snmp.Definition;
 using TalraTra.Snmp.Definition.OperationResult;
+using TalraTra.Snmp.SharpSnmp.Internal.Optimized;
+using TalraTra.Snmp.SharpSnmp.Internal.Optimized.Senders.Fast.Pending;
+using TalraTra.Snmp.SharpSnmp.Internal.Optimized.Walk;
 
 namespace TalraTra.Client.Tests;
 
@@ -54,6 +58,28 @@ public class SnmpTests(SnmpSimFixture sim) : IClassFixture<SnmpSimFixture>
         Assert.All(result.Variables, v => Assert.StartsWith(IfTable + ".", v.ToDottedString()));
         Assert.Equal("1.3.6.1.2.1.2.2.1.1.1", result.Variables[0].ToDottedString());
         Assert.Equal("00-26-73-A1-B2-C3", result.Variables.Single(v => v.ToDottedString() == "1.3.6.1.2.1.2.2.1.6.2").ToMacAddress().Value);
+    }
+
+    [Fact]
+    public async Task V3_walk_by_next_keeps_what_it_read_when_the_printer_stops_answering()
+    {
+        var socket = new StopsAnsweringAfter(sim.Host.Services.GetRequiredService<IOptimizedSocket>(), 5);
+        var walk = new SnmpLibWalkServiceInternal(socket, sim.Host.Services.GetRequiredService<ISnmpWalker>());
+
+        var result = await walk.InternalWalk(new ISnmpLibService.WalkParm(SnmpSimFixture.Common("V3"), SnmpOid.Factory.Create(IfTable), new SnmpWalkOptions(false, 5, false, true)), CancellationToken.None);
+
+        Assert.Equal(5, Assert.IsAssignableFrom<IWalkResultOk>(result).Variables.Count);
+    }
+
+    [Fact]
+    public async Task Cancelled_waits_for_the_pending_requests_cancel()
+    {
+        var pending = sim.Host.Services.GetRequiredService<IPendingRequestsForAllAgents.IFactory>().Create();
+        var cancelled = new CancellationToken(true);
+
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => pending.Handle(null!, cancelled));
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => pending.TryAdd(null!, cancelled));
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => pending.CheckTimeout(cancelled));
     }
 
     [Fact]
@@ -124,5 +150,24 @@ public class SnmpTests(SnmpSimFixture sim) : IClassFixture<SnmpSimFixture>
         Assert.Equal("ncmac0", await Text("1.3.6.1.2.1.2.2.1.2.2"));
         Assert.Equal("00:26:73:A1:B2:C3", await Text("1.3.6.1.2.1.2.2.1.6.2"));
         Assert.Equal("00", await Text("1.3.6.1.2.1.25.3.5.1.2.1"));
+    }
+
+    /// <summary>
+    /// The agent's socket whose v3 get-next walk steps get no reply after the first ones, as from a
+    /// printer that stops answering; the walk uses nothing else.
+    /// </summary>
+    private sealed class StopsAnsweringAfter(IOptimizedSocket socket, int replies) : IOptimizedSocket
+    {
+        public ValueTask<ISnmpMessage> GetNextV3(IOptimizedSocket.IGetParmV3 parm, CancellationToken ct)
+            => replies-- > 0 ? socket.GetNextV3(parm, ct) : ValueTask.FromResult<ISnmpMessage>(null);
+
+        public ValueTask<IReportMessageEnvelope> GetReport(IEndPointAndOptions endPointAndOptions, SnmpType snmpType, CancellationToken ct) => throw new NotSupportedException();
+        public ValueTask<ISnmpMessage> GetV1V2(IOptimizedSocket.IGetParmV1V2 parm, CancellationToken ct) => throw new NotSupportedException();
+        public ValueTask<ISnmpMessage> GetV3(IOptimizedSocket.IGetParmV3 parm, ISnmpMessage report, CancellationToken ct) => throw new NotSupportedException();
+        public ValueTask<ISnmpMessage> GetV3(IOptimizedSocket.IGetParmV3 parm, CancellationToken ct) => throw new NotSupportedException();
+        public ValueTask<ISnmpMessage> GetNextV3(IOptimizedSocket.IGetParmV3 parm, ISnmpMessage report, CancellationToken ct) => throw new NotSupportedException();
+        public ValueTask<ISnmpMessage> GetNextV1V2(IEndPointAndOptions endPointAndOptions, OctetString community, Variable nextOid, VersionCode versionCode, CancellationToken ct) => throw new NotSupportedException();
+        public ValueTask<ISnmpMessage> GetBulkV2(IEndPointAndOptions endPointAndOptions, OctetString community, Variable nextOid, int maxRepetitions, CancellationToken ct) => throw new NotSupportedException();
+        public ValueTask<(ISnmpMessage theResult, ISnmpMessage theReport)> GetBulkV3(IEndPointAndOptions endPointAndOptions, Variable nextOid, int maxRepetitions, IProtocolSettingsV3 protocolSettingsV3, ISnmpMessage report, CancellationToken ct) => throw new NotSupportedException();
     }
 }

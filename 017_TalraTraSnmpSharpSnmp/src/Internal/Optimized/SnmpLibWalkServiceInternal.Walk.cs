@@ -158,11 +158,14 @@ namespace TalraTra.Snmp.SharpSnmp.Internal.Optimized
                 }
 
                 ISnmpVariable? result = message?.ToSnmpVariable(parm.Common.Encoding);
-                // A null message or a response with no variable ends the walk as a failure.
+                // A null message or a response with no variable ends the walk with what was gathered,
+                // or as a failure if nothing was.
                 if (result is null)
                 {
                     logger.LogDebug("No initial reportEnvelop in WalkV3ByNextAsync GetNextV3");
-                    return WalkResult.Factory.Fail(null);
+                    if (variable.Any())
+                        return WalkResult.Factory.Ok(variable, null);
+                    else return WalkResult.Factory.Fail(null);
                 }
 
                 // The trailing dot keeps siblings out. Walking 1.3.6.1.2.1 stops at 1.3.6.1.2.10

@@ -284,16 +284,19 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
                 logger.LogDebug("Operation Timed out. ip:{ip} oid:{oid}", "BulkHasNextV3Once", 379, context.EndPointAndOptions.EndPoint, seed.Id!);
                 return new GetBulk3Result.Timeout();
             }
+            // The reply to the resent request is no walk data when it is another report; one
+            // without variables ends below as ErrorNoVars.
+            if (r1 is ReportMessage rm2 && rm2.Pdu().Variables.Count > 0)
+                return new GetBulk3Result.ErrorReport(rm2.Pdu().Variables[0].Id);
         }
-        else
+
+        // The error status is checked on the first reply and on the reply to a resent request.
+        var v = r1.Pdu();
+        var w = v.ErrorStatus.ToErrorCode();
+        if (w != ErrorCode.NoError)
         {
-            var v = r1.Pdu();
-            var w = v.ErrorStatus.ToErrorCode();
-            if (w != ErrorCode.NoError)
-            {
-                logger.LogDebug("ErrorCode: ip:{ip} oid:{oid} errorstatus:{errorstatus} errormsg:{errormsg} ", "BulkHasNextV3Once", 385, context.EndPointAndOptions.EndPoint, seed.Id!, v.ErrorStatus.ToErrorCode());
-                return new GetBulk3Result.Error(v.ErrorStatus.ToErrorCode());
-            }
+            logger.LogDebug("ErrorCode: ip:{ip} oid:{oid} errorstatus:{errorstatus} errormsg:{errormsg} ", "BulkHasNextV3Once", 385, context.EndPointAndOptions.EndPoint, seed.Id!, v.ErrorStatus.ToErrorCode());
+            return new GetBulk3Result.Error(v.ErrorStatus.ToErrorCode());
         }
 
         IList<Variable> response = r1.Pdu().Variables;

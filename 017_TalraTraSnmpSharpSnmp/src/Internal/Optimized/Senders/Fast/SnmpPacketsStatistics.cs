@@ -439,11 +439,14 @@ internal class SnmpPacketsStatistics : ISnmpPacketsStatistics, ISnmpPacketsStati
             {
             lb.AddRange(okAfterTimeoutLatencyStatistics.LogStatistics(indent));
             }
-        // Adds one detailed section per address seen while the option was on.
+        // Adds one detailed section per address seen while the option was on. Late replies add
+        // addresses under the semaphore, so it is held while the sections are read.
+        semaphoreSlim.Wait();
         foreach(var item in okAfterTimeoutLatencyStatisticsDetails)
             {
             lb.AddRange(item.Value.LogStatistics(indent));
             }
+        semaphoreSlim.Release();
 
         return lb;
         }

@@ -97,7 +97,9 @@ internal sealed class SocketSenderFast : ISocketSender, IAsyncDisposable
     {
         try
         {
-            while (ct.IsCancellationRequested == false)
+            // Only cancellation ends the loop, by throwing, so the pending requests are always
+            // released below.
+            while (true)
             {
                 await allPendingRequest.CheckTimeout(ct);
                 // Pending requests are checked about every 10 ms, so a timeout can be noticed up

@@ -29,9 +29,9 @@ internal class PendingRequestsForAllAgents : IPendingRequestsForAllAgents
 
     public async Task<HandleResult_Values> Handle(IReplyInfo replyInfo, CancellationToken ct)
     {
+        await this.sync.WaitAsync(ct).ConfigureAwait(false);
         try
         {
-            await this.sync.WaitAsync(ct).ConfigureAwait(false);
             // A reply from an address with no pending entry is logged and changes nothing.
             if (!this.dict.TryGetValue(replyInfo.Address, out var pendingInfo))
             {
@@ -63,9 +63,9 @@ internal class PendingRequestsForAllAgents : IPendingRequestsForAllAgents
 
     public async Task<IPendingRequestsForAllAgents.AddResult?> TryAdd(IPendingRequestsForAllAgents.IAddParm parm, CancellationToken ct)
     {
+        await this.sync.WaitAsync(ct).ConfigureAwait(false);
         try
         {
-            await this.sync.WaitAsync(ct).ConfigureAwait(false);
             var address = parm.Address;
             // Returns null instead of replacing, so the request already in flight keeps its entry.
             if (this.dict.ContainsKey(address))
@@ -110,9 +110,9 @@ internal class PendingRequestsForAllAgents : IPendingRequestsForAllAgents
 
     public async Task<IEnumerable<SnmpAddress>> CheckTimeout(CancellationToken ct)
     {
+        await this.sync.WaitAsync(ct).ConfigureAwait(false);
         try
         {
-            await this.sync.WaitAsync(ct).ConfigureAwait(false);
             var now = this.timeTicker.CurrentTimeTicks;
             // HandleTimeout runs for every entry, and only those returning true are removed.
             // ToList materialises them first because the dictionary cannot be modified while it is
