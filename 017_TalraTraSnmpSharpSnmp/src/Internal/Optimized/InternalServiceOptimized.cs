@@ -41,8 +41,8 @@ internal sealed class InternalServiceOptimized : InternalService, ISnmpLibServic
 
     public override async Task<IGetResult> InternalGetV3Async(GetParmV3 parm, CancellationToken ct)
     {
-        const SnmpType type = SnmpType.GetRequestPdu;
-        var reply = await optimizedSocket.GetV3(parm, type, ct)
+        // This overload discovers the agent's engine data with a get request first.
+        var reply = await optimizedSocket.GetV3(parm, ct)
             .ConfigureAwait(false);
 
         if (reply == null)
@@ -250,10 +250,11 @@ internal sealed class InternalServiceOptimized : InternalService, ISnmpLibServic
     }
 
     /// <summary>
-    /// The socket is owned by this service and is disposed with it.
+    /// The socket is owned by this service and is disposed with it when it is disposable.
     /// </summary>
     public async ValueTask DisposeAsync()
     {
-        await optimizedSocket.DisposeAsync();
+        if (optimizedSocket is IAsyncDisposable disposable)
+            await disposable.DisposeAsync();
     }
 }
