@@ -127,10 +127,9 @@ public class BerEncoder : IBerEncoder
         var items = value.Split('.').Select(p => uint.Parse(p)).ToArray();
         var encoded = new List<byte>();
 
-        // The first two arcs share one byte as 40*X+Y, so 1.3 becomes 43; this only fits while the
-        // sum stays under 256.
-        var encodedFirst = (byte)(40 * items[0] + items[1]);
-        encoded.Add(encodedFirst);
+        // The first two arcs share one subidentifier, 40*X+Y, so 1.3 becomes 43 and 2.100 becomes
+        // 180 (81 34).
+        encoded.AddRange(EncodeSubIdentifier(40 * items[0] + items[1]));
 
         for (var i = 2; i < items.Length; i++)
         {

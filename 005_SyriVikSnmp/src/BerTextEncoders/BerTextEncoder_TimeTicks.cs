@@ -102,6 +102,6 @@ public class BerTextEncoder_TimeTicks : IBerTextEncoder
             + hour * 60 * 60 * 1000
             + minute * 60 * 1000
             + seconde * 1000
-            + milliseconds).TotalSeconds * 100))));
+            + milliseconds).TotalMilliseconds / 10))));
     }
 }

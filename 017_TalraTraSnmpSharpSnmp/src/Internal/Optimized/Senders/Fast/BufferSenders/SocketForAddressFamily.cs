@@ -57,19 +57,28 @@ internal class SocketForAddressFamily : ISocketForAddressFamily, IAsyncDisposabl
     private SocketForAddressFamily(IUdpReplyWriter replyWriter, AddressFamily addressFamily, ILogger logger, CancellationToken ct)
     {
         socket = new Socket(addressFamily, SocketType.Dgram, ProtocolType.Udp);
-        // Binding to port 0 lets the OS choose an ephemeral port. remoteEndPoint is only a
-        // template of the matching family for ReceiveFromAsync.
-        if (addressFamily == AddressFamily.InterNetwork)
+        try
         {
-            socket.Bind(new IPEndPoint(IPAddress.Any, 0));
-            remoteEndPoint = new IPEndPoint(IPAddress.Any, 0);
+            // Binding to port 0 lets the OS choose an ephemeral port. remoteEndPoint is only a
+            // template of the matching family for ReceiveFromAsync.
+            if (addressFamily == AddressFamily.InterNetwork)
+            {
+                socket.Bind(new IPEndPoint(IPAddress.Any, 0));
+                remoteEndPoint = new IPEndPoint(IPAddress.Any, 0);
+            }
+            else
+            {
+                socket.Bind(new IPEndPoint(IPAddress.IPv6Any, 0));
+                remoteEndPoint = new IPEndPoint(IPAddress.IPv6Any, 0);
+            }
+            SocketHelper.InitSocket(socket);
         }
-        else
+        catch
         {
-            socket.Bind(new IPEndPoint(IPAddress.IPv6Any, 0));
-            remoteEndPoint = new IPEndPoint(IPAddress.IPv6Any, 0);
+            // A socket that cannot be bound or set up is closed before TryCreate sees the error.
+            socket.Dispose();
+            throw;
         }
-        SocketHelper.InitSocket(socket);
         logger.LogInformation("Binding to {endpoint} for {addressfamily}", socket.LocalEndPoint, addressFamily);
         this.replyWriter = replyWriter;
         this.logger = logger;
