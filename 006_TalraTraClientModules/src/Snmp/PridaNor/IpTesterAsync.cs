@@ -60,7 +60,19 @@ public class IpTesterAsync : IIpTesterAsync
                 }
 
                 var common = discoveryConfiguration.GetCommonParm(ip, protocolSettings);
-                if (await snmpLibService.IsPrinterOnline(new ISnmpLibService.IsPrinterOnlineParm(common, ProbeOids), ct))
+                bool online;
+                try
+                {
+                    online = await snmpLibService.IsPrinterOnline(new ISnmpLibService.IsPrinterOnlineParm(common, ProbeOids), ct);
+                }
+                catch (ArgumentException e)
+                {
+                    // A v3 credential naming an unknown protocol is not used; the next one is tried.
+                    logger.LogError(e, "Credential not usable - ipaddress: {ip}, {protocol}", ip, protocolSettings.ErrorName);
+                    continue;
+                }
+
+                if (online)
                 {
                     logger.LogDebug("SNMP answer - ipaddress: {ip}, {protocol}", ip, protocolSettings.ErrorName);
                     return new IpTesterResult(ip, protocolSettings, credential, ports);
