@@ -12,7 +12,7 @@ internal sealed class GarbageCollectorMemorySizeEnricher : ILogEventEnricher
         // drop after collections.
         var memorySizeProperty =
             new LogEventProperty("GCMemorySize",
-                new ScalarValue((GC.GetTotalAllocatedBytes()).ByteCountToString())
+                new ScalarValue(GC.GetTotalAllocatedBytes().ByteCountToString())
                 );
 
         logEvent.AddPropertyIfAbsent(memorySizeProperty);
