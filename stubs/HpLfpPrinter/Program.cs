@@ -1,5 +1,5 @@
 // Stand-in for an HP DesignJet large-format printer: it replaces the printer's web server as the
-// agent's HP LFP collector (011) reads it. It serves the status and usage pages from data/ (their
+// agent's HP LFP collector (TalraTra.HPLFP) reads it. It serves the status and usage pages from data/ (their
 // <Timestamp> set to the time of each request) and takes the wake-up POST. With --asleep it answers
 // every page with a sleep page (without <Current_Printer_Configuration>) until the wake-up arrives;
 // with --never-wake it stays asleep. Each request is logged.

@@ -1,5 +1,5 @@
 // Stand-in for Lextm.SharpSnmpLib (NuGet package not served here): the SNMP data types and their
-// BER encoding (X.690, RFC 2578, RFC 3416), written from the agent's calls in 017.
+// BER encoding (X.690, RFC 2578, RFC 3416), written from the agent's calls in TalraTra.Snmp.SharpSnmp.
 using System.Net;
 using System.Numerics;
 using System.Text;

@@ -1,6 +1,6 @@
 // Stand-in for Lextm.SharpSnmpLib (NuGet package not served here): v1/v2c community messages
 // (RFC 1157, RFC 3416) and v3 messages with USM (RFC 3412, RFC 3414), engine discovery, written
-// from the agent's calls in 017.
+// from the agent's calls in TalraTra.Snmp.SharpSnmp.
 using Lextm.SharpSnmpLib.Security;
 
 namespace Lextm.SharpSnmpLib.Messaging;

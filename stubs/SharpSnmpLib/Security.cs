@@ -1,7 +1,7 @@
 // Stand-in for Lextm.SharpSnmpLib (NuGet package not served here): the user-based security model
 // of RFC 3414 (key localisation A.2, HMAC-MD5-96 / HMAC-SHA-96), RFC 7860 (HMAC-SHA-2), privacy
 // with CBC-DES (RFC 3414 8), CFB-AES-128 (RFC 3826), AES-192/256 (draft-blumenthal-aes-usm-04) and
-// 3DES-EDE (draft-reeder-snmpv3-usm-3desede-00), written from the agent's calls in 017.
+// 3DES-EDE (draft-reeder-snmpv3-usm-3desede-00), written from the agent's calls in TalraTra.Snmp.SharpSnmp.
 using System.Security.Cryptography;
 
 namespace Lextm.SharpSnmpLib.Security;

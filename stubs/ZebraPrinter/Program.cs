@@ -1,5 +1,5 @@
 // Stand-in for a Zebra label printer: it replaces the printer's raw TCP port (9100) as the agent's
-// Zebra client (018 ZebraComms, 019 ZbrTcpClient) uses it. It keeps the printer's SGD settings
+// Zebra client (ZebraComms, ZbrTcpClient) uses it. It keeps the printer's SGD settings
 // (loaded from settings.json) and answers "! U1 getvar", the "! U ... END" block form, applies
 // "setvar" (no reply), "device.reset" and the darkness of received ZPL (~SD), and logs each request.
 //   dotnet run --project stubs/ZebraPrinter -- --port 9100 [--refuse NAME]...
