@@ -37,13 +37,13 @@ namespace TalraTra.Client.Modules.AgentConfigurations
         /// Runs in sequence: local customer registration completes before the cleanup of customers
         /// that no longer exist starts.
         /// </summary>
-        public async Task Execute(ActivateAgentCommand a, CancellationToken ct)
+        public async Task Execute(ActivateAgentCommand command, CancellationToken ct)
         {
             await customersService.Execute(new RegisterLocalCustomerCommand(), ct);
             await customersService.Execute(new CleanUpDatabaseFromNotExistingCustomersCommand(), ct);
         }
 
-        public async Task Execute(ActivateConfigurationsCommand a, CancellationToken ct)
+        public async Task Execute(ActivateConfigurationsCommand command, CancellationToken ct)
         {
             var customers = await customersService.GetAll(ct);
 

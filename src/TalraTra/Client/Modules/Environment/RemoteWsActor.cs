@@ -55,7 +55,7 @@ public class RemoteWsActor : ReceiveActor
             return "203.0.113.20";
     }
 
-    private async Task Handle(Activate a, CancellationToken ct)
+    private async Task Handle(Activate message, CancellationToken ct)
     {
         int relayPort = configuration.Relay?.RelayPort > 0 ? configuration.Relay.RelayPort : serverSshPort;
         OpenSshClient openSshClient = new OpenSshClient(GetServerSshByStack(configuration.MpsStack), relayPort, GetServerThumbprint(configuration.MpsStack),
@@ -69,8 +69,8 @@ public class RemoteWsActor : ReceiveActor
             string hostRecord = string.IsNullOrEmpty(configuration.Relay?.RelayHost)
                 ? $"{GetServerSshByStack(configuration.MpsStack)},{GetServerSshIpAddressByStack(configuration.MpsStack)} {GetServerThumbprint(configuration.MpsStack)}"
                 : $"{(relayPort == serverSshPort ? configuration.Relay.RelayHost : $"[{configuration.Relay.RelayHost}]:{relayPort}")} {GetServerThumbprint(configuration.MpsStack)}";
-            string knowHostsFile = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), ".ssh", "known_hosts");
-            FileInfo fileInfo = new FileInfo(knowHostsFile);
+            string knownHostsFile = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), ".ssh", "known_hosts");
+            FileInfo fileInfo = new FileInfo(knownHostsFile);
             bool appendRecord = false;
             if (!fileInfo.Exists)
             {
@@ -82,7 +82,7 @@ public class RemoteWsActor : ReceiveActor
             }
             else
             {
-                if (!File.ReadAllText(knowHostsFile).Contains(hostRecord))
+                if (!File.ReadAllText(knownHostsFile).Contains(hostRecord))
                 {
                     appendRecord = true;
                 }
@@ -90,7 +90,7 @@ public class RemoteWsActor : ReceiveActor
 
             if (appendRecord)
             {
-                File.AppendAllLines(knowHostsFile, new[] { hostRecord });
+                File.AppendAllLines(knownHostsFile, new[] { hostRecord });
             }
 
             Uri requestUri = null;

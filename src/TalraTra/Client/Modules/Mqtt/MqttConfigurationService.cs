@@ -25,13 +25,13 @@ public class MqttConfigurationService : IMqttConfigurationService
     {
         // When the server returns a configuration, it is saved locally before being returned. When
         // the server returns null, nothing is saved and null is returned.
-        var schedulersConfiguration = await proxy.GetRemoteMqttConfiguration(ct);
-        if (schedulersConfiguration != null)
+        var configuration = await proxy.GetRemoteMqttConfiguration(ct);
+        if (configuration != null)
         {
             // If saving fails, the exception propagates and the fetched configuration is not
             // returned.
-            await Upsert(schedulersConfiguration, ct);
-            return schedulersConfiguration;
+            await Upsert(configuration, ct);
+            return configuration;
         }
 
         return null;

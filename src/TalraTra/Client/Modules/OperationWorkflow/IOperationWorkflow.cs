@@ -95,7 +95,7 @@ public enum OperationStatusCode_Values
 /// </summary>
 public interface IOperationWorkflow
 {
-    Task<Operation> Get(string OperationId, CancellationToken ct);
+    Task<Operation> Get(string operationId, CancellationToken ct);
     /// <summary>
     /// The log level defaults to Information; callers can raise it when reporting a problem.
     /// </summary>

@@ -25,7 +25,7 @@ public class OperationWorkflowService : IOperationWorkflow
     /// <summary>
     /// An id that is no Guid throws FormatException.
     /// </summary>
-    public Task<Operation> Get(string OperationId, CancellationToken ct) => Task.FromResult(new Operation(Guid.Parse(OperationId)));
+    public Task<Operation> Get(string operationId, CancellationToken ct) => Task.FromResult(new Operation(Guid.Parse(operationId)));
 
     /// <summary>
     /// A received (or buffered) operation is reported as queued, any other progress as pending.

@@ -25,7 +25,7 @@ public static class DiscoverySubnets
         // decides which source a range is reported under.
         var ipAddresses = new List<IPAddressRange>();
         var networks = new List<NetworkInfo>();
-        var subnetsByInterface = GetNetworkInfobyNetworkInterface(ipAddresses);
+        var subnetsByInterface = GetNetworkInfoByNetworkInterface(ipAddresses);
         networks.AddRange(subnetsByInterface);
 
         // The route and ARP sources are read only on Windows and only when their flag is set.
@@ -63,7 +63,7 @@ public static class DiscoverySubnets
 
     static readonly IPAddress zeroConf = new(0);
 
-    private static List<NetworkInfo> GetNetworkInfobyNetworkInterface(List<IPAddressRange> ipAddresses)
+    private static List<NetworkInfo> GetNetworkInfoByNetworkInterface(List<IPAddressRange> ipAddresses)
     {
         var networks = new List<NetworkInfo>();
 
@@ -79,23 +79,23 @@ public static class DiscoverySubnets
                 var properties = networkInterface.GetIPProperties();
 
                 var gateways = properties.GatewayAddresses;
-                string gatewayAdress = string.Empty;
+                string gatewayAddress = string.Empty;
                 if (gateways.Count > 0)
                 {
                     foreach (var gateway in gateways)
                     {
                         if (!gateway.Address.Equals(zeroConf))
-                        { gatewayAdress = gateway.Address.ToString(); }
+                        { gatewayAddress = gateway.Address.ToString(); }
                     }
                 }
 
-                var adresses = properties.UnicastAddresses;
+                var addresses = properties.UnicastAddresses;
 
-                foreach (var adress in adresses)
+                foreach (var address in addresses)
                 {
-                    if (adress.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork) // preferindo e trabalhando com IpV4
+                    if (address.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork) // preferindo e trabalhando com IpV4
                     {
-                        var ipAddress = IPAddressRange.Parse($"{adress.Address}/{adress.IPv4Mask}");
+                        var ipAddress = IPAddressRange.Parse($"{address.Address}/{address.IPv4Mask}");
                         // Only multi-address ranges already collected count as duplicates. A
                         // single-host range collected earlier does not block a repeat.
                         var contains = ipAddresses
@@ -106,11 +106,11 @@ public static class DiscoverySubnets
                         {
                             // The mask goes in dotted form here, e.g. 255.255.255.0. The route and
                             // ARP paths pass a prefix length instead.
-                            var networkInfo = new NetworkInfo(adress.Address.ToString(),
-                                                              adress.IPv4Mask.ToString(),
+                            var networkInfo = new NetworkInfo(address.Address.ToString(),
+                                                              address.IPv4Mask.ToString(),
                                                               networkInterface.Description,
                                                               INTERFACE,
-                                                              !string.IsNullOrEmpty(gatewayAdress));
+                                                              !string.IsNullOrEmpty(gatewayAddress));
                             networks.Add(networkInfo);
                             ipAddresses.Add(ipAddress);
                         }
@@ -126,7 +126,7 @@ public static class DiscoverySubnets
         var networks = new List<NetworkInfo>();
 
         // The default route, loopback and the multicast block are never scan targets.
-        string[] invalidAdresses = new string[] { "0.0.0.0", "127.0.0.0", "127.0.0.1", "224.0.0.0" };
+        string[] invalidAddresses = new string[] { "0.0.0.0", "127.0.0.0", "127.0.0.1", "224.0.0.0" };
         using var search = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_IP4RouteTable");
         using var routes = search.Get();
         foreach (ManagementObject o in routes)
@@ -137,7 +137,7 @@ public static class DiscoverySubnets
             nextHop = nextHop != zeroConf.ToString() ? nextHop : string.Empty;
 
             // Skips broadcast destinations and host routes such as mask 255.255.255.255.
-            if (!invalidAdresses.Contains(destination) &&
+            if (!invalidAddresses.Contains(destination) &&
                 !destination.EndsWith(".255") &&
                 !mask.EndsWith(".255"))
             {

@@ -63,9 +63,9 @@ public static class EnvironmentDetector
             // Capacity is in bytes per memory module. For example, two 8 GiB modules give
             // "17179869184".
             UInt64 totalSize = 0;
-            foreach (ManagementObject tWMI in wmiRam.Get())
+            foreach (ManagementObject memoryModule in wmiRam.Get())
             {
-                totalSize += Convert.ToUInt64(tWMI.Properties["Capacity"].Value);
+                totalSize += Convert.ToUInt64(memoryModule.Properties["Capacity"].Value);
             }
             result.Add("PhysicalMemory", totalSize.ToString());
 
@@ -82,8 +82,8 @@ public static class EnvironmentDetector
             }
 
             // Both role checks use the identity this process runs under.
-            var pricipal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
-            result.Add("UserIsAdministrator", pricipal.IsInRole(WindowsBuiltInRole.Administrator).ToString());
+            var principal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
+            result.Add("UserIsAdministrator", principal.IsInRole(WindowsBuiltInRole.Administrator).ToString());
             result.Add("UserIsLocalSystem", WindowsIdentity.GetCurrent().User!.IsWellKnown(WellKnownSidType.LocalSystemSid).ToString());
 
             // Adapters are numbered from 1 in enumeration order, counting only Wi-Fi and Ethernet
