@@ -43,8 +43,7 @@ public class RemoteWsSupervisor : ReceiveActor
             provider.GetService<IConfiguration>()?.GetSection(RemoteWsSettings.SectionName).Get<RemoteWsSettings>()
         );
 
-        Props myProps = Props.Create(() => new RemoteWsActor(conf));
-        Context.ActorOf(myProps);
+        Context.ActorOf(Props.Create(() => new RemoteWsActor(conf)));
 
         return Task.CompletedTask;
     }

@@ -24,8 +24,7 @@ namespace TalraTra.Client.Modules.AgentConfigurations.Tenants
                 return Task.FromResult<Tenant>(null);
             }
 
-            var config = tenants[id.Value];
-            return Task.FromResult(config);
+            return Task.FromResult(tenants[id.Value]);
         }
 
         public Task<Tenant[]> GetAll()

@@ -49,9 +49,7 @@ public class SqliteOidRegistriesRepository : IOidRegistriesRepository
         if (rows == null || !rows.Any())
             return null;
 
-        var result = new OidRegistry(id, cipherService.Decrypt(rows.ToArray()));
-
-        return result;
+        return new OidRegistry(id, cipherService.Decrypt(rows.ToArray()));
     }
 
     /// <summary>
