@@ -46,10 +46,10 @@ namespace TalraTra.Zebra.Definition.Commands
 
         private async Task<string?> GetFirmwareVersion(ZebraComms stream, CancellationToken ct)
         {
-            var uptimeZbrSetting = new ZbrSettingBase("device.host_identification", ZbrCommandType.SGD);
-            if (await stream.SendZebraGetSetting(uptimeZbrSetting, ct))
+            var hostIdentificationSetting = new ZbrSettingBase("device.host_identification", ZbrCommandType.SGD);
+            if (await stream.SendZebraGetSetting(hostIdentificationSetting, ct))
             {
-                var settingValue = await stream.ReadZebraSetting(uptimeZbrSetting, ct);
+                var settingValue = await stream.ReadZebraSetting(hostIdentificationSetting, ct);
                 if (settingValue.Found && DeviceHostIdentification.TryParse(settingValue.Value, out var identification))
                 {
                     return identification.Version;
@@ -61,11 +61,11 @@ namespace TalraTra.Zebra.Definition.Commands
         public override async Task<ZbrCommandResult> Validate(ZebraComms stream, TimeSpan timeout, CancellationToken ct)
         {
             // Reads host identification after reconnecting and takes its version field.
-            var uptimeZbrSetting = new ZbrSettingBase("device.host_identification", ZbrCommandType.SGD);
+            var hostIdentificationSetting = new ZbrSettingBase("device.host_identification", ZbrCommandType.SGD);
             string? newVersion = null;
-            if (await stream.SendZebraGetSetting(uptimeZbrSetting, ct))
+            if (await stream.SendZebraGetSetting(hostIdentificationSetting, ct))
             {
-                var settingValue = await stream.ReadZebraSetting(uptimeZbrSetting, ct);
+                var settingValue = await stream.ReadZebraSetting(hostIdentificationSetting, ct);
                 if (settingValue.Found &&
                     DeviceHostIdentification.TryParse(settingValue.Value, out var identification))
                 {
