@@ -26,7 +26,7 @@ namespace TalraTra.Zebra.Definition.Settings
         public bool IsRibbonOut { get; private set; }
         public bool IsThermalTransferModeSelected { get; private set; }
         public int PrintWidthMode { get; private set; }
-        public bool IsLabelWaitingInPeelOfMode { get; private set; }
+        public bool IsLabelWaitingInPeelOffMode { get; private set; }
         public int LabelsRemainingInBatch { get; private set; }
         public bool IsFormatWhilePrinting { get; private set; }
         public int GraphicsImagesStoredInMemory { get; private set; }
@@ -90,9 +90,9 @@ namespace TalraTra.Zebra.Definition.Settings
         /// </summary>
         private static bool TryParseString1(string value, DeviceHostStatus status)
         {
-            var intp = value.Split(ValueDelimiter);
+            var fields = value.Split(ValueDelimiter);
 
-            if (intp.Length != 12)
+            if (fields.Length != 12)
             {
                 return false;
             }
@@ -100,18 +100,18 @@ namespace TalraTra.Zebra.Definition.Settings
             byte commsSettings = 0;
 
             bool parsed =
-                TryParseInt(intp[0], x => commsSettings = (byte)x) &&
-                TryParseBool(intp[1], x => status.IsPaperOut = x) &&
-                TryParseBool(intp[2], x => status.IsPaused = x) &&
-                TryParseInt(intp[3], x => status.LabelLength = x) &&
-                TryParseInt(intp[4], x => status.FormatsInReceiveBuffer = x) &&
-                TryParseBool(intp[5], x => status.IsBufferFull = x) &&
-                TryParseBool(intp[6], x => status.IsDiagnosticsMode = x) &&
-                TryParseBool(intp[7], x => status.IsPartialFormat = x) &&
+                TryParseInt(fields[0], x => commsSettings = (byte)x) &&
+                TryParseBool(fields[1], x => status.IsPaperOut = x) &&
+                TryParseBool(fields[2], x => status.IsPaused = x) &&
+                TryParseInt(fields[3], x => status.LabelLength = x) &&
+                TryParseInt(fields[4], x => status.FormatsInReceiveBuffer = x) &&
+                TryParseBool(fields[5], x => status.IsBufferFull = x) &&
+                TryParseBool(fields[6], x => status.IsDiagnosticsMode = x) &&
+                TryParseBool(fields[7], x => status.IsPartialFormat = x) &&
                 //index 8 is unused
-                TryParseBool(intp[9], x => status.IsRamCorrupted = x) &&
-                TryParseInt(intp[10], x => status.TemperatureRange1 = x) &&
-                TryParseInt(intp[11], x => status.TemperatureRange2 = x) &&
+                TryParseBool(fields[9], x => status.IsRamCorrupted = x) &&
+                TryParseInt(fields[10], x => status.TemperatureRange1 = x) &&
+                TryParseInt(fields[11], x => status.TemperatureRange2 = x) &&
                 CommunicationInterfaceSettings.TryParse(commsSettings, x => status.CommunicationSettings = x);
 
             return parsed;
@@ -123,9 +123,9 @@ namespace TalraTra.Zebra.Definition.Settings
         /// </summary>
         private static bool TryParseString2(string value, DeviceHostStatus status)
         {
-            var intp = value.Split(ValueDelimiter);
+            var fields = value.Split(ValueDelimiter);
 
-            if (intp.Length != 11)
+            if (fields.Length != 11)
             {
                 return false;
             }
@@ -135,16 +135,16 @@ namespace TalraTra.Zebra.Definition.Settings
             // half-set PrintMode.
             PrintMode_Values printMode = default;
             bool parsed =
-                TryParseInt(intp[0], x => settings = (byte)x) &&
+                TryParseInt(fields[0], x => settings = (byte)x) &&
                 //index 1 is unused
-                TryParseBool(intp[2], x => status.IsHeadUp = x) &&
-                TryParseBool(intp[3], x => status.IsRibbonOut = x) &&
-                TryParseBool(intp[4], x => status.IsThermalTransferModeSelected = x) &&
-                Enum.TryParse(intp[5], out printMode) &&
-                TryParseInt(intp[6], x => status.PrintWidthMode = x) &&
-                TryParseBool(intp[7], x => status.IsLabelWaitingInPeelOfMode = x) &&
-                TryParseInt(intp[8], x => status.LabelsRemainingInBatch = x) &&
-                TryParseInt(intp[9], x => status.GraphicsImagesStoredInMemory = x) &&
+                TryParseBool(fields[2], x => status.IsHeadUp = x) &&
+                TryParseBool(fields[3], x => status.IsRibbonOut = x) &&
+                TryParseBool(fields[4], x => status.IsThermalTransferModeSelected = x) &&
+                Enum.TryParse(fields[5], out printMode) &&
+                TryParseInt(fields[6], x => status.PrintWidthMode = x) &&
+                TryParseBool(fields[7], x => status.IsLabelWaitingInPeelOffMode = x) &&
+                TryParseInt(fields[8], x => status.LabelsRemainingInBatch = x) &&
+                TryParseInt(fields[9], x => status.GraphicsImagesStoredInMemory = x) &&
                 FunctionSettingsStatus.TryParse(settings, x => status.FunctionSettings = x);
 
             if (parsed)
@@ -157,15 +157,15 @@ namespace TalraTra.Zebra.Definition.Settings
 
         private static bool TryParseString3(string value, DeviceHostStatus status)
         {
-            var intp = value.Split(ValueDelimiter);
+            var fields = value.Split(ValueDelimiter);
 
-            if (intp.Length != 2)
+            if (fields.Length != 2)
             {
                 return false;
             }
             bool parsed =
-                TryParseString(intp[0], x => status.Password = x) &&
-                TryParseBool(intp[1], x => status.IsStatusRAMInstalled = x)
+                TryParseString(fields[0], x => status.Password = x) &&
+                TryParseBool(fields[1], x => status.IsStatusRAMInstalled = x)
             ;
 
             return parsed;
