@@ -117,12 +117,12 @@ namespace TalraTra.Zebra.Definition
             // three. The unread tail of the buffer is zero and never counts.
             while (buffer.Count(x => x == '"') < (expected * 2))
             {
-                int s = await Read(buffer, offset, blockSize, ct);
+                int bytesRead = await Read(buffer, offset, blockSize, ct);
                 // Read returns 0 for a closed connection, a timeout, cancellation or any error.
-                if (s == 0)
+                if (bytesRead == 0)
                     break;
 
-                offset += s;
+                offset += bytesRead;
             }
 
             // At least the opening and closing quotes must have arrived.
@@ -204,11 +204,11 @@ namespace TalraTra.Zebra.Definition
             {
                 // NetworkStream's ReadTimeout does not apply to async reads, so WaitAsync applies
                 // it here; the default of -1 ms waits without limit.
-                var r = await networkStream.ReadAsync(new Memory<byte>(buffer, offset, blockSize), ct).AsTask().WaitAsync(
+                var bytesRead = await networkStream.ReadAsync(new Memory<byte>(buffer, offset, blockSize), ct).AsTask().WaitAsync(
                     TimeSpan.FromMilliseconds(networkStream.ReadTimeout),
                     ct);
-                log.LogTrace($"<< {{Read}}", Encoder.GetString(buffer, offset, r));
-                return r;
+                log.LogTrace("<< {Read}", Encoder.GetString(buffer, offset, bytesRead));
+                return bytesRead;
 
             }
             catch (Exception e)
@@ -238,7 +238,7 @@ namespace TalraTra.Zebra.Definition
             var text = Encoder.GetString(buffer);
             // A command mentioning "password" in any case, such as a wlan.password setvar, is
             // logged only as "<redacted>".
-            log.LogTrace($">> {{sending}}", text.Contains("password", StringComparison.OrdinalIgnoreCase) ? "<redacted>" : text);
+            log.LogTrace(">> {sending}", text.Contains("password", StringComparison.OrdinalIgnoreCase) ? "<redacted>" : text);
             try
             {
                 // WaitAsync only stops waiting; after a timeout the write itself may still run.
