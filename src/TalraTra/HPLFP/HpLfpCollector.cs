@@ -80,7 +80,6 @@ internal class HpLfpCollector : IHpLfpCollector
             return httpReply;
         }
 
-        httpReply = await CollectWithProtocol(parm, HttpProtocol.Http, ct);
-        return httpReply;
+        return await CollectWithProtocol(parm, HttpProtocol.Http, ct);
     }
 }
