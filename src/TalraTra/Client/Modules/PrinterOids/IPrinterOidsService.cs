@@ -1,15 +1,68 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using TalraTra.Client.Modules.AgentConfigurations.CustomerConfigurations;
 using TalraTra.Client.Modules.OidRegistries;
+using TalraTra.Client.Modules.Printers;
 using TalraTra.Snmp.Definition;
+using TalraTra.HPLFP.Definition;
 
 namespace TalraTra.Client.Modules.PrinterOids;
 
 /// <summary>
-///     Base OIDs, per printer
+/// Tracks the OID values stored for each printer so that only changes are uploaded, and maintains
+/// the scan indexes.
 /// </summary>
-public record PrinterOidId(string PrinterId, int CustomerId, int CustomerConfigurationId, OidRegistryCategories Category, string PrinterBrand, string PrinterModel, string PrinterContentType, string PrinterLocalAgentMode, bool PrinterIsOffLine, string PrinterMacAddress, string PrinterIpAddress, string PrinterSerialNumber);
+public interface IPrinterOidsService
+{
+    Task PrinterOidsCycleReset(
+        Printer printer,
+        CustomerConfiguration customerConfiguration,
+        OidRegistryCategories category,
+        CancellationToken ct
+    );
 
-/// <summary>
-/// Record equality compares Values by array reference, so use HasDifferentOidValues to compare
-/// contents.
-/// </summary>
-public record PrinterOid(PrinterOidId Id, OidValue[] Values);
+    /// <summary>
+    /// Returns the values that changed together with the ids of OIDs that are now missing; both are
+    /// passed to Upsert.
+    /// </summary>
+    Task<(OidValue[] Values, string[] Missing)> CalculateChangedOids(
+        PrinterOid printerOids,
+        OidRegistryCategories category,
+        CancellationToken ct
+    );
+
+    /// <summary>
+    /// fullIndex and noChangeIndex come from the counters returned by CalculatePrinterScanIndex.
+    /// </summary>
+    Task<bool> Upsert(
+        PrinterOid printerOids,
+        string OidTableVersion,
+        OidValue[] changedValues,
+        string[] missingOid,
+        int fullIndex,
+        int noChangeIndex,
+        CancellationToken ct
+    );
+
+    Task<bool> UpsertHPLFP(
+            LfpData lfpdata,
+            PrinterOid printerOids,
+            OidValue[] changedValues,
+            CancellationToken ct
+    );
+
+    Task NotifyPrinterIsOffline(
+        PrinterOid printerOids,
+        string OidTableVersion,
+        CancellationToken ct
+    );
+
+    /// <summary>
+    /// The category defaults to All, which clears every category for the printer.
+    /// </summary>
+    Task<int> DeleteAllByPrinterId(string printerId, CancellationToken ct, OidRegistryCategories category = OidRegistryCategories.All);
+    Task<int> Delete(string brand, string model, OidRegistryCategories category, CancellationToken ct);
+    Task<int> DeleteAll(CancellationToken ct);
+    (PrinterScanIndex Index, Int32 Full, int NoChange) CalculatePrinterScanIndex(Printer printer, OidValue[] changedValues, OidRegistryCategories category, CancellationToken ct);
+}
