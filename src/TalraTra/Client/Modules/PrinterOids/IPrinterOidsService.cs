@@ -37,7 +37,7 @@ public interface IPrinterOidsService
     /// </summary>
     Task<bool> Upsert(
         PrinterOid printerOids,
-        string OidTableVersion,
+        string oidTableVersion,
         OidValue[] changedValues,
         string[] missingOid,
         int fullIndex,
@@ -46,7 +46,7 @@ public interface IPrinterOidsService
     );
 
     Task<bool> UpsertHPLFP(
-            LfpData lfpdata,
+            LfpData lfpData,
             PrinterOid printerOids,
             OidValue[] changedValues,
             CancellationToken ct
@@ -54,7 +54,7 @@ public interface IPrinterOidsService
 
     Task NotifyPrinterIsOffline(
         PrinterOid printerOids,
-        string OidTableVersion,
+        string oidTableVersion,
         CancellationToken ct
     );
 
@@ -64,5 +64,5 @@ public interface IPrinterOidsService
     Task<int> DeleteAllByPrinterId(string printerId, CancellationToken ct, OidRegistryCategories category = OidRegistryCategories.All);
     Task<int> Delete(string brand, string model, OidRegistryCategories category, CancellationToken ct);
     Task<int> DeleteAll(CancellationToken ct);
-    (PrinterScanIndex Index, Int32 Full, int NoChange) CalculatePrinterScanIndex(Printer printer, OidValue[] changedValues, OidRegistryCategories category, CancellationToken ct);
+    (PrinterScanIndex Index, int Full, int NoChange) CalculatePrinterScanIndex(Printer printer, OidValue[] changedValues, OidRegistryCategories category, CancellationToken ct);
 }

@@ -37,8 +37,7 @@ public class PrinterOidsService : IPrinterOidsService
     public async Task<(OidValue[] Values, string[] Missing)> CalculateChangedOids(PrinterOid printerOids, OidRegistryCategories category,
         CancellationToken ct)
     {
-        var printerOidsStored = await printerOidsRepository.Get(printerOids.Id);
-        var storedOidsForCompare = printerOidsStored;
+        var storedOidsForCompare = await printerOidsRepository.Get(printerOids.Id);
 
         // For All, every current value counts as changed and no key is reported missing.
         if (printerOids.Id.Category == OidRegistryCategories.All)
@@ -63,12 +62,12 @@ public class PrinterOidsService : IPrinterOidsService
         return changedValues;
     }
 
-    public async Task<bool> Upsert(PrinterOid printerOids, string OidTableVersion, OidValue[] changedValues, string[] missingOid, int fullIndex, int noChangeIndex,
+    public async Task<bool> Upsert(PrinterOid printerOids, string oidTableVersion, OidValue[] changedValues, string[] missingOid, int fullIndex, int noChangeIndex,
         CancellationToken ct)
     {
         var envelope = new ChangedOidValuesEnvelope(printerOids.Id, changedValues, missingOid, fullIndex, noChangeIndex);
         var customerInfo = await customersRepository.Get(printerOids.Id.CustomerId);
-        var responseResult = await proxy.Upload(envelope, customerInfo, OidTableVersion, ct);
+        var responseResult = await proxy.Upload(envelope, customerInfo, oidTableVersion, ct);
 
         if (responseResult)
         {
@@ -85,19 +84,19 @@ public class PrinterOidsService : IPrinterOidsService
         return false;
     }
 
-    public async Task<bool> UpsertHPLFP(LfpData lfpdata, PrinterOid printerOids, OidValue[] changedValues, CancellationToken ct)
+    public async Task<bool> UpsertHPLFP(LfpData lfpData, PrinterOid printerOids, OidValue[] changedValues, CancellationToken ct)
     {
         var useZip64 = true;
         if (useZip64)
         {
-            lfpdata = lfpdata.ToZip64();
+            lfpData = lfpData.ToZip64();
         }
 
         // With no changed values an empty payload replaces the data and the last argument is true.
         var hpLfpEnvelope = new HPLFPEnvelope(
             printerOids.Id.CustomerId,
             printerOids.Id,
-            changedValues.Any() ? lfpdata : LfpData.EMPTY, !changedValues.Any()
+            changedValues.Any() ? lfpData : LfpData.EMPTY, !changedValues.Any()
         );
 
         var customerInfo = await customersRepository.Get(printerOids.Id.CustomerId);
@@ -115,12 +114,12 @@ public class PrinterOidsService : IPrinterOidsService
         return false;
     }
 
-    public async Task NotifyPrinterIsOffline(PrinterOid printerOids, string OidTableVersion, CancellationToken ct)
+    public async Task NotifyPrinterIsOffline(PrinterOid printerOids, string oidTableVersion, CancellationToken ct)
     {
         // The upload result is ignored and the store is not touched.
         var envelope = new ChangedOidValuesEnvelope(printerOids.Id, Array.Empty<OidValue>(), Array.Empty<string>(), -99, -99);
         var customerInfo = await customersRepository.Get(printerOids.Id.CustomerId);
-        var responseResult = await proxy.Upload(envelope, customerInfo, OidTableVersion, ct);
+        await proxy.Upload(envelope, customerInfo, oidTableVersion, ct);
     }
 
     public Task<int> DeleteAllByPrinterId(string printerId, CancellationToken ct, OidRegistryCategories category = OidRegistryCategories.All)
@@ -166,37 +165,37 @@ public class PrinterOidsService : IPrinterOidsService
         switch (category)
         {
             case OidRegistryCategories.Meters:
-                UpdateMetersIndex(ref metersFull, ref metersNoChange, updateFullIndex, updateNoChangeIndex);
+                UpdateIndex(ref metersFull, ref metersNoChange, updateFullIndex, updateNoChangeIndex);
                 full = metersFull;
                 noChange = metersNoChange;
                 break;
             case OidRegistryCategories.Errors:
-                UpdateMetersIndex(ref errorsFull, ref errorsNoChange, updateFullIndex, updateNoChangeIndex);
+                UpdateIndex(ref errorsFull, ref errorsNoChange, updateFullIndex, updateNoChangeIndex);
                 full = errorsFull;
                 noChange = errorsNoChange;
                 break;
             case OidRegistryCategories.Supplies:
             case OidRegistryCategories.HpLfpOpenXml:
-                UpdateMetersIndex(ref suppliesFull, ref suppliesNoChange, updateFullIndex, updateNoChangeIndex);
+                UpdateIndex(ref suppliesFull, ref suppliesNoChange, updateFullIndex, updateNoChangeIndex);
                 full = suppliesFull;
                 noChange = suppliesNoChange;
                 break;
             case OidRegistryCategories.Attributes:
-                UpdateMetersIndex(ref attributesFull, ref attributesNoChange, updateFullIndex, updateNoChangeIndex);
+                UpdateIndex(ref attributesFull, ref attributesNoChange, updateFullIndex, updateNoChangeIndex);
                 full = attributesFull;
                 noChange = attributesNoChange;
                 break;
             case OidRegistryCategories.ZebraSettings:
-                UpdateMetersIndex(ref zebraSettingsFull, ref zebraSettingsNoChange, updateFullIndex, updateNoChangeIndex);
+                UpdateIndex(ref zebraSettingsFull, ref zebraSettingsNoChange, updateFullIndex, updateNoChangeIndex);
                 full = zebraSettingsFull;
                 noChange = zebraSettingsNoChange;
                 break;
             case OidRegistryCategories.All:
-                UpdateMetersIndex(ref metersFull, ref metersNoChange, updateFullIndex, updateNoChangeIndex);
-                UpdateMetersIndex(ref errorsFull, ref errorsNoChange, updateFullIndex, updateNoChangeIndex);
-                UpdateMetersIndex(ref suppliesFull, ref suppliesNoChange, updateFullIndex, updateNoChangeIndex);
-                UpdateMetersIndex(ref attributesFull, ref attributesNoChange, updateFullIndex, updateNoChangeIndex);
-                UpdateMetersIndex(ref zebraSettingsFull, ref zebraSettingsNoChange, updateFullIndex, updateNoChangeIndex);
+                UpdateIndex(ref metersFull, ref metersNoChange, updateFullIndex, updateNoChangeIndex);
+                UpdateIndex(ref errorsFull, ref errorsNoChange, updateFullIndex, updateNoChangeIndex);
+                UpdateIndex(ref suppliesFull, ref suppliesNoChange, updateFullIndex, updateNoChangeIndex);
+                UpdateIndex(ref attributesFull, ref attributesNoChange, updateFullIndex, updateNoChangeIndex);
+                UpdateIndex(ref zebraSettingsFull, ref zebraSettingsNoChange, updateFullIndex, updateNoChangeIndex);
                 full = -1;
                 noChange = -1;
                 break;
@@ -211,7 +210,7 @@ public class PrinterOidsService : IPrinterOidsService
     /// Used for every category. Example: Full 3, NoChange 5 becomes 4, 0 after a changed scan, or
     /// 3, 6 after an unchanged one.
     /// </summary>
-    private void UpdateMetersIndex(ref int full, ref int noChange, bool updateFullIndex, bool updateNoChangeIndex)
+    private void UpdateIndex(ref int full, ref int noChange, bool updateFullIndex, bool updateNoChangeIndex)
     {
         full = updateFullIndex ? full + 1 : full;
         noChange = updateFullIndex ? 0 : updateNoChangeIndex ? noChange + 1 : noChange;
@@ -223,27 +222,27 @@ public class PrinterOidsService : IPrinterOidsService
     /// </summary>
     public async Task PrinterOidsCycleReset(Printer printer, CustomerConfiguration customerConfiguration, OidRegistryCategories category, CancellationToken ct)
     {
-        var waitResetCount = TimeSpan.Zero;
-        var printeNochangesCount = 0;
+        var scanInterval = TimeSpan.Zero;
+        var noChangeCount = 0;
 
         switch (category)
         {
             case OidRegistryCategories.Meters:
-                waitResetCount = customerConfiguration.SchedulerSettings.Meters;
-                printeNochangesCount = printer.PrinterScanIndex.MetersNoChange;
+                scanInterval = customerConfiguration.SchedulerSettings.Meters;
+                noChangeCount = printer.PrinterScanIndex.MetersNoChange;
                 break;
             case OidRegistryCategories.Attributes:
-                waitResetCount = customerConfiguration.SchedulerSettings.Attributes;
-                printeNochangesCount = printer.PrinterScanIndex.AttributesNoChange;
+                scanInterval = customerConfiguration.SchedulerSettings.Attributes;
+                noChangeCount = printer.PrinterScanIndex.AttributesNoChange;
                 break;
             case OidRegistryCategories.Errors:
-                waitResetCount = customerConfiguration.SchedulerSettings.Errors;
-                printeNochangesCount = printer.PrinterScanIndex.ErrorsNoChange;
+                scanInterval = customerConfiguration.SchedulerSettings.Errors;
+                noChangeCount = printer.PrinterScanIndex.ErrorsNoChange;
                 break;
             case OidRegistryCategories.Supplies:
             case OidRegistryCategories.HpLfpOpenXml:
-                waitResetCount = customerConfiguration.SchedulerSettings.Supplies;
-                printeNochangesCount = printer.PrinterScanIndex.SuppliesNoChange;
+                scanInterval = customerConfiguration.SchedulerSettings.Supplies;
+                noChangeCount = printer.PrinterScanIndex.SuppliesNoChange;
                 break;
             default:
                 return;
@@ -251,8 +250,8 @@ public class PrinterOidsService : IPrinterOidsService
 
         // Whole minutes, truncated: a 60-minute interval gives 13, and 45 gives 17. Intervals
         // under one minute divide by zero. Intervals over 13 hours give 0, so every call clears.
-        var resetCount = (int)TimeSpan.FromHours(13).TotalMinutes / (int)waitResetCount.TotalMinutes;
-        if (printeNochangesCount >= resetCount)
+        var resetCount = (int)TimeSpan.FromHours(13).TotalMinutes / (int)scanInterval.TotalMinutes;
+        if (noChangeCount >= resetCount)
         {
             await DeleteAllByPrinterId(printer.Id.Value, ct, category);
         }
