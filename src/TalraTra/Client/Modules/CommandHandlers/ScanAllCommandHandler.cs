@@ -18,7 +18,7 @@ namespace TalraTra.Client.Modules.CommandHandlers
         public ScanAllCommandHandler(
                     IPrintersService printersService,
                     IOidRegistriesService registriesService,
-                    ISnmpProxy snpmProxy,
+                    ISnmpProxy snmpProxy,
                     IPrinterOidsService printerOidsService,
                     ITenantsService tenantsService,
                     ICustomerConfigurationsService customerConfigurationService,
@@ -26,7 +26,7 @@ namespace TalraTra.Client.Modules.CommandHandlers
                     ILogger<ScanCommandHandler<ScanAllCommand>> logger) : base(
                         printersService,
                         registriesService,
-                        snpmProxy,
+                        snmpProxy,
                         printerOidsService,
                         tenantsService,
                         customerConfigurationService,

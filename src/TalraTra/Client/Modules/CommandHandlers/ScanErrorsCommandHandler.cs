@@ -16,13 +16,13 @@ public class ScanErrorsCommandHandler : ScanCommandHandler<ScanErrorsCommand>
 
     public ScanErrorsCommandHandler(IPrintersService printersService,
         IOidRegistriesService registriesService,
-        ISnmpProxy snpmProxy,
+        ISnmpProxy snmpProxy,
         IPrinterOidsService printerOidsService,
         ITenantsService tenantsService,
         ICustomerConfigurationsService customerConfigurationService,
         IDiscoveryRulesService discoveryRulesService,
         ILogger<ScanCommandHandler<ScanErrorsCommand>> logger) :
-        base(printersService, registriesService, snpmProxy, printerOidsService, tenantsService, customerConfigurationService, discoveryRulesService, logger)
+        base(printersService, registriesService, snmpProxy, printerOidsService, tenantsService, customerConfigurationService, discoveryRulesService, logger)
     {
     }
 

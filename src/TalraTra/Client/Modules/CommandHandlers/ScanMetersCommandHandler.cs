@@ -16,13 +16,13 @@ public class ScanMetersCommandHandler : ScanCommandHandler<ScanMetersCommand>
 
     public ScanMetersCommandHandler(IPrintersService printersService,
         IOidRegistriesService registriesService,
-        ISnmpProxy snpmProxy,
+        ISnmpProxy snmpProxy,
         IPrinterOidsService printerOidsService,
         ITenantsService tenantsService,
         ICustomerConfigurationsService customerConfigurationService,
         IDiscoveryRulesService discoveryRulesService,
         ILogger<ScanCommandHandler<ScanMetersCommand>> logger) :
-        base(printersService, registriesService, snpmProxy, printerOidsService, tenantsService, customerConfigurationService, discoveryRulesService, logger)
+        base(printersService, registriesService, snmpProxy, printerOidsService, tenantsService, customerConfigurationService, discoveryRulesService, logger)
     {
     }
 

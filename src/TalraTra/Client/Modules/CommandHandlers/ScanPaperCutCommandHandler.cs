@@ -72,9 +72,9 @@ public class ScanPaperCutCommandHandler : CommandHandler<ScanPaperCutCommand>
 
     }
 
-    private static void ClearFolder(string[] filesname)
+    private static void ClearFolder(string[] fileNames)
     {
-        Array.ForEach(filesname, name =>
+        Array.ForEach(fileNames, name =>
         {
             if (File.Exists(name))
             {

@@ -13,13 +13,13 @@ public class ScanSuppliesCommandHandler : ScanCommandHandler<ScanSuppliesCommand
 {
     public ScanSuppliesCommandHandler(IPrintersService printersService,
        IOidRegistriesService registriesService,
-       ISnmpProxy snpmProxy,
+       ISnmpProxy snmpProxy,
        IPrinterOidsService printerOidsService,
        ITenantsService tenantsService,
        ICustomerConfigurationsService customerConfigurationService, 
        IDiscoveryRulesService discoveryRulesService,
        ILogger<ScanCommandHandler<ScanSuppliesCommand>> logger) : 
-       base(printersService, registriesService, snpmProxy, printerOidsService, tenantsService, customerConfigurationService, discoveryRulesService, logger)
+       base(printersService, registriesService, snmpProxy, printerOidsService, tenantsService, customerConfigurationService, discoveryRulesService, logger)
     {
     }
 

@@ -33,7 +33,7 @@ public abstract class ScanZebraCommandHandler<TCommand> : CommandHandler<TComman
         ITenantsService tenantsService,
         ICustomerConfigurationsService customerConfigurationService, 
         IDiscoveryRulesService discoveryRulesService,
-        ISnmpProxy SnmpProxy,
+        ISnmpProxy snmpProxy,
         ILogger<ScanZebraCommandHandler<TCommand>> logger = null)
     {
 
@@ -41,7 +41,7 @@ public abstract class ScanZebraCommandHandler<TCommand> : CommandHandler<TComman
         this.tenantsService = tenantsService;
         this.customerConfigurationService = customerConfigurationService;
         this.discoveryRulesService = discoveryRulesService;
-        this.snmpProxy = SnmpProxy;
+        this.snmpProxy = snmpProxy;
         this.logger = logger ?? new NullLogger<ScanZebraCommandHandler<TCommand>>();
     }
 

@@ -133,12 +133,12 @@ public class ScanZebraSettingsCommandHandler : ScanZebraCommandHandler<ScanZebra
         }
 
 
-        var (values, otherKey) = await printerOidsService.CalculateChangedOids(printerOid, OidRegistryCategories.ZebraSettings, ct);
-        var (scanIndex, total, always) = printerOidsService.CalculatePrinterScanIndex(printer, values, Category, ct);
+        var (values, missing) = await printerOidsService.CalculateChangedOids(printerOid, OidRegistryCategories.ZebraSettings, ct);
+        var (scanIndex, full, noChange) = printerOidsService.CalculatePrinterScanIndex(printer, values, Category, ct);
 
-        var changed = await printerOidsService.Upsert(printerOid, registryId.OidTableVersion, values, otherKey, total, always, ct);
+        var accepted = await printerOidsService.Upsert(printerOid, registryId.OidTableVersion, values, missing, full, noChange, ct);
 
-        if (changed)
+        if (accepted)
         {
             await printersService.UpsertPrinterScanZebraSettingsIndex(printer.Id, scanIndex, ct);
         }

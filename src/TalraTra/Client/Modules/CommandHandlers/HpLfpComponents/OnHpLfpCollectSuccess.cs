@@ -90,7 +90,7 @@ namespace TalraTra.Client.Modules.CommandHandlers.HpLfpComponents
 
             logger.LogDebug($"{nameof(OnHpLfpCollectSuccess)}.{nameof(Handle)} -> Hash changes: {string.Join(',', values.Select(p => p.Key))}");
 
-            var wasNew = await printerOidsService.UpsertHPLFP(lfpData, printerOid, values, ct).ConfigureAwait(false);
+            await printerOidsService.UpsertHPLFP(lfpData, printerOid, values, ct).ConfigureAwait(false);
         }
     }
 }
