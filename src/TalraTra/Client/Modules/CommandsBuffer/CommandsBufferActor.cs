@@ -155,7 +155,7 @@ public class CommandsBufferActor : ReceiveActor, IWithTimers
         // builds. A ScanAllNotManagedCommand factory switches the printer query to not-managed
         // devices; every other factory queries managed ones. This throwaway command and its
         // CommandId are never scheduled.
-        var scanNotManaged = factory.Invoke(string.Empty).GetType().Name == $"{nameof(ScanAllNotManagedCommand)}";
+        var scanNotManaged = factory.Invoke(string.Empty).GetType().Name == nameof(ScanAllNotManagedCommand);
 
         // A null filter passes no device-family restriction, unlike the Zebra query, and the flag
         // selects managed or not-managed printers.

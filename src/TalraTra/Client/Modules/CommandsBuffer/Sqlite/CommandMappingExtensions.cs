@@ -31,8 +31,7 @@ public static class CommandMappingExtensions
             _ => throw new NotSupportedException($"{document.Type} command type is not supported"),
         };
 
-        var envelope = new CommandEnvelope(command, document.Attempts, document.CreatedAt, document.UpdatedAt);
-        return envelope;
+        return new CommandEnvelope(command, document.Attempts, document.CreatedAt, document.UpdatedAt);
     }
 
     public static CommandEnvelopeDocument ToDocument(this CommandEnvelope envelope)
@@ -63,7 +62,7 @@ public static class CommandMappingExtensions
             _ => null,
         };
 
-        var document = new CommandEnvelopeDocument
+        return new CommandEnvelopeDocument
         {
             Id = $"{envelope.Command.Id.Value}",
             TenantId = $"{envelope.Command.TenantId.Value}",
@@ -75,7 +74,5 @@ public static class CommandMappingExtensions
             Priority = envelope.Command.Priority,
             Parameters = parameters
         };
-
-        return document;
     }
 }
