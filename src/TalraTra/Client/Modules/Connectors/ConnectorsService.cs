@@ -40,9 +40,9 @@ public class ConnectorsService : IConnectorsService
     /// <summary>
     /// The proxy credentials are stored encrypted, as the backend client reads them.
     /// </summary>
-    public Task Execute(SetProxyCommand registerConnectorCommand)
+    public Task Execute(SetProxyCommand setProxyCommand)
     {
-        var model = registerConnectorCommand.ProxyModel;
+        var model = setProxyCommand.ProxyModel;
         proxyOptions.Update(x =>
         {
             x.Host = model.Host;

@@ -4,7 +4,7 @@ namespace TalraTra.Client.Modules.Connectors;
 
 public interface IConnectorsService
 {
-    Task Execute(SetProxyCommand registerConnectorCommand);
+    Task Execute(SetProxyCommand setProxyCommand);
     Task Execute(SetConnectorConfigCommand model);
     Task Execute(SetServicesConfigurationCommand model);
     /// <summary>
