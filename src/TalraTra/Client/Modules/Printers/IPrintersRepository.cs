@@ -23,7 +23,7 @@ public interface IPrintersRepository
     /// <summary>
     /// The parameter name shows that it accepts either an IP address or a MAC address.
     /// </summary>
-    Task<Printer> GetByMac(string iporMac, int customerConfigurationId, CancellationToken ct);
+    Task<Printer> GetByMac(string ipOrMac, int customerConfigurationId, CancellationToken ct);
     Task<int> DeleteAllByCustomerId(int customerId, CancellationToken ct);
     /// <summary>
     /// Paged listing using pageSize and offset; a null customerId leaves out the customer filter.

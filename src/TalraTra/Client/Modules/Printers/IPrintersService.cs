@@ -27,10 +27,10 @@ public interface IPrintersService
     IAsyncEnumerable<Printer> GetAllByCustomerConfigurationId(int customerId, int customerConfigurationId, string filterByBrand = null, bool scanNotManaged = false, CancellationToken ct = default);
     IAsyncEnumerable<Printer> GetHPLFPByCustomerConfigurationId(int customerId, int customerConfigurationId, bool scanNotManaged = false, CancellationToken ct = default);
     IAsyncEnumerable<Printer> GetAllByCustomerId(int customerId, CancellationToken ct);
-    Task<int> DeleteAllByCustomerIdAndStatus(int customerId, PrinterStatus Status, CancellationToken ct);
+    Task<int> DeleteAllByCustomerIdAndStatus(int customerId, PrinterStatus status, CancellationToken ct);
     IAsyncEnumerable<Printer> GetAllDistinct(int? customerId, int pageSize = 50, int offset = 0, string search = null, CancellationToken ct = default);
     Task Upsert(Printer printer, CancellationToken ct);
-    Task<Printer> GetByMac(string iporMac, int customerConfigurationId, CancellationToken ct);
+    Task<Printer> GetByMac(string ipOrMac, int customerConfigurationId, CancellationToken ct);
     Task<int> Delete(int printerId, int customerId, CancellationToken ct);
     Task<int> DeleteAllByCustomerId(int customerId, CancellationToken ct);
     /// <summary>

@@ -29,8 +29,8 @@ public class PrintersService : IPrintersService
     public IAsyncEnumerable<Printer> GetAllByCustomerId(int customerId, CancellationToken ct) =>
         repository.GetAllByCustomerId(customerId, ct);
 
-    public Task<int> DeleteAllByCustomerIdAndStatus(int customerId, PrinterStatus Status, CancellationToken ct) =>
-        repository.DeleteAllByCustomerIdAndStatus(customerId, Status, ct);
+    public Task<int> DeleteAllByCustomerIdAndStatus(int customerId, PrinterStatus status, CancellationToken ct) =>
+        repository.DeleteAllByCustomerIdAndStatus(customerId, status, ct);
 
     public IAsyncEnumerable<Printer> GetAllDistinct(int? customerId, int pageSize = 50, int offset = 0, string search = null,
         CancellationToken ct = default) =>
@@ -38,8 +38,8 @@ public class PrintersService : IPrintersService
 
     public Task Upsert(Printer printer, CancellationToken ct) => repository.Upsert(printer, ct);
 
-    public Task<Printer> GetByMac(string iporMac, int customerConfigurationId, CancellationToken ct) =>
-        repository.GetByMac(iporMac, customerConfigurationId, ct);
+    public Task<Printer> GetByMac(string ipOrMac, int customerConfigurationId, CancellationToken ct) =>
+        repository.GetByMac(ipOrMac, customerConfigurationId, ct);
 
     public Task<int> Delete(int printerId, int customerId, CancellationToken ct) => repository.Delete(printerId, customerId, ct);
 

@@ -70,7 +70,7 @@ ON CONFLICT(Id, CustomerConfigurationId) DO UPDATE SET CustomerId = @CustomerId,
     public static readonly string DeleteAllByCustomerConfigurationId =
         "DELETE FROM Printers WHERE CustomerConfigurationId = @CustomerConfigurationId";
 
-    public static readonly string DeleteAll =
+    public static readonly string Delete =
         "DELETE FROM Printers WHERE Id = CAST(@PrinterId AS TEXT) AND CustomerId = @CustomerId";
 
     private static string UpsertIndex(params string[] columns) => $@"

@@ -175,7 +175,7 @@ public class SqlitePrintersRepository(IConnectionFactory factory, ICipherService
         }
     }
 
-    public async Task<Printer?> GetByMac(string Mac, int customerConfigurationId, CancellationToken ct)
+    public async Task<Printer?> GetByMac(string ipOrMac, int customerConfigurationId, CancellationToken ct)
     {
         using var connection = await this.factory.GetReadyConnection(ct);
 
@@ -185,7 +185,7 @@ public class SqlitePrintersRepository(IConnectionFactory factory, ICipherService
             PrinterQueries.GetByMac,
             new
             {
-                Mac = Mac,
+                Mac = ipOrMac,
                 CustomerConfigurationId = customerConfigurationId
             }
         );
@@ -234,10 +234,10 @@ public class SqlitePrintersRepository(IConnectionFactory factory, ICipherService
     {
         using var connection = await this.factory.GetReadyConnection(ct);
 
-        // Deletes through the DeleteAll query, filtered by both printer id and customer id, and
+        // Deletes through the Delete query, filtered by both printer id and customer id, and
         // returns the number of rows removed.
         return await connection.ExecuteAsync(
-            PrinterQueries.DeleteAll,
+            PrinterQueries.Delete,
             new
             {
                 PrinterId = printerId,
