@@ -30,7 +30,7 @@ public interface ISnmpProxy
         Tenant tenant,
         CustomerInfo customerInfo,
         CancellationToken ct,
-        string IpAddress = ""
+        string ipAddress = ""
     );
 
     /// <summary>
@@ -60,7 +60,7 @@ public interface ISnmpProxy
     /// </summary>
     Task<OidValue[]> Scan
     (
-        OidRegistryCategories categories,
+        OidRegistryCategories category,
         Printer printer,
         IEnumerable<SnmpOid> oids,
         CustomerConfiguration customerConfiguration,

@@ -33,12 +33,12 @@ public class SnmpProxy : SnmpProxyBase, ISnmpProxy
     private readonly IGrpcProxy grpcProxy;
     private readonly IIpTesterAsync ipTester;
     private readonly IDnsLookupBatch dnsLookupBatch;
-    private readonly IDiscoverPrinterrBatchService batchService;
+    private readonly IDiscoverPrinterBatchService batchService;
     private readonly ILogger<SnmpProxy> logger;
 
     public SnmpProxy(ISnmpLibService snmpLibService, IPrintersService printersService, ITryGetMacFromMibService tryGetMacFromMibService,
         ICredentialsService credentialsService, IDiscoveryRulesService discoveryRulesService, IGrpcProxy grpcProxy,
-        IIpTesterAsync ipTester, IDnsLookupBatch dnsLookupBatch, IDiscoverPrinterrBatchService batchService,
+        IIpTesterAsync ipTester, IDnsLookupBatch dnsLookupBatch, IDiscoverPrinterBatchService batchService,
         ILogger<SnmpProxyBase> baseLogger = null, ILogger<SnmpProxy> logger = null)
         : base(snmpLibService, printersService, tryGetMacFromMibService, baseLogger)
     {
@@ -53,7 +53,7 @@ public class SnmpProxy : SnmpProxyBase, ISnmpProxy
     }
 
     public async Task<DiscoverPrintersResult> DiscoverPrintersAsync(CustomerConfiguration customerConfiguration, Tenant tenant,
-        CustomerInfo customerInfo, CancellationToken ct, string IpAddress = "")
+        CustomerInfo customerInfo, CancellationToken ct, string ipAddress = "")
     {
         var startAt = DateTime.UtcNow;
         var basis = new DiscoveryBasis(customerConfiguration, tenant, customerInfo);
@@ -69,9 +69,9 @@ public class SnmpProxy : SnmpProxyBase, ISnmpProxy
             ? await discoveryRulesService.GetExclusions(customerId)
             : Array.Empty<CustomerExclusion>();
         var overrides = await discoveryRulesService.GetOverrides(customerId);
-        var addresses = string.IsNullOrEmpty(IpAddress)
+        var addresses = string.IsNullOrEmpty(ipAddress)
             ? await GetAddresses(basis, ct)
-            : new[] { SnmpAddress.Create(IPAddress.Parse(IpAddress)) };
+            : new[] { SnmpAddress.Create(IPAddress.Parse(ipAddress)) };
 
         logger.LogInformation("Discovery started - customerid: {customerId}, configurationid: {configurationId}, addresses: {count}, credentials: {credentials}",
             customerId, customerConfiguration.Id.Value, addresses.Count(), genericCredentials.Count);
@@ -188,7 +188,7 @@ public class SnmpProxy : SnmpProxyBase, ISnmpProxy
             Same(e.IpAddress, ip) || Same(e.MacAddress, mac) || Same(e.SerialNumber, serialNumber));
     }
 
-    public async Task<OidValue[]> Scan(OidRegistryCategories categories, Printer printer, IEnumerable<SnmpOid> oids,
+    public async Task<OidValue[]> Scan(OidRegistryCategories category, Printer printer, IEnumerable<SnmpOid> oids,
         CustomerConfiguration customerConfiguration, CancellationToken ct)
     {
         var common = customerConfiguration.GetCommonParm(printer.Environment.Ip, printer.Protocol());
@@ -198,7 +198,7 @@ public class SnmpProxy : SnmpProxyBase, ISnmpProxy
             variables.Add(variable);
         }
 
-        logger.LogDebug("Scan {category} - printerId: {printerId}, ipaddress: {ip}, values: {count}", categories, printer.Id?.Value, printer.Environment.Ip, variables.Count);
+        logger.LogDebug("Scan {category} - printerId: {printerId}, ipaddress: {ip}, values: {count}", category, printer.Id?.Value, printer.Environment.Ip, variables.Count);
         return SnmpHelpers.FormatVariables(variables).ToArray();
     }
 }

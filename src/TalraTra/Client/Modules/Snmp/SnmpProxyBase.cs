@@ -41,15 +41,15 @@ namespace TalraTra.Client.Modules.Snmp
 		/// </summary>
 		public async Task<ISnmpVariable?> GetFirstOidThatReturnValueOrDefault(IEnumerable<SnmpOid> oids, ICommonParm common, CancellationToken ct)
 		{
-			logger.LogTrace("\tGetFirstOidThatReturnValue - " + common.AsLogMessage() + ", oid: " + string.Join(','!, oids));
+			logger.LogTrace("\tGetFirstOidThatReturnValue - " + common.AsLogMessage() + ", oid: " + string.Join(',', oids));
 			foreach (var oid in oids)
 			{
 				try
 				{
 					logger.LogTrace($"\tGetFirstOidThatReturnValue (with discover credentials) - {common.AsLogMessage()}, oid: {oid}");
-					if (await snmpLibService.GetOidValueNoThrow(oid, common, ct) is { } snmpVarible)
+					if (await snmpLibService.GetOidValueNoThrow(oid, common, ct) is { } snmpVariable)
 					{
-						return snmpVarible;
+						return snmpVariable;
 					}
 				}
 				catch (Exception ex)
@@ -64,16 +64,14 @@ namespace TalraTra.Client.Modules.Snmp
 		private async Task<IList<ISnmpVariable>> TrySnmpWalk(SnmpOid? discoveryOid, ICommonParm common, SnmpWalkOptions walkOptions, CancellationToken ct)
 		{
 			if (!discoveryOid.HasValue) { return Array.Empty<ISnmpVariable>(); }
-			logger.LogTrace("\tTrySnmpWalk - " + common.AsLogMessage() + ", oid: " + string.Join(','!, new[] { discoveryOid }));
-			var snmpVars = await this.snmpLibService.WalkOidValueNoThrow(discoveryOid.Value, common, walkOptions, ct).ConfigureAwait(false);
-			return snmpVars;
+			logger.LogTrace("\tTrySnmpWalk - " + common.AsLogMessage() + ", oid: " + string.Join(',', new[] { discoveryOid }));
+			return await this.snmpLibService.WalkOidValueNoThrow(discoveryOid.Value, common, walkOptions, ct).ConfigureAwait(false);
 		}
 
 		private async Task<ISnmpVariable?> TrySnmpGet(SnmpOid? discoveryOid, ICommonParm common, CancellationToken ct)
 		{
 			if (!discoveryOid.HasValue) { return null; }
-			var snmpVar = await GetFirstOidThatReturnValueOrDefault(new List<SnmpOid>() { discoveryOid.Value }, common, ct).ConfigureAwait(false);
-			return snmpVar;
+			return await GetFirstOidThatReturnValueOrDefault(new List<SnmpOid>() { discoveryOid.Value }, common, ct).ConfigureAwait(false);
 		}
 
 		public Task<bool> IsPrinterOnlineAsync(ICommonParm common, IEnumerable<SnmpOid> oids, CancellationToken ct)
@@ -210,7 +208,7 @@ namespace TalraTra.Client.Modules.Snmp
 
 			if (brandRule == null)
 			{
-				brandRule = await GetBrandRulebyCommon(discoveryRules, customerConfiguration.ContentType, common, ct).ConfigureAwait(false);
+				brandRule = await GetBrandRuleByCommon(discoveryRules, customerConfiguration.ContentType, common, ct).ConfigureAwait(false);
 			}
 
 			if (brandRule == null)
@@ -252,13 +250,13 @@ namespace TalraTra.Client.Modules.Snmp
 					var modelRule = brandRule.ModelDiscoveryRules.FirstOrDefault(p => p.Model?.ToLower() == deviceModel.ToLower());
 					if (modelRule == null)
 					{
-						foreach (var ixsmodel in brandRule.ModelDiscoveryRules.Where(p => p.Model?.Contains("*") == true).Select(p => p.Model).OrderByDescending(p => p.Length))
+						foreach (var wildcardModel in brandRule.ModelDiscoveryRules.Where(p => p.Model?.Contains("*") == true).Select(p => p.Model).OrderByDescending(p => p.Length))
 						{
 							// A device model of literally "*" takes the first, longest wildcard
 							// rule.
-							if ((deviceModel == "*") || deviceModel.ToLower().StartsWith(ixsmodel.ToLower().Replace("*", "")))
+							if ((deviceModel == "*") || deviceModel.ToLower().StartsWith(wildcardModel.ToLower().Replace("*", "")))
 							{
-								modelRule = brandRule.ModelDiscoveryRules.FirstOrDefault(p => p.Model?.ToLower() == ixsmodel.ToLower());
+								modelRule = brandRule.ModelDiscoveryRules.FirstOrDefault(p => p.Model?.ToLower() == wildcardModel.ToLower());
 								break;
 							}
 						}
@@ -493,7 +491,7 @@ namespace TalraTra.Client.Modules.Snmp
 			return localPrinter;
 		}
 
-		private async Task<BrandDiscoveryRule?> GetBrandRulebyCommon(DiscoveryRulesConfiguration discoveryRules, string encoding, ICommonParm common, CancellationToken ct)
+		private async Task<BrandDiscoveryRule?> GetBrandRuleByCommon(DiscoveryRulesConfiguration discoveryRules, string encoding, ICommonParm common, CancellationToken ct)
 		{
 			// Fallback when neither the override nor the MAC prefix gave a brand. The "COMMON"
 			// rule's model OIDs are read one at a time, and the first brand whose name appears in
@@ -534,11 +532,11 @@ namespace TalraTra.Client.Modules.Snmp
 			//
 			if (deviceBrand.Equals("PRINTRONIX", StringComparison.InvariantCultureIgnoreCase))
 			{
-				var resultPrinronix = await GetModelsForPrintronix(common, ct).ConfigureAwait(false);
+				var printronixResult = await GetModelsForPrintronix(common, ct).ConfigureAwait(false);
 
-				if (resultPrinronix.ok)
+				if (printronixResult.ok)
 				{
-					return resultPrinronix.modelRetrieved?.ToUpper();
+					return printronixResult.modelRetrieved?.ToUpper();
 				}
 			}
 
@@ -597,7 +595,7 @@ namespace TalraTra.Client.Modules.Snmp
 							modelRetrieved = Regex.Replace(modelRetrieved, param, string.Empty, RegexOptions.IgnoreCase).Trim();
 							break;
 						case "XEROX":
-							modelRetrieved = GetXerosModel(modelRetrieved);
+							modelRetrieved = GetXeroxModel(modelRetrieved);
 							break;
 						default:
 							break;
@@ -688,13 +686,13 @@ namespace TalraTra.Client.Modules.Snmp
 				}
 			}
 
-			if (await this.TrySnmpGet(SnmpOid.Factory.TryCreate("1.3.6.1.4.1.2699.1.2.1.2.1.1.2.0"), common, ct).ConfigureAwait(false) is { } snmpVar2)
+			if (await this.TrySnmpGet(SnmpOid.Factory.TryCreate("1.3.6.1.4.1.2699.1.2.1.2.1.1.2.0"), common, ct).ConfigureAwait(false) is { } speedVariable)
 			{
-				var responseString2 = snmpVar2.AsString();
+				var speed = speedVariable.AsString();
 
-				if (!string.IsNullOrEmpty(responseString2))
+				if (!string.IsNullOrEmpty(speed))
 				{
-					switch (responseString2)
+					switch (speed)
 					{
 						// The second OID gives the speed class appended to the family, e.g. "P7X"
 						// plus "1500 lpm" gives "P7X15". If the first OID did not answer, the
@@ -735,7 +733,7 @@ namespace TalraTra.Client.Modules.Snmp
 			return (false, modelRetrieved);
 		}
 
-		internal static string GetXerosModel(string modelRaw)
+		internal static string GetXeroxModel(string modelRaw)
 		{
 			// Strips a trailing version marker, e.g. "WorkCentre 7855 v1 Multifunction" becomes
 			// "WorkCentre 7855". Without a version, the text is cut at the first ';', then ',',

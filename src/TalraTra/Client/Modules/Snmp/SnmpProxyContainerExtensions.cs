@@ -16,6 +16,6 @@ public static class SnmpProxyContainerExtensions
         services.AddSingleton<IIpTesterAsync, IpTesterAsync>();
         services.AddSingleton<IDnsLookup, DnsLookup>();
         services.AddSingleton<IDnsLookupBatch, DnsLookupBatch>();
-        services.AddSingleton<IDiscoverPrinterrBatchService, DiscoverPrinterBatchService>();
+        services.AddSingleton<IDiscoverPrinterBatchService, DiscoverPrinterBatchService>();
     }
 }

@@ -9,7 +9,7 @@ namespace TalraTra.Client.Modules.Snmp.PridaNor;
 /// Probes the addresses in parallel, at most the configuration's degree of parallelism at a time;
 /// an address whose probe fails is logged and the others go on.
 /// </summary>
-public class DiscoverPrinterBatchService : IDiscoverPrinterrBatchService
+public class DiscoverPrinterBatchService : IDiscoverPrinterBatchService
 {
     private readonly ILogger<DiscoverPrinterBatchService> logger;
 

@@ -11,7 +11,7 @@ namespace TalraTra.Client.Modules.Snmp.PridaNor.Abstraction
     /// Runs the given discoverPrinter callback over every address, so the probing logic is supplied
     /// by the caller.
     /// </summary>
-    public interface IDiscoverPrinterrBatchService
+    public interface IDiscoverPrinterBatchService
     {
         Task DiscoverPrinters(
           DiscoveryBasis discoveryBasis,
