@@ -5,7 +5,7 @@ namespace TalraTra.Client.Utilities;
 
 public interface IPlatformNetCoreService
 {
-    string RuntimeIdetnifer { get; }
+    string RuntimeIdentifier { get; }
     string NetCoreVersion { get; }
     string FrameworkDescription { get; }
     string CoreCLRVersion { get; }
@@ -14,7 +14,7 @@ public interface IPlatformNetCoreService
 
 public class PlatformNetCoreService : IPlatformNetCoreService
 {
-    public string RuntimeIdetnifer => RuntimeInformation.RuntimeIdentifier;
+    public string RuntimeIdentifier => RuntimeInformation.RuntimeIdentifier;
 
     public string NetCoreVersion => Environment.Version.ToString();
 
@@ -26,12 +26,12 @@ public class PlatformNetCoreService : IPlatformNetCoreService
         // the part before the plus sign.
         get
         {
-            AssemblyInformationalVersionAttribute[] atributo = (AssemblyInformationalVersionAttribute[])
+            AssemblyInformationalVersionAttribute[] attributes = (AssemblyInformationalVersionAttribute[])
                 typeof(object).Assembly.GetCustomAttributes(typeof(AssemblyInformationalVersionAttribute), false);
 
             // Split always yields at least one element, so index zero exists even when there is no
             // plus sign.
-            return atributo[0].InformationalVersion.Split('+')[0];
+            return attributes[0].InformationalVersion.Split('+')[0];
         }
     }
 
@@ -41,10 +41,10 @@ public class PlatformNetCoreService : IPlatformNetCoreService
         // one absent and this getter throws.
         get
         {
-            AssemblyInformationalVersionAttribute[] atributo = (AssemblyInformationalVersionAttribute[])
+            AssemblyInformationalVersionAttribute[] attributes = (AssemblyInformationalVersionAttribute[])
                 typeof(object).Assembly.GetCustomAttributes(typeof(AssemblyInformationalVersionAttribute), false);
 
-            return atributo[0].InformationalVersion.Split('+')[1];
+            return attributes[0].InformationalVersion.Split('+')[1];
         }
     }
 }

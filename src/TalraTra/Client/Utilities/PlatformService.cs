@@ -28,7 +28,7 @@ public class PlatformService : IPlatformService
 
     public Architecture GetOsArchitecture => RuntimeInformation.OSArchitecture;
 
-    public string RuntimeIdetnifer => RuntimeInformation.RuntimeIdentifier;
+    public string RuntimeIdentifier => RuntimeInformation.RuntimeIdentifier;
 
     public bool Is64BitOperatingSystem => Environment.Is64BitOperatingSystem;
 

@@ -30,7 +30,7 @@ internal static class PlatformServiceExtensions
     {
         yield return $"NetCore Version: {platformService.NetCoreVersion}";
         yield return $"Framework Description: {platformService.FrameworkDescription}";
-        yield return $"Runtime Identifier: {platformService.RuntimeIdetnifer}";
+        yield return $"Runtime Identifier: {platformService.RuntimeIdentifier}";
         yield return $"CoreCLR Version: {platformService.CoreCLRVersion}";
         yield return $"CoreCLR Hash: {platformService.CoreCLRHash}";
     }
