@@ -12,13 +12,13 @@ public static class BackendHelper
     {
         if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
         {
-            var serviceNameRunner = AppDirectory.TalraTraClientServiceName;
+            var windowsServiceName = AppDirectory.TalraTraClientServiceName;
             if (serviceName == "monitor")
             {
-                serviceNameRunner = AppDirectory.TalraTraMonitorServiceName;
+                windowsServiceName = AppDirectory.TalraTraMonitorServiceName;
             }
-            logger.LogInformation($"Stopping Windows service {serviceNameRunner}...");
-            using var service = new ServiceController(serviceNameRunner);
+            logger.LogInformation($"Stopping Windows service {windowsServiceName}...");
+            using var service = new ServiceController(windowsServiceName);
             if (service.Status != ServiceControllerStatus.Stopped)
             {
                 service.Stop();
@@ -26,10 +26,10 @@ public static class BackendHelper
             }
             else
             {
-                logger.LogInformation($"Windows service {serviceNameRunner} is already stopped");
+                logger.LogInformation($"Windows service {windowsServiceName} is already stopped");
             }
 
-            logger.LogInformation($"Windows service {serviceNameRunner} stopped");
+            logger.LogInformation($"Windows service {windowsServiceName} stopped");
         }
         else if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
         {
@@ -129,10 +129,10 @@ public static class BackendHelper
     {
         if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
         {
-            var serviceNameRunner = AppDirectory.TalraTraClientServiceName;
+            var windowsServiceName = AppDirectory.TalraTraClientServiceName;
             if (serviceName == "monitor")
             {
-                serviceNameRunner = AppDirectory.TalraTraMonitorServiceName;
+                windowsServiceName = AppDirectory.TalraTraMonitorServiceName;
             }
 
 
@@ -141,8 +141,8 @@ public static class BackendHelper
             while (!started && counter < 5)
             {
                 counter++;
-                logger.LogInformation($"Starting Windows service {serviceNameRunner}...attempt {counter}");
-                using var service = new ServiceController(serviceNameRunner);
+                logger.LogInformation($"Starting Windows service {windowsServiceName}...attempt {counter}");
+                using var service = new ServiceController(windowsServiceName);
                 if (service.Status != ServiceControllerStatus.Running)
                 {
                     try
@@ -160,13 +160,13 @@ public static class BackendHelper
                 else
                 {
                     started = true;
-                    logger.LogInformation($"Windows service {serviceNameRunner} is already running");
+                    logger.LogInformation($"Windows service {windowsServiceName} is already running");
                 }
             }
 
             if (started)
             {
-                logger.LogInformation($"Windows service {serviceNameRunner} started");
+                logger.LogInformation($"Windows service {windowsServiceName} started");
             }
         }
         else if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
@@ -279,5 +279,5 @@ public static class BackendHelper
         }
     }
 
-    internal static bool IsSyriVikDomain_(string url) => DomainVerifier.IsSyriVikDomain(url);
+    internal static bool IsSyriVikDomain(string url) => DomainVerifier.IsSyriVikDomain(url);
 }
