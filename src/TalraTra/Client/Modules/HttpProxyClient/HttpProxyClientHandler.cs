@@ -12,7 +12,7 @@ public class HttpProxyClientHandler : HttpClientHandler
 {
     public HttpProxyClientHandler(ICustomerSettingsProvider customerCodeProvider, ICryptService cryptService)
     {
-        WebProxy? wp = default;
+        WebProxy? webProxy = default;
 
         var proxyServer = customerCodeProvider.ProxyServer();
         var port = customerCodeProvider.ProxyPort();
@@ -21,7 +21,7 @@ public class HttpProxyClientHandler : HttpClientHandler
 
         if (!string.IsNullOrEmpty(proxyServer))
         {
-            wp = new WebProxy
+            webProxy = new WebProxy
             {
                 Address = new Uri($"http://{proxyServer}:{port}"),
                 BypassProxyOnLocal = true
@@ -29,13 +29,13 @@ public class HttpProxyClientHandler : HttpClientHandler
 
             if (!string.IsNullOrEmpty(username))
             {
-                wp.UseDefaultCredentials = false;
+                webProxy.UseDefaultCredentials = false;
                 // The username and password are stored encrypted and decrypted here; a null
                 // decrypted password becomes an empty string.
-                wp.Credentials = new NetworkCredential(cryptService.Decrypt(username), cryptService.Decrypt(password) ?? "");
+                webProxy.Credentials = new NetworkCredential(cryptService.Decrypt(username), cryptService.Decrypt(password) ?? "");
             }
         }
 
-        Proxy = wp;
+        Proxy = webProxy;
     }
 }
