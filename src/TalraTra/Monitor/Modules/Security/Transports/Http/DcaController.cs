@@ -232,18 +232,18 @@ namespace TalraTra.Monitor.Modules.Security.Transports.Http
         {
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
             {
-                ProcessStartInfo sProcessStartInfo = new ProcessStartInfo();
-                sProcessStartInfo.WorkingDirectory = clientDestinationDirectory;
+                ProcessStartInfo processStartInfo = new ProcessStartInfo();
+                processStartInfo.WorkingDirectory = clientDestinationDirectory;
                 // On Windows the executable name carries ".exe"; the Unix branch uses the bare
                 // name.
-                sProcessStartInfo.FileName = Path.Combine(clientDestinationDirectory, "TalraTra.Identity.exe");
+                processStartInfo.FileName = Path.Combine(clientDestinationDirectory, "TalraTra.Identity.exe");
 
-                sProcessStartInfo.Arguments = $"{module ?? ""}";
-                sProcessStartInfo.UseShellExecute = false;
+                processStartInfo.Arguments = $"{module ?? ""}";
+                processStartInfo.UseShellExecute = false;
 
-                logger.LogDebug($"Calling {sProcessStartInfo.FileName} {sProcessStartInfo.Arguments}");
+                logger.LogDebug($"Calling {processStartInfo.FileName} {processStartInfo.Arguments}");
 
-                using var process = Process.Start(sProcessStartInfo);
+                using var process = Process.Start(processStartInfo);
                 // This waits up to 30 seconds. A process still running then is killed; its exit
                 // code, or the exception reading it, makes Update refuse.
                 process.WaitForExit(30 * 1000);
@@ -350,9 +350,9 @@ namespace TalraTra.Monitor.Modules.Security.Transports.Http
 
                     }
                 }
-                catch (Exception e1)
+                catch (Exception ex)
                 {
-                    logger.LogError(e1, $"Running {shellCommandPath} - {e1.Message}");
+                    logger.LogError(ex, $"Running {shellCommandPath} - {ex.Message}");
                 }
 
                 // This is logged even when the script failed or threw, because the catch above
@@ -372,11 +372,11 @@ namespace TalraTra.Monitor.Modules.Security.Transports.Http
         {
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
             {
-                bool retry = false;
+                bool started = false;
                 int count = 0;
-                // Allows up to 5 attempts; retry becomes true once the script exits with 0 within
+                // Allows up to 5 attempts; started becomes true once the script exits with 0 within
                 // the limit.
-                while (!retry && count < 5)
+                while (!started && count < 5)
                 {
                     count++;
                     string shellCommandPath = Path.Combine(AppDirectory.AppDataPath, AppDirectory.ResourcesPath, $"start.{service}.sh".ToLower());
@@ -420,19 +420,19 @@ namespace TalraTra.Monitor.Modules.Security.Transports.Http
                             process.BeginOutputReadLine();
 
                             // Wait for the script to execute for 2 minute. Kill it, if it not exits by itselfs
-                            retry = process.WaitForExit((int)TimeSpan.FromMinutes(2).TotalMilliseconds) && process.ExitCode == 0;
+                            started = process.WaitForExit((int)TimeSpan.FromMinutes(2).TotalMilliseconds) && process.ExitCode == 0;
                             process.Kill();
 
                         }
                     }
-                    catch (Exception e1)
+                    catch (Exception ex)
                     {
-                        logger.LogError(e1, $"Running {shellCommandPath} - {e1.Message}");
+                        logger.LogError(ex, $"Running {shellCommandPath} - {ex.Message}");
                     }
                     logger.LogInformation($"Unix {service} service ...attempt {count}");
                 }
 
-                if (retry)
+                if (started)
                 {
                     logger.LogInformation($"Unix {service} service started");
                 }
@@ -501,9 +501,9 @@ namespace TalraTra.Monitor.Modules.Security.Transports.Http
 
                     }
                 }
-                catch (Exception e1)
+                catch (Exception ex)
                 {
-                    logger.LogError(e1, $"Running {shellCommandPath} - {e1.Message}");
+                    logger.LogError(ex, $"Running {shellCommandPath} - {ex.Message}");
                 }
 
                 logger.LogInformation($"OSX {service} service stopped");
@@ -521,9 +521,9 @@ namespace TalraTra.Monitor.Modules.Security.Transports.Http
         {
             if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
             {
-                bool retry = false;
+                bool started = false;
                 int count = 0;
-                while (!retry && count < 5)
+                while (!started && count < 5)
                 {
                     count++;
                     string shellCommandPath = Path.Combine(AppDirectory.AppDataPath, AppDirectory.ResourcesPath, $"start.{service}.sh".ToLower());
@@ -567,19 +567,19 @@ namespace TalraTra.Monitor.Modules.Security.Transports.Http
                             process.BeginOutputReadLine();
 
                             // Wait for the script to execute for 2 minute. Kill it, if it not exits by itselfs
-                            retry = process.WaitForExit((int)TimeSpan.FromMinutes(2).TotalMilliseconds) && process.ExitCode == 0;
+                            started = process.WaitForExit((int)TimeSpan.FromMinutes(2).TotalMilliseconds) && process.ExitCode == 0;
                             process.Kill();
 
                         }
                     }
-                    catch (Exception e1)
+                    catch (Exception ex)
                     {
-                        logger.LogError(e1, $"Running {shellCommandPath} - {e1.Message}");
+                        logger.LogError(ex, $"Running {shellCommandPath} - {ex.Message}");
                     }
                     logger.LogInformation($"OSX {service} service ...attempt {count}");
                 }
 
-                if (retry)
+                if (started)
                 {
                     logger.LogInformation($"OSX {service} service started");
                 }
@@ -612,18 +612,18 @@ namespace TalraTra.Monitor.Modules.Security.Transports.Http
                     // C:\app\client give --sourceDirectory="C:\dl\client\x"
                     // --serviceDirectory="C:\app\client".
                     string commandLine = $"--sourceDirectory=\"{sourceDirectory}\" --serviceDirectory=\"{destinationDirectory}\"";
-                    ProcessStartInfo sProcessStartInfo = new ProcessStartInfo();
-                    sProcessStartInfo.WorkingDirectory = sourceDirectory;
+                    ProcessStartInfo processStartInfo = new ProcessStartInfo();
+                    processStartInfo.WorkingDirectory = sourceDirectory;
                     // The updater is expected inside the extracted package itself, joined with a
                     // Windows backslash.
-                    sProcessStartInfo.FileName = sourceDirectory + "\\TalraTra.Updater\\TalraTra.Updater.exe";
-                    sProcessStartInfo.Arguments = serviceCommand + commandLine;
-                    sProcessStartInfo.UseShellExecute = false;
+                    processStartInfo.FileName = sourceDirectory + "\\TalraTra.Updater\\TalraTra.Updater.exe";
+                    processStartInfo.Arguments = serviceCommand + commandLine;
+                    processStartInfo.UseShellExecute = false;
 
-                    logger.LogDebug(string.Format("Running {0} {1}{2}", sProcessStartInfo.FileName, serviceCommand, commandLine));
+                    logger.LogDebug(string.Format("Running {0} {1}{2}", processStartInfo.FileName, serviceCommand, commandLine));
 
                     // This call is not waited on, so 0 means only that the updater was launched.
-                    Process.Start(sProcessStartInfo)?.Dispose();
+                    Process.Start(processStartInfo)?.Dispose();
                     return 0;
                 }
                 catch (Exception ex)
