@@ -32,18 +32,16 @@ public class DcaClientHandlerNew : IDcaClientHandler, IDisposable
             WebProxy? proxy = null;
             if (config.ProxyServer is { } proxyServer && !string.IsNullOrEmpty(proxyServer))
             {
-                int proxyPort = config.ProxyPort;
                 proxy = new WebProxy
                 {
-                    Address = new Uri($"http://{proxyServer}:{proxyPort}"),
+                    Address = new Uri($"http://{proxyServer}:{config.ProxyPort}"),
                 };
                 if (config.ProxyUsername is { } proxyUsername && !string.IsNullOrEmpty(proxyUsername))
                 {
-                    string? proxyPassword = config.ProxyPassword;
                     proxy.UseDefaultCredentials = false;
                     // Credentials are stored encrypted and decrypted only when the channel is
                     // built. A null decrypted password becomes an empty string.
-                    proxy.Credentials = new NetworkCredential(cryptService.Decrypt(proxyUsername), cryptService.Decrypt(proxyPassword) ?? "");
+                    proxy.Credentials = new NetworkCredential(cryptService.Decrypt(proxyUsername), cryptService.Decrypt(config.ProxyPassword) ?? "");
                 }
             }
             if (proxy is not null)
@@ -101,8 +99,7 @@ public class DcaClientHandlerNew : IDcaClientHandler, IDisposable
     public async Task<T> Query<T>(Func<DcaClient, Task<T>> getResult)
     {
         var dcaClient = ValidateClient();
-        var result = await getResult(dcaClient);
-        return result;
+        return await getResult(dcaClient);
     }
     public void Dispose()
     {

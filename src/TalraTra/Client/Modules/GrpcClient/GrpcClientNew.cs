@@ -42,8 +42,7 @@ namespace TalraTra.Client.Modules.GrpcClient
         /// </summary>
         private async Task<T> Query<T>(Func<DcaClient, Task<T>> getResult)
         {
-            var result = await dcaClientHandler.Query<T>(getResult);
-            return result;
+            return await dcaClientHandler.Query<T>(getResult);
         }
 
         #endregion
@@ -53,13 +52,10 @@ namespace TalraTra.Client.Modules.GrpcClient
         {
             // The request and options are captured unchanged, so the caller's deadline, headers
             // and cancellation token govern the call.
-            var response = await Query(async client =>
+            return await Query(async client =>
             {
-                var result = await client.PostRegistrationAsync(request, options);
-                return result;
+                return await client.PostRegistrationAsync(request, options);
             });
-
-            return response;
         }
         #endregion
 
@@ -83,12 +79,10 @@ namespace TalraTra.Client.Modules.GrpcClient
 
         public async Task<DiscoveryRulesResponse> GetDiscoveryRulesAsync(DiscoveryRulesRequest request, CallOptions options)
         {
-            var response = await Query(async client =>
+            return await Query(async client =>
             {
-                var result = await client.GetDiscoveryRulesAsync(request, options);
-                return result;
+                return await client.GetDiscoveryRulesAsync(request, options);
             });
-            return response;
         }
 
         /// <summary>
@@ -97,54 +91,42 @@ namespace TalraTra.Client.Modules.GrpcClient
         /// </summary>
         public async Task<CustomerOverridesResponse> GetCustomerOverridesAsync(CallOptions options)
         {
-            var response = await Query(async client =>
+            return await Query(async client =>
             {
-                var result = await client.GetCustomerOverridesAsync(new VoidRequest(), options);
-                return result;
+                return await client.GetCustomerOverridesAsync(new VoidRequest(), options);
             });
-            return response;
         }
 
         public async Task<CustomerExclusionsResponse> GetCustomerExclusionsAsync(CallOptions options)
         {
-            var response = await Query(async client =>
+            return await Query(async client =>
             {
-                var result = await client.GetCustomerExclusionsAsync(new VoidRequest(), options);
-                return result;
+                return await client.GetCustomerExclusionsAsync(new VoidRequest(), options);
             });
-            return response;
         }
 
         public async Task<CustomerConfigurationResponse> GetCustomerConfigurationsAsync(CallOptions options)
         {
-            var response = await Query(async client =>
+            return await Query(async client =>
             {
-                var result = await client.GetCustomerConfigurationsAsync(new VoidRequest(), options);
-                return result;
+                return await client.GetCustomerConfigurationsAsync(new VoidRequest(), options);
             });
-            return response;
         }
 
         public async Task<PingResponse> GetPingAsync(PingRequest request, CallOptions options)
         {
-            var response = await Query(async client =>
+            return await Query(async client =>
             {
-                var result = await client.GetPingAsync(request, options);
-                return result;
+                return await client.GetPingAsync(request, options);
             });
-
-            return response;
         }
 
         public async Task<OidTableResponse> GetOidTableAsync(OidTableRequest request, CallOptions options)
         {
-            var response = await Query(async client =>
+            return await Query(async client =>
             {
-                var result = await client.GetOidTableAsync(request, options);
-                return result;
+                return await client.GetOidTableAsync(request, options);
             });
-
-            return response;
         }
 
         /// <summary>
@@ -153,13 +135,10 @@ namespace TalraTra.Client.Modules.GrpcClient
         /// </summary>
         public async Task<OidTableResponse> GetZebraSettingsAsync(OidTableRequest request, CallOptions options)
         {
-            var response = await Query(async client =>
+            return await Query(async client =>
             {
-                var result = await client.GetZebraSettingsAsync(request, options);
-                return result;
+                return await client.GetZebraSettingsAsync(request, options);
             });
-
-            return response;
         }
 
         public async Task PostPrinterDataAsync(PrinterDataRequest request, CallOptions options)
@@ -180,13 +159,10 @@ namespace TalraTra.Client.Modules.GrpcClient
 
         public async Task<PrinterResponse> PostDiscoveredPrinterAsync(PostDiscoveredPrinterRequest request, CallOptions options)
         {
-            var response = await Query(async client =>
+            return await Query(async client =>
             {
-                var result = await client.PostDiscoveredPrinterAsync(request, options);
-                return result;
+                return await client.PostDiscoveredPrinterAsync(request, options);
             });
-
-            return response;
         }
 
         public async Task PostWalkAsync(PostWalkRequest request, CallOptions options)
@@ -207,78 +183,58 @@ namespace TalraTra.Client.Modules.GrpcClient
 
         public async Task<DcaCommandResponse> DcaCommandAsync(DcaCommandRequest request, CallOptions options)
         {
-            var response = await Query(async client =>
+            return await Query(async client =>
             {
-                var result = await client.DcaCommandAsync(request, options);
-                return result;
+                return await client.DcaCommandAsync(request, options);
             });
-
-            return response;
         }
 
         public async Task<JamcCommandResponse> JamcCommandAsync(JamcCommandRequest request, CallOptions options)
         {
-            var response = await Query(async client =>
+            return await Query(async client =>
             {
-                var result = await client.JamcCommandAsync(request, options);
-                return result;
+                return await client.JamcCommandAsync(request, options);
             });
-
-            return response;
         }
 
         public async Task<UpCommandResponse> UpCommandAsync(UpCommandRequest request, CallOptions options)
         {
-            var response = await Query(async client =>
+            return await Query(async client =>
             {
-                var result = await client.UpCommandAsync(request, options);
-                return result;
+                return await client.UpCommandAsync(request, options);
             });
-
-            return response;
         }
 
         public async Task<UpRegistrationCommandResponse> UpRegistrationCommandAsync(UpRegistrationCommandRequest request, CallOptions options)
         {
-            var response = await Query(async client =>
+            return await Query(async client =>
             {
-                var result = await client.UpRegistrationCommandAsync(request, options);
-                return result;
+                return await client.UpRegistrationCommandAsync(request, options);
             });
-
-            return response;
         }
 
         public async Task<UpdateJamcRegistrationResponse> UpdateJamcRegistrationAsync(UpdateJamcRegistrationRequest request, CallOptions options)
         {
-            var response = await Query(async client =>
+            return await Query(async client =>
             {
-                var result = await client.UpdateJamcRegistrationAsync(request, options);
-                return result;
+                return await client.UpdateJamcRegistrationAsync(request, options);
             });
-
-            return response;
         }
 
         public async Task<HealthResponse> HealthAsync(VoidRequest request, CallOptions options)
         {
-            var response = await Query(async client =>
+            return await Query(async client =>
             {
-                var result = await client.HealthAsync(request, options);
-                return result;
+                return await client.HealthAsync(request, options);
             });
-
-            return response;
         }
 
         public async Task<MqttConfigurationResponse> GetRemoteMqttConfigurationAsync(MqttConfigurationRequest request, CallOptions options)
         {
-            var response = await Query(async client =>
+            return await Query(async client =>
             {
-                var result = await client.GetRemoteMqttConfigurationAsync(request, options);
-                return result;
+                return await client.GetRemoteMqttConfigurationAsync(request, options);
             });
-            return response;
         }
 
         public async Task PostPaperCutDataAsync(PostPaperCutDataRequest request, CallOptions options)
@@ -363,7 +319,7 @@ namespace TalraTra.Client.Modules.GrpcClient
 
                     // Awaiting the response is what surfaces a non-OK status from the server as an
                     // RpcException. The response value itself is not used.
-                    var response = await call.ResponseAsync;
+                    await call.ResponseAsync;
                 }
             });
         }
