@@ -534,17 +534,18 @@ public class GrpcProxy : IGrpcProxy
     {
         var request = new Proto.MqttConfigurationRequest { Identifier = settings.Identifier() ?? string.Empty };
         request.CustomerCodes.AddRange(settings.GetCustomerCode());
-        var r = await Call(nameof(GetRemoteMqttConfiguration),
+        var response = await Call(nameof(GetRemoteMqttConfiguration),
             () => query.GetRemoteMqttConfigurationAsync(request, Options(ct)));
-        if (string.IsNullOrEmpty(r.Host))
+        if (string.IsNullOrEmpty(response.Host))
         {
             return null;
         }
 
-        return new MqttConfiguration(r.ClientId, r.CaRootPemCert, r.ClientPemCert, r.ClientKeyPemCert, r.Username,
-            r.Password, r.Host, r.Port, r.UseTls, r.UseWss, r.WssUri, r.AutoReconnectDelay, r.KeepAlivePeriod,
-            r.SslProtocolVersion,
-            r.Subscriptions.Select(x => new Subscription(x.TopicFilter, (QualityOfService)(int)x.Qos)).ToArray());
+        return new MqttConfiguration(response.ClientId, response.CaRootPemCert, response.ClientPemCert,
+            response.ClientKeyPemCert, response.Username, response.Password, response.Host, response.Port,
+            response.UseTls, response.UseWss, response.WssUri, response.AutoReconnectDelay, response.KeepAlivePeriod,
+            response.SslProtocolVersion,
+            response.Subscriptions.Select(x => new Subscription(x.TopicFilter, (QualityOfService)(int)x.Qos)).ToArray());
     }
 
     public Task PostPaperCutData(string filename, CustomerInfo customer, CancellationToken ct)

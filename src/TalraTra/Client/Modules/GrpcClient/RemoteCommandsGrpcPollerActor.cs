@@ -76,7 +76,7 @@ namespace TalraTra.Client.Modules.GrpcClient
          // ReceiveAsync handlers run one at a time, so a poll that is still running holds later
          // ticks and results in the mailbox until it finishes.
          ReceiveAsync<PollRemoteCommands>(Handle);
-         ReceiveAsync<RemoteCommandHandled>((RemoteCommandHandled message) => Handle(message));
+         ReceiveAsync<RemoteCommandHandled>(Handle);
          Receive<CheckTimer>(Handle);
          ReceiveAsync<GetState.Request>(Reply);
       }
@@ -85,7 +85,7 @@ namespace TalraTra.Client.Modules.GrpcClient
    
       #region Behavior
 
-      private async Task Handle(PollRemoteCommands a)
+      private async Task Handle(PollRemoteCommands message)
       {
          configuration.Logger.LogInformation("RemoteCommandsGrpcPollerActor.Handle -> PollRemoteCommands");
 
@@ -112,7 +112,7 @@ namespace TalraTra.Client.Modules.GrpcClient
          configuration.Logger.LogDebug($"RemoteCommandsGrpcPollerActor.Handle -> RemoteCommandHandled HANDLED -> commandId: {command.Id}, result: {command.Result}, message: {command.Message}");
       }
 
-      private void Handle(CheckTimer a)
+      private void Handle(CheckTimer message)
       {
          configuration.Logger.LogDebug("RemoteCommandsGrpcPollerActor.Handle -> CheckTimer");
          
@@ -129,7 +129,7 @@ namespace TalraTra.Client.Modules.GrpcClient
          }
       }
 
-      private async Task Reply(GetState.Request a)
+      private async Task Reply(GetState.Request message)
       {
          // The queue count covers only messages still waiting in the mailbox. It does not include
          // the message being handled.

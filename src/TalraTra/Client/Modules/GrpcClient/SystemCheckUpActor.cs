@@ -21,7 +21,7 @@ public class SystemCheckUpActor : ReceiveActor, IWithTimers {
     /// Runs on each timer tick. It nudges the command poller, then sends one Reload for the first
     /// customer with changed configurations. Remaining customers are not checked after that.
     /// </summary>
-    private async Task Handle(CheckSystem a) {
+    private async Task Handle(CheckSystem message) {
         var ct = CancellationToken.None;
 
         configuration.Logger.LogInformation("SystemCheckUpActor.Handle");
