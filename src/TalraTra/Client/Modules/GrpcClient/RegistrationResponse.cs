@@ -12,7 +12,7 @@ public record RegistrationResponse(
     string Status,
     bool IsHpSds,
     bool IsUniversalPrinter,
-    PaperCutConfig PaperCutconfig,
+    PaperCutConfig PaperCutConfig,
     string Psk2fa,
     string SshPrivateKey
 );

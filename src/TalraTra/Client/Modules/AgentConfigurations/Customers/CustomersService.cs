@@ -98,7 +98,7 @@ public class CustomersService : ICustomersService
             command.CustomerCode, response.CustomerId, response.Status);
         await repository.Upsert(new CustomerInfo(new CustomerInfoId(response.CustomerId), command.CustomerCode,
             info.Identifier, info.License, response.Status, response.IsHpSds, response.IsUniversalPrinter,
-            response.PaperCutconfig));
+            response.PaperCutConfig));
 
         if (!string.IsNullOrEmpty(response.Psk2fa) && response.Psk2fa != settings.Psk2fa())
         {
