@@ -56,8 +56,7 @@ namespace TalraTra.Client.Modules.RemoteCommands.Handlers
             // string.
             if (!IPAddress.TryParse(command.IpAddress, out ipAddress))
             {
-                bool verify = await dnsLookup.Verify(command.IpAddress, ct);
-                if (!verify)
+                if (!await dnsLookup.Verify(command.IpAddress, ct))
                 {
                     // A hostname that fails DNS verification ends the command silently, with no
                     // file and no upload.

@@ -72,9 +72,9 @@ namespace TalraTra.Client.Modules.RemoteCommands.Handlers
             // with underscores because they are not valid in Windows file names. A null customer
             // gives an empty code segment.
             string fileName = $"{customerInfo?.CustomerCode}_{command.IpAddress}_{DateTime.UtcNow.ToString("s")}_PING.TXT".Replace(":", "_");
-            string filename = Path.Combine(AppDirectory.GetOrWalkFolder, fileName);
+            string filePath = Path.Combine(AppDirectory.GetOrWalkFolder, fileName);
 
-            ClearFolder(filename);
+            ClearFolder(filePath);
 
             // The pings run one after another, each with a 50 ms timeout. A failed ping becomes a
             // line in the log instead of ending the command.
@@ -101,15 +101,15 @@ namespace TalraTra.Client.Modules.RemoteCommands.Handlers
             }).ToList();
 
             // Each line gets a leading dot, matching the line format of the walk files.
-            File.WriteAllLines(filename, pingList.Select(x => "." + x).ToArray());
+            File.WriteAllLines(filePath, pingList.Select(x => "." + x).ToArray());
 
             try
             {
-                await proxy.SendPing($"{customerInfo?.CustomerCode}_{command.IpAddress}", filename, customerInfo, ct);
+                await proxy.SendPing($"{customerInfo?.CustomerCode}_{command.IpAddress}", filePath, customerInfo, ct);
             }
             finally
             {
-                ClearFolder(filename);
+                ClearFolder(filePath);
             }
         }
 
