@@ -3,7 +3,7 @@ using Lextm.SharpSnmpLib.Messaging;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using TalraTra.Snmp.Definition;
-using TalraTra.Snmp.SharpSnmp.Messanging;
+using TalraTra.Snmp.SharpSnmp.Messaging;
 using System.Globalization;
 
 namespace TalraTra.Snmp.SharpSnmp.Internal.Optimized.Walk;

@@ -1,6 +1,6 @@
 using Microsoft.Extensions.Logging;
 
-namespace TalraTra.Snmp.SharpSnmp.Messanging;
+namespace TalraTra.Snmp.SharpSnmp.Messaging;
 
 /// <summary>
 /// Logs with the method and line the message comes from in front.
