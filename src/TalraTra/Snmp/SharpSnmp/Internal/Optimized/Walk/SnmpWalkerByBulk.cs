@@ -35,10 +35,10 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
         var r1 = await BulkHasNextV2(context, seed, ct).ConfigureAwait(false);
         // A reply with no variables is treated the same as a failed request. The walk then ends
         // through the error path, so ClearResultOnError applies.
-        if (r1 is GetBulk2Result.Value firstValue && !firstValue.Variables.Any())
+        if (r1 is GetBulkV2Result.Value firstValue && !firstValue.Variables.Any())
             r1 = null;
 
-        if (r1 is GetBulk2Result.Value v1)
+        if (r1 is GetBulkV2Result.Value v1)
             response = v1.Variables.ToList();
         else
         {
@@ -84,10 +84,10 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
             seed = response[^1];
             logger.LogTrace("Query next bulk {endpoint} {oid}", "BulkWalkV2", 112, Ep, seed.Id!);
             var r = await BulkHasNextV2(context, seed, ct).ConfigureAwait(false);
-            if (r is GetBulk2Result.Value v2 && !v2.Variables.Any())
+            if (r is GetBulkV2Result.Value v2 && !v2.Variables.Any())
                 r = null;
 
-            if (r is GetBulk2Result.Value v2_1)
+            if (r is GetBulkV2Result.Value v2_1)
                 response = v2_1.Variables.ToList();
             else
                 break;
@@ -114,10 +114,10 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
         ISnmpMessage currentReport = report;
 
         var r1 = await BulkHasNextV3(context, seed, currentReport, ct).ConfigureAwait(false);
-        if (r1 is GetBulk3Result.Value firstValue && !firstValue.Variables.Any())
+        if (r1 is GetBulkV3Result.Value firstValue && !firstValue.Variables.Any())
             r1 = null;
 
-        if (r1 is GetBulk3Result.Value v1)
+        if (r1 is GetBulkV3Result.Value v1)
         {
             response = v1.Variables;
             // From here on each request uses the report from the previous reply, not the initial
@@ -128,7 +128,7 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
         {
             // Timeout, error report and every other failure end the walk the same way. Only the
             // log entry differs.
-            if (r1 is GetBulk3Result.Timeout)
+            if (r1 is GetBulkV3Result.Timeout)
             {
                 logger.LogDebug("End BulkWalk (timedout) {endpoint} {startoid} found {total}", "BulkWalkV3", 166, Ep, startOid, total);
                 if (context.ClearResultOnError)
@@ -136,7 +136,7 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
                 return new WalkResultAndError(VariableFactory.Create(all));
             }
 
-            if (r1 is GetBulk3Result.ErrorReport)
+            if (r1 is GetBulkV3Result.ErrorReport)
             {
                 logger.LogDebug("End BulkWalk (timedout) {endpoint} {startoid} found {total}", "BulkWalkV3", 204, Ep, startOid, total);
                 if (context.ClearResultOnError)
@@ -182,10 +182,10 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
 
             seed = response[^1];
             var r = await BulkHasNextV3(context, seed, currentReport, ct).ConfigureAwait(false);
-            if (r is GetBulk3Result.Value v3 && !v3.Variables.Any())
+            if (r is GetBulkV3Result.Value v3 && !v3.Variables.Any())
                 r = null;
 
-            if (r is GetBulk3Result.Value v2)
+            if (r is GetBulkV3Result.Value v2)
             {
                 response = v2.Variables;
                 currentReport = v2.ReportMessage;
@@ -220,13 +220,13 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
     /// Sends a single bulk request with no retry. A null reply counts as a timeout. A nonzero error
     /// status becomes an Error result, and any partial variables in that reply are dropped.
     /// </summary>
-    private async Task<GetBulk2Result> BulkHasNextV2Once(BulkWalkV2Context context, Variable seed, CancellationToken ct)
+    private async Task<GetBulkV2Result> BulkHasNextV2Once(BulkWalkV2Context context, Variable seed, CancellationToken ct)
     {
         var r1 = await optimizedSocket.GetBulkV2(context.EndPointAndOptions, context.Community, seed, context.MaxRepetitions, ct).ConfigureAwait(false);
         if (r1 is null)
         {
             logger.LogDebug("Operation Timed out. Timeout:{timeout} ip:{ip} oid:{oid}", "BulkHasNextV2Once", 294, context.SendToOptions.Timeout, context.EndPoint, seed.Id!);
-            return new GetBulk2Result.Timeout();
+            return new GetBulkV2Result.Timeout();
         }
 
         var v = r1.Pdu();
@@ -236,10 +236,10 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
         if (x != ErrorCode.NoError)
         {
             logger.LogDebug("ErrorStatus: ip:{ip} oid:{oid} {error}", "BulkHasNextV2Once", 301, context.EndPoint, seed.Id!, x);
-            return new GetBulk2Result.Error(x);
+            return new GetBulkV2Result.Error(x);
         }
 
-        return new GetBulk2Result.Value(v.Variables);
+        return new GetBulkV2Result.Value(v.Variables);
     }
 
     /// <summary>
@@ -247,13 +247,13 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
     /// time-window report. Result kinds: Timeout, ErrorReport, ErrorNoVars, Error, or Value with
     /// the report to use next.
     /// </summary>
-    private async Task<GetBulk3Result> BulkHasNextV3Once(BulkWalkV3Context context, Variable seed, ISnmpMessage report, CancellationToken ct)
+    private async Task<GetBulkV3Result> BulkHasNextV3Once(BulkWalkV3Context context, Variable seed, ISnmpMessage report, CancellationToken ct)
     {
         var (r1, r4) = await optimizedSocket.GetBulkV3(context.EndPointAndOptions, seed, context.MaxRepetitions, context.SettingsV3, report, ct).ConfigureAwait(false);
         if (r1 is null)
         {
             logger.LogDebug("Operation Timed out. ip:{ip} oid:{oid}", "BulkHasNextV3Once", 338, context.EndPointAndOptions.EndPoint, seed.Id!);
-            return new GetBulk3Result.Timeout();
+            return new GetBulkV3Result.Timeout();
         }
 
         if (r1 is ReportMessage rm1)
@@ -264,7 +264,7 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
             if (r2.Variables.Count == 0)
             {
                 logger.LogDebug("Report has no vars: ip:{ip} oid:{oid}", "BulkHasNextV3Once", 345, context.EndPointAndOptions.EndPoint, seed.Id!);
-                return new GetBulk3Result.ErrorNoVars();
+                return new GetBulkV3Result.ErrorNoVars();
             }
 
             var r3 = r2.Variables[0].Id;
@@ -274,7 +274,7 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
             if (r3 != Messenger.NotInTimeWindow)
             {
                 logger.LogDebug("Report error: ip:{ip} oid:{oid} errorid:{errorid} errormsg:{errormsg} ", "BulkHasNextV3Once", 353, context.EndPointAndOptions.EndPoint, seed.Id!, r3, Messenger.GetErrorMessage(r3));
-                return new GetBulk3Result.ErrorReport(r3);
+                return new GetBulkV3Result.ErrorReport(r3);
             }
 
             //BulkRequest
@@ -282,12 +282,12 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
             if (r1 is null)
             {
                 logger.LogDebug("Operation Timed out. ip:{ip} oid:{oid}", "BulkHasNextV3Once", 379, context.EndPointAndOptions.EndPoint, seed.Id!);
-                return new GetBulk3Result.Timeout();
+                return new GetBulkV3Result.Timeout();
             }
             // The reply to the resent request is no walk data when it is another report; one
             // without variables ends below as ErrorNoVars.
             if (r1 is ReportMessage rm2 && rm2.Pdu().Variables.Count > 0)
-                return new GetBulk3Result.ErrorReport(rm2.Pdu().Variables[0].Id);
+                return new GetBulkV3Result.ErrorReport(rm2.Pdu().Variables[0].Id);
         }
 
         // The error status is checked on the first reply and on the reply to a resent request.
@@ -296,7 +296,7 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
         if (w != ErrorCode.NoError)
         {
             logger.LogDebug("ErrorCode: ip:{ip} oid:{oid} errorstatus:{errorstatus} errormsg:{errormsg} ", "BulkHasNextV3Once", 385, context.EndPointAndOptions.EndPoint, seed.Id!, v.ErrorStatus.ToErrorCode());
-            return new GetBulk3Result.Error(v.ErrorStatus.ToErrorCode());
+            return new GetBulkV3Result.Error(v.ErrorStatus.ToErrorCode());
         }
 
         IList<Variable> response = r1.Pdu().Variables;
@@ -306,15 +306,15 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
         if (response.Count == 0)
         {
             logger.LogDebug("Message has no vars: ip:{ip} oid:{oid}", "BulkHasNextV3Once", 395, context.EndPointAndOptions.EndPoint, seed.Id!);
-            return new GetBulk3Result.ErrorNoVars();
+            return new GetBulkV3Result.ErrorNoVars();
         }
 
         // The report returned with the reply becomes the report for the next request. This keeps
         // later bulk requests aligned with the agent's latest time window.
-        return new GetBulk3Result.Value(response, r4);
+        return new GetBulkV3Result.Value(response, r4);
     }
 
-    private async Task<GetBulk2Result> BulkHasNextV2(BulkWalkV2Context context, Variable seed, CancellationToken token)
+    private async Task<GetBulkV2Result> BulkHasNextV2(BulkWalkV2Context context, Variable seed, CancellationToken token)
     {
         var tryCount = context.WalkRetry.TryCount;
         var delay = context.WalkRetry.DelayOnRetry;
@@ -325,14 +325,14 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
             // Only timeouts are retried, and errors or values return at once. The loop always
             // makes one attempt first, so a TryCount of 0 or 1 means a single try. With TryCount 3
             // there are at most three attempts and two delays.
-            if (r is not GetBulk2Result.Timeout || tryCount <= 0)
+            if (r is not GetBulkV2Result.Timeout || tryCount <= 0)
                 return r;
             // Cancelling the token during the delay throws instead of returning a result.
             await Task.Delay(delay, token).ConfigureAwait(false);
         } while (true);
     }
 
-    private async Task<GetBulk3Result> BulkHasNextV3(BulkWalkV3Context context, Variable seed, ISnmpMessage report, CancellationToken token)
+    private async Task<GetBulkV3Result> BulkHasNextV3(BulkWalkV3Context context, Variable seed, ISnmpMessage report, CancellationToken token)
     {
         var tryCount = context.WalkRetry.TryCount;
         var delay = context.WalkRetry.DelayOnRetry;
@@ -341,7 +341,7 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
             var r = await BulkHasNextV3Once(context, seed, report, token);
             tryCount--;
             // Same retry rule as the V2 path. The report passed in is reused for every attempt.
-            if (r is not GetBulk3Result.Timeout || tryCount <= 0)
+            if (r is not GetBulkV3Result.Timeout || tryCount <= 0)
                 return r;
             await Task.Delay(delay, token).ConfigureAwait(false);
         } while (true);

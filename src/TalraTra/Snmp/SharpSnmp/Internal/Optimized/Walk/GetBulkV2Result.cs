@@ -4,13 +4,13 @@ using System.Collections.Generic;
 
 namespace TalraTra.Snmp.SharpSnmp.Internal.Optimized.Walk;
 
-record GetBulk2Result
+record GetBulkV2Result
 {
-    public record Timeout : GetBulk2Result;
-    public record EndOfWalk : GetBulk2Result;
-    public record Error(ErrorCode ErrorCode) : GetBulk2Result;
+    public record Timeout : GetBulkV2Result;
+    public record EndOfWalk : GetBulkV2Result;
+    public record Error(ErrorCode ErrorCode) : GetBulkV2Result;
     /// <summary>
     /// Record equality compares the Variables sequence by reference, not element by element.
     /// </summary>
-    public record Value(IEnumerable<Variable> Variables) : GetBulk2Result;
+    public record Value(IEnumerable<Variable> Variables) : GetBulkV2Result;
 };
