@@ -20,29 +20,29 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
     public SnmpWalkerByBulk(IOptimizedSocket optimizedSocket, ILogger<SnmpWalkerByBulk>? logger = null)
     {
         this.optimizedSocket = optimizedSocket;
-        this.logger = new SnmpLogger(logger ?? new NullLogger<SnmpWalkerByBulk>())!;
+        this.logger = new SnmpLogger(logger ?? new NullLogger<SnmpWalkerByBulk>());
     }
 
     public async Task<WalkResultAndError> BulkWalkV2(BulkWalkV2Context context, SnmpOid snmpOid, CancellationToken ct)
     {
         ObjectIdentifier startOid = new ObjectIdentifier(snmpOid.ToDottedString()!);
-        var Ep = context.EndPoint;
-        logger.LogTrace("Start BulkWalk {endpoint} {startoid}", "BulkWalkV2", 57, Ep, startOid);
+        var endPoint = context.EndPoint;
+        logger.LogTrace("Start BulkWalk {endpoint} {startoid}", "BulkWalkV2", 57, endPoint, startOid);
         List<Variable> all = new List<Variable>();
         Variable seed = new Variable(startOid, null);
 
         List<Variable> response;
-        var r1 = await BulkHasNextV2(context, seed, ct).ConfigureAwait(false);
+        var firstResult = await BulkHasNextV2(context, seed, ct).ConfigureAwait(false);
         // A reply with no variables is treated the same as a failed request. The walk then ends
         // through the error path, so ClearResultOnError applies.
-        if (r1 is GetBulkV2Result.Value firstValue && !firstValue.Variables.Any())
-            r1 = null;
+        if (firstResult is GetBulkV2Result.Value firstValue && !firstValue.Variables.Any())
+            firstResult = null;
 
-        if (r1 is GetBulkV2Result.Value v1)
-            response = v1.Variables.ToList();
+        if (firstResult is GetBulkV2Result.Value firstBatch)
+            response = firstBatch.Variables.ToList();
         else
         {
-            logger.LogTrace("Error on first oid {endpoint}", "BulkWalkV2", 79, Ep);
+            logger.LogTrace("Error on first oid {endpoint}", "BulkWalkV2", 79, endPoint);
             if (context.ClearResultOnError)
                 all.Clear();
             return new WalkResultAndError(VariableFactory.Create(all));
@@ -63,18 +63,18 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
                 // are already added and kept, and later ones are ignored.
                 if (v.Data.TypeCode == SnmpType.EndOfMibView)
                 {
-                    logger.LogTrace("Found EndOfMibView {endpoint}", "BulkWalkV2", 95, Ep);
+                    logger.LogTrace("Found EndOfMibView {endpoint}", "BulkWalkV2", 95, endPoint);
                     return new WalkResultAndError(VariableFactory.Create(all));
                 }
                 else if (context.WalkMode == Lextm.SharpSnmpLib.Messaging.WalkMode.WithinSubtree && !oid.StartsWith(subTreeMask, StringComparison.Ordinal))
                 {
-                    logger.LogTrace("Out if sub tree {endpoint} {oid} {subtree}", "BulkWalkV2", 101, Ep, seed.Id!, subTreeMask);
+                    logger.LogTrace("Out if sub tree {endpoint} {oid} {subtree}", "BulkWalkV2", 101, endPoint, seed.Id!, subTreeMask);
                     return new WalkResultAndError(VariableFactory.Create(all));
                 }
                 else
                 {
                     all.Add(v);
-                    logger.LogTrace("Found next {endpoint} {index} {oid}", "BulkWalkV2", 107, Ep, i, v.Id!);
+                    logger.LogTrace("Found next {endpoint} {index} {oid}", "BulkWalkV2", 107, endPoint, i, v.Id!);
                     i++;
                 }
             }
@@ -82,13 +82,13 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
             // The next request continues after the last variable of this batch. The batch is never
             // empty here, because empty replies were turned into failures above.
             seed = response[^1];
-            logger.LogTrace("Query next bulk {endpoint} {oid}", "BulkWalkV2", 112, Ep, seed.Id!);
-            var r = await BulkHasNextV2(context, seed, ct).ConfigureAwait(false);
-            if (r is GetBulkV2Result.Value v2 && !v2.Variables.Any())
-                r = null;
+            logger.LogTrace("Query next bulk {endpoint} {oid}", "BulkWalkV2", 112, endPoint, seed.Id!);
+            var nextResult = await BulkHasNextV2(context, seed, ct).ConfigureAwait(false);
+            if (nextResult is GetBulkV2Result.Value nextValue && !nextValue.Variables.Any())
+                nextResult = null;
 
-            if (r is GetBulkV2Result.Value v2_1)
-                response = v2_1.Variables.ToList();
+            if (nextResult is GetBulkV2Result.Value nextBatch)
+                response = nextBatch.Variables.ToList();
             else
                 break;
         }
@@ -104,8 +104,8 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
     private async Task<WalkResultAndError> BulkWalkV3(BulkWalkV3Context context, SnmpOid snmpOid, ISnmpMessage report, CancellationToken ct)
     {
         ObjectIdentifier startOid = new ObjectIdentifier(snmpOid.ToDottedString()!);
-        var Ep = context.EndPointAndOptions.EndPoint;
-        logger.LogTrace("Start BulkWalk {endpoint} {startoid}", "BulkWalkV3", 141, Ep, startOid);
+        var endPoint = context.EndPointAndOptions.EndPoint;
+        logger.LogTrace("Start BulkWalk {endpoint} {startoid}", "BulkWalkV3", 141, endPoint, startOid);
         int total = 0;
         List<Variable> all = new List<Variable>();
         Variable seed = new Variable(startOid, null);
@@ -113,38 +113,38 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
         IList<Variable> response;
         ISnmpMessage currentReport = report;
 
-        var r1 = await BulkHasNextV3(context, seed, currentReport, ct).ConfigureAwait(false);
-        if (r1 is GetBulkV3Result.Value firstValue && !firstValue.Variables.Any())
-            r1 = null;
+        var firstResult = await BulkHasNextV3(context, seed, currentReport, ct).ConfigureAwait(false);
+        if (firstResult is GetBulkV3Result.Value firstValue && !firstValue.Variables.Any())
+            firstResult = null;
 
-        if (r1 is GetBulkV3Result.Value v1)
+        if (firstResult is GetBulkV3Result.Value firstBatch)
         {
-            response = v1.Variables;
+            response = firstBatch.Variables;
             // From here on each request uses the report from the previous reply, not the initial
             // discovery report.
-            currentReport = v1.ReportMessage;
+            currentReport = firstBatch.ReportMessage;
         }
         else
         {
             // Timeout, error report and every other failure end the walk the same way. Only the
             // log entry differs.
-            if (r1 is GetBulkV3Result.Timeout)
+            if (firstResult is GetBulkV3Result.Timeout)
             {
-                logger.LogDebug("End BulkWalk (timedout) {endpoint} {startoid} found {total}", "BulkWalkV3", 166, Ep, startOid, total);
+                logger.LogDebug("End BulkWalk (timedout) {endpoint} {startoid} found {total}", "BulkWalkV3", 166, endPoint, startOid, total);
                 if (context.ClearResultOnError)
                     all.Clear();
                 return new WalkResultAndError(VariableFactory.Create(all));
             }
 
-            if (r1 is GetBulkV3Result.ErrorReport)
+            if (firstResult is GetBulkV3Result.ErrorReport)
             {
-                logger.LogDebug("End BulkWalk (timedout) {endpoint} {startoid} found {total}", "BulkWalkV3", 204, Ep, startOid, total);
+                logger.LogDebug("End BulkWalk (timedout) {endpoint} {startoid} found {total}", "BulkWalkV3", 204, endPoint, startOid, total);
                 if (context.ClearResultOnError)
                     all.Clear();
                 return new WalkResultAndError(VariableFactory.Create(all));
             }
 
-            logger.LogDebug("End BulkWalk (timedout) {endpoint} {startoid} found {total}", "BulkWalkV3", 211, Ep, startOid, total);
+            logger.LogDebug("End BulkWalk (timedout) {endpoint} {startoid} found {total}", "BulkWalkV3", 211, endPoint, startOid, total);
             if (context.ClearResultOnError)
                 all.Clear();
             return new WalkResultAndError(VariableFactory.Create(all));
@@ -155,7 +155,7 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
 
         while (true)
         {
-            logger.LogDebug("Found next {endpoint} {max} oids", "BulkWalkV3", 219, Ep, response.Count);
+            logger.LogDebug("Found next {endpoint} {max} oids", "BulkWalkV3", 219, endPoint, response.Count);
             var i = 0;
             foreach (var v in response)
             {
@@ -163,38 +163,38 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
 
                 if (v.Data.TypeCode == SnmpType.EndOfMibView)
                 {
-                    logger.LogDebug("End BulkWalk (EndOfMibView) {endpoint} {startoid} found {total}", "BulkWalkV3", 226, Ep, startOid, total);
+                    logger.LogDebug("End BulkWalk (EndOfMibView) {endpoint} {startoid} found {total}", "BulkWalkV3", 226, endPoint, startOid, total);
                     return new WalkResultAndError(VariableFactory.Create(all));
                 }
                 else if (context.WalkMode == Lextm.SharpSnmpLib.Messaging.WalkMode.WithinSubtree && !oid.StartsWith(subTreeMask, StringComparison.Ordinal))
                 {
-                    logger.LogDebug("End BulkWalk (SubTree) {endpoint} {startoid} found {total}", "BulkWalkV3", 232, Ep, startOid, total);
+                    logger.LogDebug("End BulkWalk (SubTree) {endpoint} {startoid} found {total}", "BulkWalkV3", 232, endPoint, startOid, total);
                     return new WalkResultAndError(VariableFactory.Create(all));
                 }
                 else
                 {
                     all.Add(v);
                     total++;
-                    logger.LogTrace("Found next {endpoint} {index} {oid}", "BulkWalkV3", 238, Ep, i, v.Id!);
+                    logger.LogTrace("Found next {endpoint} {index} {oid}", "BulkWalkV3", 238, endPoint, i, v.Id!);
                     i++;
                 }
             }
 
             seed = response[^1];
-            var r = await BulkHasNextV3(context, seed, currentReport, ct).ConfigureAwait(false);
-            if (r is GetBulkV3Result.Value v3 && !v3.Variables.Any())
-                r = null;
+            var nextResult = await BulkHasNextV3(context, seed, currentReport, ct).ConfigureAwait(false);
+            if (nextResult is GetBulkV3Result.Value nextValue && !nextValue.Variables.Any())
+                nextResult = null;
 
-            if (r is GetBulkV3Result.Value v2)
+            if (nextResult is GetBulkV3Result.Value nextBatch)
             {
-                response = v2.Variables;
-                currentReport = v2.ReportMessage;
+                response = nextBatch.Variables;
+                currentReport = nextBatch.ReportMessage;
             }
             else
                 break;
         }
 
-        logger.LogDebug("End BulkWalk (timedout) {endpoint} {startoid} found {total}", "BulkWalkV3", 259, Ep, startOid, total);
+        logger.LogDebug("End BulkWalk (timedout) {endpoint} {startoid} found {total}", "BulkWalkV3", 259, endPoint, startOid, total);
         if (context.ClearResultOnError)
             all.Clear();
         return new WalkResultAndError(VariableFactory.Create(all));
@@ -204,14 +204,14 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
     {
         // A V3 walk needs a discovery report from the agent first. Without one nothing is
         // requested and an empty result carries Create_No_Report.
-        var r2 = await optimizedSocket.GetReport(context.EndPointAndOptions, SnmpType.GetBulkRequestPdu, ct);
-        if (r2 is null)
+        var reportEnvelope = await optimizedSocket.GetReport(context.EndPointAndOptions, SnmpType.GetBulkRequestPdu, ct);
+        if (reportEnvelope is null)
         {
             logger.LogDebug("No initial reportEnvelop in WalkV3 GetReport", "BulkWalkV3", 275);
             return new WalkResultAndError(Array.Empty<IVariable>(), TalraTra.Snmp.Definition.OperationResult.FailErrorMessage.Create_No_Report);
         }
 
-        var report = r2.ReportMessage;
+        var report = reportEnvelope.ReportMessage;
         return await this.BulkWalkV3(context, snmpOid, report, ct);
     }
 
@@ -222,24 +222,24 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
     /// </summary>
     private async Task<GetBulkV2Result> BulkHasNextV2Once(BulkWalkV2Context context, Variable seed, CancellationToken ct)
     {
-        var r1 = await optimizedSocket.GetBulkV2(context.EndPointAndOptions, context.Community, seed, context.MaxRepetitions, ct).ConfigureAwait(false);
-        if (r1 is null)
+        var reply = await optimizedSocket.GetBulkV2(context.EndPointAndOptions, context.Community, seed, context.MaxRepetitions, ct).ConfigureAwait(false);
+        if (reply is null)
         {
             logger.LogDebug("Operation Timed out. Timeout:{timeout} ip:{ip} oid:{oid}", "BulkHasNextV2Once", 294, context.SendToOptions.Timeout, context.EndPoint, seed.Id!);
             return new GetBulkV2Result.Timeout();
         }
 
-        var v = r1.Pdu();
+        var pdu = reply.Pdu();
 #pragma warning disable CS0618 // Type or member is obsolete
-        var x = v.ErrorStatus.ToErrorCode();
+        var errorCode = pdu.ErrorStatus.ToErrorCode();
 #pragma warning restore CS0618 // Type or member is obsolete
-        if (x != ErrorCode.NoError)
+        if (errorCode != ErrorCode.NoError)
         {
-            logger.LogDebug("ErrorStatus: ip:{ip} oid:{oid} {error}", "BulkHasNextV2Once", 301, context.EndPoint, seed.Id!, x);
-            return new GetBulkV2Result.Error(x);
+            logger.LogDebug("ErrorStatus: ip:{ip} oid:{oid} {error}", "BulkHasNextV2Once", 301, context.EndPoint, seed.Id!, errorCode);
+            return new GetBulkV2Result.Error(errorCode);
         }
 
-        return new GetBulkV2Result.Value(v.Variables);
+        return new GetBulkV2Result.Value(pdu.Variables);
     }
 
     /// <summary>
@@ -249,57 +249,57 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
     /// </summary>
     private async Task<GetBulkV3Result> BulkHasNextV3Once(BulkWalkV3Context context, Variable seed, ISnmpMessage report, CancellationToken ct)
     {
-        var (r1, r4) = await optimizedSocket.GetBulkV3(context.EndPointAndOptions, seed, context.MaxRepetitions, context.SettingsV3, report, ct).ConfigureAwait(false);
-        if (r1 is null)
+        var (reply, nextReport) = await optimizedSocket.GetBulkV3(context.EndPointAndOptions, seed, context.MaxRepetitions, context.SettingsV3, report, ct).ConfigureAwait(false);
+        if (reply is null)
         {
             logger.LogDebug("Operation Timed out. ip:{ip} oid:{oid}", "BulkHasNextV3Once", 338, context.EndPointAndOptions.EndPoint, seed.Id!);
             return new GetBulkV3Result.Timeout();
         }
 
-        if (r1 is ReportMessage rm1)
+        if (reply is ReportMessage reportMessage)
         {
-            var r2 = rm1.Pdu();
+            var reportPdu = reportMessage.Pdu();
             // A report without variables cannot be classified, so it is treated like an empty
             // reply.
-            if (r2.Variables.Count == 0)
+            if (reportPdu.Variables.Count == 0)
             {
                 logger.LogDebug("Report has no vars: ip:{ip} oid:{oid}", "BulkHasNextV3Once", 345, context.EndPointAndOptions.EndPoint, seed.Id!);
                 return new GetBulkV3Result.ErrorNoVars();
             }
 
-            var r3 = r2.Variables[0].Id;
+            var reportError = reportPdu.Variables[0].Id;
             // Only a NotInTimeWindow report is answered. The request is resent once, passing this
             // report so it carries the agent's current time values. Any other report ends the walk
             // as an error.
-            if (r3 != Messenger.NotInTimeWindow)
+            if (reportError != Messenger.NotInTimeWindow)
             {
-                logger.LogDebug("Report error: ip:{ip} oid:{oid} errorid:{errorid} errormsg:{errormsg} ", "BulkHasNextV3Once", 353, context.EndPointAndOptions.EndPoint, seed.Id!, r3, Messenger.GetErrorMessage(r3));
-                return new GetBulkV3Result.ErrorReport(r3);
+                logger.LogDebug("Report error: ip:{ip} oid:{oid} errorid:{errorid} errormsg:{errormsg} ", "BulkHasNextV3Once", 353, context.EndPointAndOptions.EndPoint, seed.Id!, reportError, Messenger.GetErrorMessage(reportError));
+                return new GetBulkV3Result.ErrorReport(reportError);
             }
 
             //BulkRequest
-            (r1, r4) = await optimizedSocket.GetBulkV3(context.EndPointAndOptions, seed, context.MaxRepetitions, context.SettingsV3, rm1, ct).ConfigureAwait(false);
-            if (r1 is null)
+            (reply, nextReport) = await optimizedSocket.GetBulkV3(context.EndPointAndOptions, seed, context.MaxRepetitions, context.SettingsV3, reportMessage, ct).ConfigureAwait(false);
+            if (reply is null)
             {
                 logger.LogDebug("Operation Timed out. ip:{ip} oid:{oid}", "BulkHasNextV3Once", 379, context.EndPointAndOptions.EndPoint, seed.Id!);
                 return new GetBulkV3Result.Timeout();
             }
             // The reply to the resent request is no walk data when it is another report; one
             // without variables ends below as ErrorNoVars.
-            if (r1 is ReportMessage rm2 && rm2.Pdu().Variables.Count > 0)
-                return new GetBulkV3Result.ErrorReport(rm2.Pdu().Variables[0].Id);
+            if (reply is ReportMessage secondReport && secondReport.Pdu().Variables.Count > 0)
+                return new GetBulkV3Result.ErrorReport(secondReport.Pdu().Variables[0].Id);
         }
 
         // The error status is checked on the first reply and on the reply to a resent request.
-        var v = r1.Pdu();
-        var w = v.ErrorStatus.ToErrorCode();
-        if (w != ErrorCode.NoError)
+        var pdu = reply.Pdu();
+        var errorCode = pdu.ErrorStatus.ToErrorCode();
+        if (errorCode != ErrorCode.NoError)
         {
-            logger.LogDebug("ErrorCode: ip:{ip} oid:{oid} errorstatus:{errorstatus} errormsg:{errormsg} ", "BulkHasNextV3Once", 385, context.EndPointAndOptions.EndPoint, seed.Id!, v.ErrorStatus.ToErrorCode());
-            return new GetBulkV3Result.Error(v.ErrorStatus.ToErrorCode());
+            logger.LogDebug("ErrorCode: ip:{ip} oid:{oid} errorstatus:{errorstatus} errormsg:{errormsg} ", "BulkHasNextV3Once", 385, context.EndPointAndOptions.EndPoint, seed.Id!, pdu.ErrorStatus.ToErrorCode());
+            return new GetBulkV3Result.Error(pdu.ErrorStatus.ToErrorCode());
         }
 
-        IList<Variable> response = r1.Pdu().Variables;
+        IList<Variable> response = reply.Pdu().Variables;
 
         // An empty variable list is reported as ErrorNoVars. The walker treats it like any other
         // failure.
@@ -311,7 +311,7 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
 
         // The report returned with the reply becomes the report for the next request. This keeps
         // later bulk requests aligned with the agent's latest time window.
-        return new GetBulkV3Result.Value(response, r4);
+        return new GetBulkV3Result.Value(response, nextReport);
     }
 
     private async Task<GetBulkV2Result> BulkHasNextV2(BulkWalkV2Context context, Variable seed, CancellationToken token)
