@@ -38,7 +38,7 @@ internal class SnmpPacketsStatistics : ISnmpPacketsStatistics, ISnmpPacketsStati
 
         private class LatencyBucket
             {
-            public TimeTicks_Values Min;
+            public TimeTicks_Values Max;
             public long Count;
             }
         private readonly List<LatencyBucket> buckets;
@@ -46,7 +46,7 @@ internal class SnmpPacketsStatistics : ISnmpPacketsStatistics, ISnmpPacketsStati
         public LatencyStatistics(List<int> intervals, string header)
             {
             // Each interval becomes one bucket, and its value acts as an inclusive upper bound.
-            this.buckets = intervals.Select(p => new LatencyBucket() { Min = p }).ToList();
+            this.buckets = intervals.Select(p => new LatencyBucket() { Max = p }).ToList();
             this.header = header;
             }
         public bool Any()
@@ -65,7 +65,7 @@ internal class SnmpPacketsStatistics : ISnmpPacketsStatistics, ISnmpPacketsStati
             for (var i = 0; i < buckets.Count; i++)
                 {
                 var thisBucket = buckets[i];
-                if (latency <= thisBucket.Min)
+                if (latency <= thisBucket.Max)
                     {
                     thisBucket.Count++;
                     // Returning here stops the wider buckets after this one from counting the same
@@ -82,7 +82,7 @@ internal class SnmpPacketsStatistics : ISnmpPacketsStatistics, ISnmpPacketsStati
             /// </summary>
             public List<string> LogStatistics(int indent)
                 {
-                List<string> lb = [header];
+                List<string> lines = [header];
                 void Next(Action<StringBuilder> action, bool print = true)
                     {
                     if (!print)
@@ -91,12 +91,12 @@ internal class SnmpPacketsStatistics : ISnmpPacketsStatistics, ISnmpPacketsStati
                         }
                     StringBuilder sb = new();
                     action(sb);
-                    lb.Add(sb.ToString());
+                    lines.Add(sb.ToString());
                     }
                     foreach (var bucket in buckets.Where(p => p.Count > 0))
                     {
                     void printNext(StringBuilder sb) => sb.Append(Tabs(indent))
-                        .Append($"Latency < {bucket.Min,4}:  ")
+                        .Append($"Latency < {bucket.Max,4}:  ")
                         .Append($"{bucket.Count,20} packets");
                     Next(printNext, print: true);
                     }
@@ -111,7 +111,7 @@ internal class SnmpPacketsStatistics : ISnmpPacketsStatistics, ISnmpPacketsStati
                 // This guard avoids dividing by zero when no latency was recorded.
                 Next(printAvg, print: totalDataPoint > 0);
 
-                return lb;
+                return lines;
                 }
         }
 
@@ -282,9 +282,9 @@ internal class SnmpPacketsStatistics : ISnmpPacketsStatistics, ISnmpPacketsStati
             }
         changed = false;
 
-        List<string> lb = [];
+        List<string> lines = [];
         const int indent = 1;
-        lb.Add("Statistics for Snmp Packets:");
+        lines.Add("Statistics for Snmp Packets:");
 
         void Next(Action<StringBuilder> action, bool print = true)
             {
@@ -294,7 +294,7 @@ internal class SnmpPacketsStatistics : ISnmpPacketsStatistics, ISnmpPacketsStati
                 }
             StringBuilder sb = new();
             action(sb);
-            lb.Add(sb.ToString());
+            lines.Add(sb.ToString());
             }
 
             void printTotalSend(StringBuilder sb) => sb.Append(Tabs(indent))
@@ -313,24 +313,24 @@ internal class SnmpPacketsStatistics : ISnmpPacketsStatistics, ISnmpPacketsStati
                 {
                 if (totalMessageSizeSend < 16L * M)
                     {
-                    void print4(StringBuilder sb) => sb.Append(Tabs(indent))
+                    void printKbytes(StringBuilder sb) => sb.Append(Tabs(indent))
                         .Append(TOTAL_SEND_SIZE)
                         .Append($"{totalMessageSizeSend / K,20} Kbytes");
-                    Next(print4, print: true);
+                    Next(printKbytes, print: true);
                     }
                 else if (totalMessageSizeSend < 16 * G)
                     {
-                    void print5(StringBuilder sb) => sb.Append(Tabs(indent))
+                    void printMbytes(StringBuilder sb) => sb.Append(Tabs(indent))
                         .Append(TOTAL_SEND_SIZE)
                         .Append($"{totalMessageSizeSend / M,20} Mbytes");
-                    Next(print5, print: true);
+                    Next(printMbytes, print: true);
                     }
                 else
                     {
-                    void print51(StringBuilder sb) => sb.Append(Tabs(indent))
+                    void printGbytes(StringBuilder sb) => sb.Append(Tabs(indent))
                         .Append(TOTAL_SEND_SIZE)
                         .Append($"{totalMessageSizeSend / G,20} Gbytes");
-                    Next(print51, print: true);
+                    Next(printGbytes, print: true);
                     }
                 }
 
@@ -365,24 +365,24 @@ internal class SnmpPacketsStatistics : ISnmpPacketsStatistics, ISnmpPacketsStati
                 {
                 if (totalMessageSizeReceived < 16L * M)
                     {
-                    void print4(StringBuilder sb) => sb.Append(Tabs(indent))
+                    void printKbytes(StringBuilder sb) => sb.Append(Tabs(indent))
                         .Append(OK_SIZE________)
                         .Append($"{totalMessageSizeReceived / K,20} Kbytes");
-                    Next(print4, print: true);
+                    Next(printKbytes, print: true);
                     }
                 else if (totalMessageSizeReceived < 16 * G)
                     {
-                    void print5(StringBuilder sb) => sb.Append(Tabs(indent))
+                    void printMbytes(StringBuilder sb) => sb.Append(Tabs(indent))
                         .Append(OK_SIZE________)
                         .Append($"{totalMessageSizeReceived / M,20} Mbytes");
-                    Next(print5, print: true);
+                    Next(printMbytes, print: true);
                     }
                 else
                     {
-                    void print51(StringBuilder sb) => sb.Append(Tabs(indent))
+                    void printGbytes(StringBuilder sb) => sb.Append(Tabs(indent))
                         .Append(OK_SIZE________)
                         .Append($"{totalMessageSizeReceived / G,20} Gbytes");
-                    Next(print51, print: true);
+                    Next(printGbytes, print: true);
                     }
                 }
 
@@ -393,10 +393,10 @@ internal class SnmpPacketsStatistics : ISnmpPacketsStatistics, ISnmpPacketsStati
 
             // Share of sent packets that were answered. 950 ok out of 1000 sent prints 95.000 %.
             // Floating point keeps the fraction.
-            void printOk2(StringBuilder sb) => sb.Append(Tabs(indent))
+            void printOkPercent(StringBuilder sb) => sb.Append(Tabs(indent))
                 .Append(OK_____________)
                 .Append($"{(100.0 * ok / totalSend),20:f3} %");
-            Next(printOk2, print: totalSend > 0);
+            Next(printOkPercent, print: totalSend > 0);
 
             void printTimeout(StringBuilder sb) => sb.Append(Tabs(indent))
                 .Append(FAIL_TIMEOUT___)
@@ -405,50 +405,50 @@ internal class SnmpPacketsStatistics : ISnmpPacketsStatistics, ISnmpPacketsStati
 
             // All percentages are taken against totalSend, so they need not sum to 100 while
             // requests are still pending.
-            void printTimeout1(StringBuilder sb) => sb.Append(Tabs(indent))
+            void printTimeoutPercent(StringBuilder sb) => sb.Append(Tabs(indent))
                 .Append(FAIL_TIMEOUT___)
                 .Append($"{(100.0 * fail.timeout / totalSend),20:f3} %");
-            Next(printTimeout1, print: totalSend > 0);
+            Next(printTimeoutPercent, print: totalSend > 0);
 
             void printFailNoAddress(StringBuilder sb) => sb.Append(Tabs(indent))
                 .Append(FAIL_NO_ADDRESS)
                 .Append($"{fail.noAddress,20} packets ");
             Next(printFailNoAddress, print: true);
 
-            void printFailNoAddress1(StringBuilder sb) => sb.Append(Tabs(indent))
+            void printFailNoAddressPercent(StringBuilder sb) => sb.Append(Tabs(indent))
                 .Append(FAIL_NO_ADDRESS)
                 .Append($"{(100.0 * fail.noAddress / totalSend),20:f3} %");
-            Next(printFailNoAddress1, print: totalSend > 0);
+            Next(printFailNoAddressPercent, print: totalSend > 0);
 
-            void printFailNotMessage(StringBuilder sb) => sb.Append(Tabs(indent))
+            void printFailNoMsgId(StringBuilder sb) => sb.Append(Tabs(indent))
                 .Append(FAIL_NO_MSG_ID_)
                 .Append($"{fail.noMessageId,20} packets ");
-            Next(printFailNotMessage, print: true);
+            Next(printFailNoMsgId, print: true);
 
-            void printFailNotMessage1(StringBuilder sb) => sb.Append(Tabs(indent))
+            void printFailNoMsgIdPercent(StringBuilder sb) => sb.Append(Tabs(indent))
                 .Append(FAIL_NO_MSG_ID_)
                 .Append($"{(100.0 * fail.noMessageId / totalSend),20:f3} %");
-            Next(printFailNotMessage1, print: totalSend > 0);
+            Next(printFailNoMsgIdPercent, print: totalSend > 0);
         
         // Latency sections follow the counters, and empty histograms are left out.
         if(okLatencyStatistics.Any())
             {
-            lb.AddRange(okLatencyStatistics.LogStatistics(indent));
+            lines.AddRange(okLatencyStatistics.LogStatistics(indent));
             }
         if(okAfterTimeoutLatencyStatistics.Any())
             {
-            lb.AddRange(okAfterTimeoutLatencyStatistics.LogStatistics(indent));
+            lines.AddRange(okAfterTimeoutLatencyStatistics.LogStatistics(indent));
             }
         // Adds one detailed section per address seen while the option was on. Late replies add
         // addresses under the semaphore, so it is held while the sections are read.
         semaphoreSlim.Wait();
         foreach(var item in okAfterTimeoutLatencyStatisticsDetails)
             {
-            lb.AddRange(item.Value.LogStatistics(indent));
+            lines.AddRange(item.Value.LogStatistics(indent));
             }
         semaphoreSlim.Release();
 
-        return lb;
+        return lines;
         }
 
     /// <summary>
