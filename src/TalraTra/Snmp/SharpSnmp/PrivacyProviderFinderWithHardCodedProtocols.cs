@@ -32,8 +32,8 @@ namespace TalraTra.Snmp.SharpSnmp
         {
             // The authentication provider is resolved first because every privacy provider,
             // including the no-privacy default, is built around it.
-            var n = GetAuthenticationProviderByName(protocolSettings.AuthenticationProtocol, protocolSettings.AuthenticationPassword);
-            return GetPrivacyProviderByName(n, protocolSettings.PrivacyProtocol, protocolSettings.PrivacyPassword);
+            var auth = GetAuthenticationProviderByName(protocolSettings.AuthenticationProtocol, protocolSettings.AuthenticationPassword);
+            return GetPrivacyProviderByName(auth, protocolSettings.PrivacyProtocol, protocolSettings.PrivacyPassword);
         }
 
         public IPrivacyProvider GetPrivacyProviderByName(IAuthenticationProvider auth, string? privProtocol, string? privPwd)

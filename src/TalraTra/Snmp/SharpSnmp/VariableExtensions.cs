@@ -123,9 +123,9 @@ internal class VariableFactory
 	}
 
 
-	public static IEnumerable<IVariable> Create(IEnumerable<Variable> variable)
+	public static IEnumerable<IVariable> Create(IEnumerable<Variable> variables)
 	{
-		return variable.Select(v => new SharpSnmpVariable(v));
+		return variables.Select(v => new SharpSnmpVariable(v));
 	}
 
 	/// <summary>
@@ -154,8 +154,7 @@ internal sealed class VariableSharpSnmpFactory
 {
 	public static ISnmpVariable Create(Variable variable, Encoding encoding)
 	{
-		var bytes = variable.Data.ToBytes();
-		return SnmpVariableFactory.CreateFromBytes(Oid.Create(variable.Id.ToString()), bytes,
+		return SnmpVariableFactory.CreateFromBytes(Oid.Create(variable.Id.ToString()), variable.Data.ToBytes(),
 			encoding);
 	}
 

@@ -32,12 +32,12 @@ internal abstract class InternalService
         switch (parm.Common.ProtocolSettings)
         {
             case IProtocolSettingsV1V2 s:
-                var p = new GetParmV1V2(parm.Common.EndPointAndOptions, parm.Oid, s, parm.Common.Encoding);
-                return await InternalGetV1V2Async(p, ct);
+                var parmV1V2 = new GetParmV1V2(parm.Common.EndPointAndOptions, parm.Oid, s, parm.Common.Encoding);
+                return await InternalGetV1V2Async(parmV1V2, ct);
 
             case IProtocolSettingsV3 s:
-                var p3 = new GetParmV3(parm.Common.EndPointAndOptions, parm.Oid, s, parm.Common.Encoding);
-                return await InternalGetV3Async(p3, ct);
+                var parmV3 = new GetParmV3(parm.Common.EndPointAndOptions, parm.Oid, s, parm.Common.Encoding);
+                return await InternalGetV3Async(parmV3, ct);
             default:
                 return GetResult.Factory.Fail();
         }

@@ -145,12 +145,12 @@ internal sealed class InternalServiceOptimized : InternalService, ISnmpLibServic
 
         // An empty walk is reported as failure, so a subtree with no values and an unreachable
         // device look the same to the caller.
-        var groepedAresVariables = await snmpWalker.WalkV1V2(context, OidHelper.ToObjectIdentifier(parm.Oid), ct)
+        var variables = await snmpWalker.WalkV1V2(context, OidHelper.ToObjectIdentifier(parm.Oid), ct)
             .ConfigureAwait(false);
 
-        if (groepedAresVariables.Any())
+        if (variables.Any())
         {
-            return WalkResult.Factory.Ok(groepedAresVariables.ToInterface(parm.Common.Encoding));
+            return WalkResult.Factory.Ok(variables.ToInterface(parm.Common.Encoding));
         }
 
         return WalkResult.Factory.Fail();
@@ -158,7 +158,7 @@ internal sealed class InternalServiceOptimized : InternalService, ISnmpLibServic
 
     private async Task<IWalkResult> WalkV2Async(WalkParm parm, IProtocolSettingsV1V2 settingsV2, CancellationToken ct)
     {
-        IEnumerable<Variable> groepedAresVariables2;
+        IEnumerable<Variable> variables;
 
         // Bulk walking applies only to v2c here; v1 always walks with get-next requests.
         if (parm.WalkOptions.UseBulkWalk)
@@ -171,7 +171,7 @@ internal sealed class InternalServiceOptimized : InternalService, ISnmpLibServic
                 parm.Common.Encoding,
                 clearResultOnTimeout: parm.WalkOptions.ClearResultOnError);
 
-            groepedAresVariables2 = await snmpWalker.BulkWalkV2(context, OidHelper.ToObjectIdentifier(parm.Oid), ct)
+            variables = await snmpWalker.BulkWalkV2(context, OidHelper.ToObjectIdentifier(parm.Oid), ct)
                 .ConfigureAwait(false);
         }
         else
@@ -184,14 +184,14 @@ internal sealed class InternalServiceOptimized : InternalService, ISnmpLibServic
                 parm.Common.Encoding,
                 clearResultOnTimeout: parm.WalkOptions.ClearResultOnError);
 
-            groepedAresVariables2 = await snmpWalker
+            variables = await snmpWalker
                 .WalkV1V2(context, OidHelper.ToObjectIdentifier(parm.Oid), ct)
                 .ConfigureAwait(false);
         }
 
-        if (groepedAresVariables2.Any())
+        if (variables.Any())
         {
-            return WalkResult.Factory.Ok(groepedAresVariables2.ToInterface(parm.Common.Encoding));
+            return WalkResult.Factory.Ok(variables.ToInterface(parm.Common.Encoding));
         }
 
         return WalkResult.Factory.Fail();
@@ -218,13 +218,13 @@ internal sealed class InternalServiceOptimized : InternalService, ISnmpLibServic
             parm.Common.Encoding,
             clearResultOnTimeout: parm.WalkOptions.ClearResultOnError);
 
-        var groepedAresVariables = await
+        var variables = await
             snmpWalker.BulkWalkV3(context, OidHelper.ToObjectIdentifier(parm.Oid), report.ReportMessage, ct)
                 .ConfigureAwait(false);
 
-        if (groepedAresVariables.Any())
+        if (variables.Any())
         {
-            return WalkResult.Factory.Ok(groepedAresVariables.ToInterface(parm.Common.Encoding));
+            return WalkResult.Factory.Ok(variables.ToInterface(parm.Common.Encoding));
         }
 
         return WalkResult.Factory.Fail();

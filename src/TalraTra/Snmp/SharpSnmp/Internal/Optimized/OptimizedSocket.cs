@@ -100,24 +100,22 @@ namespace TalraTra.Snmp.SharpSnmp.Internal.Optimized
         /// </summary>
         public async ValueTask<ISnmpMessage?> GetV3(IOptimizedSocket.IGetParmV3 parm, CancellationToken ct)
         {
-            var snmpType = SnmpType.GetRequestPdu;
-            var p = sendAndReceiveParmFactory.GetReport(parm.EndPointAndOptions, snmpType);
-            var r = await SendAndReceiveMessage(p, ct) as ReportMessage;
+            var reportParm = sendAndReceiveParmFactory.GetReport(parm.EndPointAndOptions, SnmpType.GetRequestPdu);
+            var report = await SendAndReceiveMessage(reportParm, ct) as ReportMessage;
             // No reply, or a reply that is not a report, stops here; the real request is never
             // sent without discovery data.
-            if (r is null) return null;
-            var p1 = sendAndReceiveParmFactory.GetV3(parm, r);
-            return await SendAndReceiveMessage(p1, ct);
+            if (report is null) return null;
+            var requestParm = sendAndReceiveParmFactory.GetV3(parm, report);
+            return await SendAndReceiveMessage(requestParm, ct);
         }
 
         public async ValueTask<ISnmpMessage?> GetNextV3(IOptimizedSocket.IGetParmV3 parm, CancellationToken ct)
         {
-            var snmpType = SnmpType.GetNextRequestPdu;
-            var p = sendAndReceiveParmFactory.GetReport(parm.EndPointAndOptions, snmpType);
-            var r = await SendAndReceiveMessage(p, ct) as ReportMessage;
-            if (r is null) return null;
-            var p1 = sendAndReceiveParmFactory.GetNextV3(parm, r);
-            return await SendAndReceiveMessage(p1, ct);
+            var reportParm = sendAndReceiveParmFactory.GetReport(parm.EndPointAndOptions, SnmpType.GetNextRequestPdu);
+            var report = await SendAndReceiveMessage(reportParm, ct) as ReportMessage;
+            if (report is null) return null;
+            var requestParm = sendAndReceiveParmFactory.GetNextV3(parm, report);
+            return await SendAndReceiveMessage(requestParm, ct);
         }
 
         public ValueTask<ISnmpMessage?> GetNextV1V2(IEndPointAndOptions endPointAndOptions, OctetString community, Variable nextOid, VersionCode versionCode, CancellationToken ct)

@@ -71,14 +71,14 @@ namespace TalraTra.Snmp.SharpSnmp.Internal.Optimized
             // Only the Id is copied, so the request varbind carries no value even if nextOid came
             // from a response holding data.
             var list = new List<Variable> { new(nextOid.Id) };
-            var bcgRequest = new GetNextRequestMessage
+            var request = new GetNextRequestMessage
             (
                 Messenger.NextRequestId,
                 versionCode,
                 community,
                 list
             );
-            return new SendAndReceiveParm(endPointAndOptions, new SnmpMessage(bcgRequest), OptionsSelector.SnmpGet);
+            return new SendAndReceiveParm(endPointAndOptions, new SnmpMessage(request), OptionsSelector.SnmpGet);
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace TalraTra.Snmp.SharpSnmp.Internal.Optimized
             var list = new List<Variable> { new(nextOid.Id) };
             // Non-repeaters is 0, so the single OID is repeated up to maxRepetitions times in one
             // response.
-            var cbgRequest = new GetBulkRequestMessage
+            var request = new GetBulkRequestMessage
             (
                 Messenger.NextRequestId,
                 VersionCode.V2,
@@ -104,7 +104,7 @@ namespace TalraTra.Snmp.SharpSnmp.Internal.Optimized
                 maxRepetitions,
                 list
             );
-            return new SendAndReceiveParm(endPointAndOptions, new SnmpMessage(cbgRequest), OptionsSelector.SnmpBulk);
+            return new SendAndReceiveParm(endPointAndOptions, new SnmpMessage(request), OptionsSelector.SnmpBulk);
         }
 
         public SendAndReceiveParm GetBulkV3
@@ -122,7 +122,7 @@ namespace TalraTra.Snmp.SharpSnmp.Internal.Optimized
             var list = new List<Variable> { new(nextOid.Id) };
             // The V3 constructor takes the message ID and request ID separately, plus the maximum
             // message size and the report.
-            var cbgRequest = new GetBulkRequestMessage
+            var request = new GetBulkRequestMessage
             (
                 VersionCode.V3,
                 Messenger.NextMessageId,
@@ -136,7 +136,7 @@ namespace TalraTra.Snmp.SharpSnmp.Internal.Optimized
                 Messenger.MaxMessageSize,
                 report
             );
-            return new SendAndReceiveParm(endPointAndOptions, new SnmpMessage(cbgRequest), OptionsSelector.SnmpBulk);
+            return new SendAndReceiveParm(endPointAndOptions, new SnmpMessage(request), OptionsSelector.SnmpBulk);
         }
 
         /// <summary>

@@ -120,8 +120,7 @@ namespace TalraTra.Snmp.SharpSnmp.Internal.Optimized
 
             if (r is ResponseMessage)
             {
-                var r1 = (r as ResponseMessage)!;
-                return messageToResultConverter.ToGetResult(r1, parm.Oid, parm.Encoding);
+                return messageToResultConverter.ToGetResult(r, parm.Oid, parm.Encoding);
             }
 
             // Replies that are neither reports nor responses are still handed to the converter.

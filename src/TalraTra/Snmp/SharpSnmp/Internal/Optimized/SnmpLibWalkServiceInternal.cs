@@ -141,19 +141,19 @@ namespace TalraTra.Snmp.SharpSnmp.Internal.Optimized
         /// </summary>
         private async Task<IWalkResult> WalkV3ByNextAsync(WalkParm parm, IProtocolSettingsV3 settingsV3, CancellationToken ct)
         {
-            IList<ISnmpVariable> variable = new List<ISnmpVariable>();
+            IList<ISnmpVariable> variables = new List<ISnmpVariable>();
             string startOid = parm.Oid.ToString();
             SnmpOid oid = parm.Oid;
             while (true)
             {
-                IOptimizedSocket.GetParmV3 parm1 = new(parm.Common.EndPointAndOptions, oid, settingsV3, parm.Common.Encoding);
-                Lextm.SharpSnmpLib.Messaging.ISnmpMessage? message = await optimizedSocket.GetNextV3(parm1, ct).ConfigureAwait(false);
+                IOptimizedSocket.GetParmV3 nextParm = new(parm.Common.EndPointAndOptions, oid, settingsV3, parm.Common.Encoding);
+                Lextm.SharpSnmpLib.Messaging.ISnmpMessage? message = await optimizedSocket.GetNextV3(nextParm, ct).ConfigureAwait(false);
                 // Checked before conversion, so the end-of-view marker is never added as a
                 // variable.
                 if (message?.Pdu().Variables.FirstOrDefault()?.Data.TypeCode is Lextm.SharpSnmpLib.SnmpType.EndOfMibView)
                 {
-                    if (variable.Any())
-                        return WalkResult.Factory.Ok(variable, null);
+                    if (variables.Any())
+                        return WalkResult.Factory.Ok(variables, null);
                     else return WalkResult.Factory.Fail(null);
                 }
 
@@ -163,8 +163,8 @@ namespace TalraTra.Snmp.SharpSnmp.Internal.Optimized
                 if (result is null)
                 {
                     logger.LogDebug("No initial reportEnvelop in WalkV3ByNextAsync GetNextV3");
-                    if (variable.Any())
-                        return WalkResult.Factory.Ok(variable, null);
+                    if (variables.Any())
+                        return WalkResult.Factory.Ok(variables, null);
                     else return WalkResult.Factory.Fail(null);
                 }
 
@@ -172,12 +172,12 @@ namespace TalraTra.Snmp.SharpSnmp.Internal.Optimized
                 // and never returns the start OID itself. Ordinal comparison avoids culture rules.
                 if (!result.ToDottedString().StartsWith(startOid + ".", StringComparison.Ordinal))
                 {
-                    if (variable.Any())
-                        return WalkResult.Factory.Ok(variable, null);
+                    if (variables.Any())
+                        return WalkResult.Factory.Ok(variables, null);
                     else return WalkResult.Factory.Fail(null);
                 }
 
-                variable.Add(result);
+                variables.Add(result);
                 // The next request continues from the OID just received.
                 oid = SnmpOid.Factory.Create(result.ToDottedString());
             }

@@ -61,7 +61,7 @@ internal class MessageParser : IMessageParser
         SecurityParameters parameters;
         IPrivacyProvider privacy;
         Scope scope;
-        ISnmpData data2;
+        ISnmpData scopeData;
         if (seq.Length == 3)
         {
             header = Header.Empty;
@@ -82,19 +82,18 @@ internal class MessageParser : IMessageParser
             logger.LogTrace("parameters.EngineBoots = {EngineBoots}", parameters.EngineBoots);
             logger.LogTrace("parameters.EngineTime = {EngineTime}", parameters.EngineTime);
             logger.LogTrace("parameters.UserName = {UserName}", parameters.UserName.ToString());
-            var temp = FindPrivacyProvider(registry, parameters.UserName);
+            var userPrivacy = FindPrivacyProvider(registry, parameters.UserName);
             // An unknown user produces a MalformedMessage rather than an exception.
-            if (temp == null)
+            if (userPrivacy == null)
             {
                 logger.LogError("Unable to find user {username} in {registry}", parameters.UserName,
                     registry.ToDebugString());
-                var malform = new MalformedMessage(header.MessageId, parameters.UserName, seq[3]);
-                return malform;
+                return new MalformedMessage(header.MessageId, parameters.UserName, seq[3]);
             }
 
-            privacy = temp;
-            data2 = seq[3];
-            switch (data2.TypeCode)
+            privacy = userPrivacy;
+            scopeData = seq[3];
+            switch (scopeData.TypeCode)
             {
                 // An OctetString here is an encrypted scoped PDU and must be decrypted with the
                 // user's privacy provider. A Sequence is plaintext.
@@ -109,20 +108,19 @@ internal class MessageParser : IMessageParser
                     catch (DecryptionException)
                     {
                         // A decryption failure also yields a MalformedMessage, not an exception.
-                        var malform = new MalformedMessage(header.MessageId, parameters.UserName, seq[3]);
-                        return malform;
+                        return new MalformedMessage(header.MessageId, parameters.UserName, seq[3]);
                     }
 
                     break;
                 case SnmpType.Sequence:
                     logger.LogTrace("V3 not encrypted");
 
-                    scope = new Scope((Sequence)data2);
+                    scope = new Scope((Sequence)scopeData);
                     logger.LogTrace("scope.ContextEngineId = {ContextEngineId}", scope.ContextEngineId?.ToHexString());
                     logger.LogTrace("scope.ContextName = {ContextName}", scope.ContextName?.ToString());
                     break;
                 default:
-                    throw new SnmpException("invalid v3 packets scoped data: " + data2.TypeCode);
+                    throw new SnmpException("invalid v3 packets scoped data: " + scopeData.TypeCode);
             }
 
             // A failed hash check does not reject the message. It only sets IsInvalid, which the
@@ -179,10 +177,10 @@ internal class MessageParser : IMessageParser
         // until the buffer ends. A truncated trailing message throws and fails the whole buffer.
         using (Stream stream = new MemoryStream(buffer, index, length, true))
         {
-            int t;
-            while ((t = stream.ReadByte()) != -1)
+            int first;
+            while ((first = stream.ReadByte()) != -1)
             {
-                messages.Add(ParseMessage(t, stream, registry));
+                messages.Add(ParseMessage(first, stream, registry));
             }
 
             return messages;
@@ -201,7 +199,7 @@ internal class MessageParser : IMessageParser
         }
         catch (Exception ex)
         {
-            logger.LogError(ex, $"Exception while ParseMessage");
+            logger.LogError(ex, "Exception while ParseMessage");
             return null;
         }
 

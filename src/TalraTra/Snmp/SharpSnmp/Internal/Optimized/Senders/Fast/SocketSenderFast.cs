@@ -27,14 +27,14 @@ internal sealed class SocketSenderFast : ISocketSender, IAsyncDisposable
     private IPendingRequestsForAllAgents allPendingRequest;
     private bool disposed;
 
-    public SocketSenderFast(IUdpSocketHandlersFactory socketForAddressFamilyFactory,
+    public SocketSenderFast(IUdpSocketHandlersFactory udpSocketHandlersFactory,
         IPendingRequestsForAllAgents.IFactory pendingRequestsFactory,
         IReplyInfoFactory replyInfoFactory,
         ISnmpPacketsStatistics snmpPacketsStatistics,
         IUdpChannels udpChannels,
         ILogger<SocketSenderFast> logger = null)
     {
-        udpRequestConsumer = socketForAddressFamilyFactory.Create();
+        udpRequestConsumer = udpSocketHandlersFactory.Create();
 
         this.replyInfoFactory = replyInfoFactory;
         this.snmpPacketsStatistics = snmpPacketsStatistics;
@@ -62,9 +62,7 @@ internal sealed class SocketSenderFast : ISocketSender, IAsyncDisposable
 
         // Completes when the reply loop matches a reply to this request or when the timeout loop
         // expires it.
-        var result = await addResult.Task.ConfigureAwait(false);
-
-        return result;
+        return await addResult.Task.ConfigureAwait(false);
     }
 
     private async Task HandleReceivedPacketsTask(CancellationToken ct)

@@ -48,14 +48,14 @@ namespace TalraTra.Snmp.SharpSnmp.Internal.Optimized.Senders.Fast.BufferSenders
 
         private IUdpSocketHandler Create(IUdpSocket udpSocket)
         {
-            var sendHandler = TryCreate(udpSocket);
-            if (sendHandler == null)
+            var handler = TryCreate(udpSocket);
+            if (handler == null)
             {
                 // Turns a failed handler creation into an exception, so callers of Create never
                 // receive null.
                 throw new Exception($"Unable to create socket for {udpSocket.AddressFamily}");
             }
-            return sendHandler;
+            return handler;
         }
 
         private IUdpSocketHandler Create(AddressFamily addressFamily)

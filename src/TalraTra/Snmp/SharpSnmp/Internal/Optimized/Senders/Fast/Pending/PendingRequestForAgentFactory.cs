@@ -21,18 +21,18 @@ internal class PendingRequestForAgentFactory(ITimeTicker timeTicker, ISnmpPacket
         // The deadline is the send tick plus the timeout in ms. A request sent at tick 5000 with a
         // 2000 ms timeout expires at 7000.
         TcsAndExpireInfo tcsAndExpireInfo = new(
-            messageId: messageId,
+            MessageId: messageId,
             Send: send,
             Expired: send + timeout.ValueAsMilliSeconds,
             Tcs: tcs
             );
 
-        IPendingRequestForAgent x = new PendingRequestForAgent(userRegistry, tcsAndExpireInfo);
+        IPendingRequestForAgent pendingRequest = new PendingRequestForAgent(userRegistry, tcsAndExpireInfo);
         if (snmpPacketsStatistics != null)
             {
-            x = new PendingRequestForAgentLogger(x, timeTicker, snmpPacketsStatistics, logger ?? NullLogger.Instance);
+            pendingRequest = new PendingRequestForAgentLogger(pendingRequest, timeTicker, snmpPacketsStatistics, logger ?? NullLogger.Instance);
             }
-        return x;
+        return pendingRequest;
         }
     /// <summary>
     /// Completes the request's task either with a parsed reply or with the timeout result.
@@ -40,13 +40,13 @@ internal class PendingRequestForAgentFactory(ITimeTicker timeTicker, ISnmpPacket
     private class PendingRequestForAgent(IUserRegistry userRegistry, TcsAndExpireInfo tcsAndExpireInfo) : IPendingRequestForAgent
         {
         public TimeTicks_Values Send { get; } = tcsAndExpireInfo.Send;
-        public MessageId_Values MessageId => tcsAndExpireInfo.messageId;
+        public MessageId_Values MessageId => tcsAndExpireInfo.MessageId;
         public Task<SendAndReceiveResult> TheTask => tcsAndExpireInfo.Tcs.Task;
         public bool Handle(IReplyInfo replyInfo)
             {
             // A null parse means the reply does not belong to this request. Returning false leaves
             // the task open.
-            var receive = replyInfo.Parse(userRegistry, tcsAndExpireInfo.messageId);
+            var receive = replyInfo.Parse(userRegistry, tcsAndExpireInfo.MessageId);
             if (receive == null)
                 {
                 return false;

@@ -13,17 +13,17 @@ namespace TalraTra.Snmp.SharpSnmp.Internal.Optimized.Senders.Fast.Pending;
 internal class PendingRequestsForAllAgents : IPendingRequestsForAllAgents
 {
     private readonly ITimeTicker timeTicker;
-    private readonly IPendingRequestForAgent.IFactory dataForAddressFactory;
+    private readonly IPendingRequestForAgent.IFactory pendingRequestForAgentFactory;
     private readonly ILogger<PendingRequestsForAllAgents> logger;
     private readonly SemaphoreSlim sync = new SemaphoreSlim(1, 1);
     private readonly Dictionary<SnmpAddress, IPendingRequestForAgent> dict = new Dictionary<SnmpAddress, IPendingRequestForAgent>();
 
     public PendingRequestsForAllAgents(ITimeTicker timeTicker,
-        IPendingRequestForAgent.IFactory dataForAddressFactory,
+        IPendingRequestForAgent.IFactory pendingRequestForAgentFactory,
         ILogger<PendingRequestsForAllAgents>? logger = null)
     {
         this.timeTicker = timeTicker;
-        this.dataForAddressFactory = dataForAddressFactory;
+        this.pendingRequestForAgentFactory = pendingRequestForAgentFactory;
         this.logger = logger ?? new NullLogger<PendingRequestsForAllAgents>();
     }
 
@@ -74,7 +74,7 @@ internal class PendingRequestsForAllAgents : IPendingRequestsForAllAgents
             }
             else
             {
-                var pendingRequestInfo = this.dataForAddressFactory.Create(parm.Timeout, parm.UserRegistry, parm.MessageId);
+                var pendingRequestInfo = this.pendingRequestForAgentFactory.Create(parm.Timeout, parm.UserRegistry, parm.MessageId);
                 this.dict.Add(address, pendingRequestInfo);
                 // The entry is registered before the request is handed back for sending, so an
                 // immediate reply already finds it.
@@ -163,21 +163,21 @@ internal class PendingRequestsForAllAgents : IPendingRequestsForAllAgents
     internal class Factory : IPendingRequestsForAllAgents.IFactory
     {
         private readonly ITimeTicker timeTicker;
-        private readonly IPendingRequestForAgent.IFactory dataForAddressFactory;
+        private readonly IPendingRequestForAgent.IFactory pendingRequestForAgentFactory;
         private readonly ILogger<PendingRequestsForAllAgents> logger;
 
         public Factory(ITimeTicker timeTicker,
-            IPendingRequestForAgent.IFactory dataForAddressFactory,
+            IPendingRequestForAgent.IFactory pendingRequestForAgentFactory,
             ILogger<PendingRequestsForAllAgents>? logger = null)
         {
             this.timeTicker = timeTicker;
-            this.dataForAddressFactory = dataForAddressFactory;
+            this.pendingRequestForAgentFactory = pendingRequestForAgentFactory;
             this.logger = logger ?? new NullLogger<PendingRequestsForAllAgents>();
         }
 
         public IPendingRequestsForAllAgents Create()
         {
-            return new PendingRequestsForAllAgents(this.timeTicker, this.dataForAddressFactory, this.logger);
+            return new PendingRequestsForAllAgents(this.timeTicker, this.pendingRequestForAgentFactory, this.logger);
         }
     }
 }

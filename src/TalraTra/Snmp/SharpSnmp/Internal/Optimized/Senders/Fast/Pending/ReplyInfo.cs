@@ -85,8 +85,7 @@ internal class ReplyInfo : IReplyInfo
         /// </summary>
         public IReplyInfo? TryCreate(UdpReply packet)
         {
-            var replyInfo = new ReplyInfo(packet.SnmpAddress, packet.Buffer, this.messageParser, this.replyInfoConfig, this.logger);
-            return replyInfo;
+            return new ReplyInfo(packet.SnmpAddress, packet.Buffer, this.messageParser, this.replyInfoConfig, this.logger);
         }
 
         public class ReplyInfoConfigDefault : IReplyInfoConfig

@@ -10,4 +10,4 @@ namespace TalraTra.Snmp.SharpSnmp.Internal.Optimized.Senders.Fast.Pending;
 /// One pending request: its message id, its send and expiry ticks, and the source of the task the
 /// caller awaits.
 /// </summary>
-internal record TcsAndExpireInfo(MessageId_Values messageId, TimeTicks_Values Send, TimeTicks_Values Expired, TaskCompletionSource<SendAndReceiveResult> Tcs);
+internal record TcsAndExpireInfo(MessageId_Values MessageId, TimeTicks_Values Send, TimeTicks_Values Expired, TaskCompletionSource<SendAndReceiveResult> Tcs);
