@@ -22,7 +22,7 @@ public class BerEncoder : IBerEncoder
         }
 
         var pad = negative ? (byte)0xff : (byte)0;
-        var execept = negative ? (byte)0x80 : (byte)0;
+        var expectedSignBit = negative ? (byte)0x80 : (byte)0;
 
         var bytes = new List<byte>(orig);
         // Redundant high bytes equal to the sign pad are dropped, keeping at least one byte, so 5
@@ -39,7 +39,7 @@ public class BerEncoder : IBerEncoder
 
         // If the kept top byte's high bit disagrees with the sign, one pad byte is put back so the
         // value isn't read with the wrong sign: 200 becomes 00 C8.
-        if ((bytes[^1] & 0x80) != execept)
+        if ((bytes[^1] & 0x80) != expectedSignBit)
         {
             bytes.Add(pad);
         }
@@ -62,11 +62,11 @@ public class BerEncoder : IBerEncoder
             return new byte[] { (byte)length };
         }
 
-        var reversedLenghtBytes = new byte[16];
+        var reversedLengthBytes = new byte[16];
         var i = 0;
         while(length > 0)
         {
-            reversedLenghtBytes[i++] = (byte)(length & 0xff);
+            reversedLengthBytes[i++] = (byte)(length & 0xff);
             length >>= 8;
         };
 
@@ -75,7 +75,7 @@ public class BerEncoder : IBerEncoder
         resultBytes[x++] = (byte)(0x80 | i);
         while(i > 0)
         {
-            var b = reversedLenghtBytes[--i];
+            var b = reversedLengthBytes[--i];
             resultBytes[x++] = (byte)(b & 0xff);
         }
 
@@ -112,8 +112,8 @@ public class BerEncoder : IBerEncoder
     {
         // A dotted IPv4 text must give at least four numbers each from 0 to 255, otherwise
         // byte.Parse or the indexing throws.
-        var dd = value.Split('.').Select(p => byte.Parse(p)).ToArray();
-        return new byte[] { (byte)SnmpDataType.IPAddress, 4, dd[0], dd[1], dd[2], dd[3] };
+        var octets = value.Split('.').Select(p => byte.Parse(p)).ToArray();
+        return new byte[] { (byte)SnmpDataType.IPAddress, 4, octets[0], octets[1], octets[2], octets[3] };
     }
 
     public ReadOnlySpan<byte> AsObjectIdentifier(string value)

@@ -25,8 +25,7 @@ internal class OctetString : IOctetString
             return null;
         }
 
-        IOctetString ret = new OctetString(snmpVariable);
-        return ret;
+        return new OctetString(snmpVariable);
     }
 
     public string ToHexString() => _SnmpVariable.ToHexString('-');

@@ -19,10 +19,10 @@ internal class OidComparer : IComparer<string>
             if (xValue != yValue)
             {
                 //数値が含まれているか？
-                if (int.TryParse(xValue, out var aint) &&
-                    int.TryParse(yValue, out var bint))
+                if (int.TryParse(xValue, out var xNumber) &&
+                    int.TryParse(yValue, out var yNumber))
                 {
-                    return aint.CompareTo(bint);
+                    return xNumber.CompareTo(yNumber);
                 }
                 else
                 {

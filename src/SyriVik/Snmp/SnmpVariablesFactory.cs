@@ -48,9 +48,9 @@ public static class SnmpVariablesFactory
         {
             List<ISnmpVariable> list = [];
 
-            foreach (var oid0 in oids)
+            foreach (var rawOid in oids)
             {
-                var oid = Sanitize( oid0 );
+                var oid = Sanitize( rawOid );
                 if (ContainsKey( oid ))
                     list.Add( Get( oid ) );
             }

@@ -36,13 +36,13 @@ public class BerTextEncoder_TimeTicks : IBerTextEncoder
         }
 
         // Without parentheses the format must be "D days, H:M:S:MS", e.g. "1 days, 2:03:04:500".
-        var splittedByComa = value.Split(',');
-        if (splittedByComa.Length != 2)
+        var splitByComma = value.Split(',');
+        if (splitByComma.Length != 2)
         {
             return IBerTextEncoder.ConvertResult.Error("Invalid format " + value + " comma must separate 2 items");
         }
         // Exactly one space between the day count and the word, so double spaces are rejected.
-        var firstSplitBySpace = splittedByComa[0].Trim().Split(' ');
+        var firstSplitBySpace = splitByComma[0].Trim().Split(' ');
         if (firstSplitBySpace.Length != 2)
         {
             return IBerTextEncoder.ConvertResult.Error("Invalid format " + value);
@@ -57,26 +57,26 @@ public class BerTextEncoder_TimeTicks : IBerTextEncoder
             return IBerTextEncoder.ConvertResult.Error("Invalid format " + value);
         }
 
-        var referenceSplitBySemiColon = splittedByComa[1].Trim().Split(':');
-        if (referenceSplitBySemiColon.Length != 4)
+        var timeSplitByColon = splitByComma[1].Trim().Split(':');
+        if (timeSplitByColon.Length != 4)
         {
             return IBerTextEncoder.ConvertResult.Error("Invalid format " + value);
         }
-        if (!int.TryParse(referenceSplitBySemiColon[0], out var hour))
+        if (!int.TryParse(timeSplitByColon[0], out var hour))
         {
-            return IBerTextEncoder.ConvertResult.Error("Invalid int format " + referenceSplitBySemiColon[0]);
+            return IBerTextEncoder.ConvertResult.Error("Invalid int format " + timeSplitByColon[0]);
         }
-        if (!int.TryParse(referenceSplitBySemiColon[1], out var minute))
+        if (!int.TryParse(timeSplitByColon[1], out var minute))
         {
-            return IBerTextEncoder.ConvertResult.Error("Invalid int format " + referenceSplitBySemiColon[1]);
+            return IBerTextEncoder.ConvertResult.Error("Invalid int format " + timeSplitByColon[1]);
         }
-        if (!int.TryParse(referenceSplitBySemiColon[2], out var seconde))
+        if (!int.TryParse(timeSplitByColon[2], out var second))
         {
-            return IBerTextEncoder.ConvertResult.Error("Invalid int format " + referenceSplitBySemiColon[2]);
+            return IBerTextEncoder.ConvertResult.Error("Invalid int format " + timeSplitByColon[2]);
         }
-        if (!int.TryParse(referenceSplitBySemiColon[3], out int milliseconds))
+        if (!int.TryParse(timeSplitByColon[3], out int milliseconds))
         {
-            return IBerTextEncoder.ConvertResult.Error("Invalid int format " + referenceSplitBySemiColon[3]);
+            return IBerTextEncoder.ConvertResult.Error("Invalid int format " + timeSplitByColon[3]);
         }
         if (hour < 0 || hour > 23)
         {
@@ -86,9 +86,9 @@ public class BerTextEncoder_TimeTicks : IBerTextEncoder
         {
             return IBerTextEncoder.ConvertResult.Error($"Invalid minutes {minute}");
         }
-        if (seconde < 0 || seconde > 59)
+        if (second < 0 || second > 59)
         {
-            return IBerTextEncoder.ConvertResult.Error($"Invalid seconds {seconde}");
+            return IBerTextEncoder.ConvertResult.Error($"Invalid seconds {second}");
         }
         if (milliseconds < 0 || milliseconds > 999)
         {
@@ -101,7 +101,7 @@ public class BerTextEncoder_TimeTicks : IBerTextEncoder
             days * 24L * 60 * 60 * 1000
             + hour * 60 * 60 * 1000
             + minute * 60 * 1000
-            + seconde * 1000
+            + second * 1000
             + milliseconds).TotalMilliseconds / 10))));
     }
 }
