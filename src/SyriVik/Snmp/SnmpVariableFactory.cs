@@ -8,5 +8,5 @@ public static class SnmpVariableFactory
     /// bytes is the whole encoded value (tag, length, contents).
     /// </summary>
     public static ISnmpVariable CreateFromBytes(Oid oid, ReadOnlySpan<byte> bytes, Encoding encoding)
-        => SnmpVariableFactory2.CreateFromBytes(oid, bytes, encoding);
+        => BerSnmpVariableFactory.CreateFromBytes(oid, bytes, encoding);
 }

@@ -2,7 +2,7 @@ using System.Text;
 
 namespace SyriVik.Snmp;
 
-internal class SnmpVariableFactory2 : ISnmpVariableFactory
+internal class BerSnmpVariableFactory : ISnmpVariableFactory
 {
     private static Encoding DefaultEncoding = Encoding.UTF8;
 
