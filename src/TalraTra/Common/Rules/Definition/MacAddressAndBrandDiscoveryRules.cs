@@ -73,9 +73,7 @@ public class BrandDiscoveryRules : IBrandDiscoveryRules
         // First 8 digit of Universal Address (OUI Prefix).
         var macStart = macAddress.Value.Substring(0, 8);
 
-        var rule = FindRuleForMacStart(macStart);
-
-        return rule;
+        return FindRuleForMacStart(macStart);
     }
 
     /// <summary>
