@@ -136,7 +136,7 @@ public class SnmpTests(SnmpSimFixture sim) : IClassFixture<SnmpSimFixture>
             async (oid, ct) => (await sim.Snmp.Get(new ISnmpLibService.GetParm(common, SnmpOid.Factory.Create(oid.Value)), ct)) is IGetResultOk ok ? ok.Variable : null);
         var service = sim.Host.Services.GetRequiredService<ITryGetMacFromMibService>();
 
-        var found = await service.TryGetMacFromMibAsync(new MacAddressDiscoveryRules(SetupMacAdressDiscoveryRules.GetRules()), _ => false, performer, CancellationToken.None);
+        var found = await service.TryGetMacFromMibAsync(new MacAddressDiscoveryRules(SetupMacAddressDiscoveryRules.GetRules()), _ => false, performer, CancellationToken.None);
 
         Assert.Equal(mac, found?.Value);
     }

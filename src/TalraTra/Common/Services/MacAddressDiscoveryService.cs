@@ -54,7 +54,7 @@ namespace TalraTra.Common.Services
         /// <param name="macRule"></param>
         /// <param name="snmpCommandsResult"></param>
         /// <returns></returns>
-        public IEnumerable<MacAddress> GetMacAddresForRule(IMacAddressDiscoveryRule macRule, ISnmpCommandPerformer.ISnmpCommandsResult snmpCommandsResult)
+        public IEnumerable<MacAddress> GetMacAddressesForRule(IMacAddressDiscoveryRule macRule, ISnmpCommandPerformer.ISnmpCommandsResult snmpCommandsResult)
         {
             var oidSearchPath = Oid.Create(macRule.OidToSearchPath);
             var found = snmpCommandsResult.Walk(oidSearchPath);
@@ -85,8 +85,7 @@ namespace TalraTra.Common.Services
 
                     if (variable is not null && variable.IsMacAddress())
                     {
-                        var ret = variable.ToMacAddress();
-                        yield return ret;
+                        yield return variable.ToMacAddress();
                     }
                 }
             }
@@ -95,13 +94,12 @@ namespace TalraTra.Common.Services
                 string[] destinations = macRule.OidToDestination.Split(';');
                 foreach (var dest in destinations)
                 {
-                    IEnumerable<ISnmpVariable> alls = snmpCommandsResult.Walk(Oid.Create(dest));
-                    foreach (var all in alls)
+                    IEnumerable<ISnmpVariable> walked = snmpCommandsResult.Walk(Oid.Create(dest));
+                    foreach (var walkedVariable in walked)
                     {
-                        if (all.IsMacAddress())
+                        if (walkedVariable.IsMacAddress())
                         {
-                            var ret = all.ToMacAddress();
-                            yield return ret;
+                            yield return walkedVariable.ToMacAddress();
                         }
                     }
                 }

@@ -18,7 +18,7 @@ internal class TryGetMacFromMibService(IMacAddressDiscoveryService macAddressDis
     public IEnumerable<ISnmpCommandPerformer.ISnmpCommand> GetWalkOidsForMacDiscovery(IMacAddressDiscoveryRules? macAddressDiscoveryRules = null)
     {
         // A null argument falls back to a fresh default rule set built from GetRules.
-        macAddressDiscoveryRules ??= new MacAddressDiscoveryRules(SetupMacAdressDiscoveryRules.GetRules());//Use default;
+        macAddressDiscoveryRules ??= new MacAddressDiscoveryRules(SetupMacAddressDiscoveryRules.GetRules());//Use default;
 
         return macAddressDiscoveryService.GetSnmpCommands(macAddressDiscoveryRules.OrderById());
     }
@@ -41,7 +41,7 @@ internal class TryGetMacFromMibService(IMacAddressDiscoveryService macAddressDis
         // one.
         foreach (var rule in macAddressDiscoveryRules.OrderById())
         {
-            var resultFromOneRule = macAddressDiscoveryService.GetMacAddresForRule(rule, snmpCommandsResult);
+            var resultFromOneRule = macAddressDiscoveryService.GetMacAddressesForRule(rule, snmpCommandsResult);
             foreach (var mac in resultFromOneRule)
             {
                 // Set before the check, so a rejected first address still serves as the fallback.
@@ -56,7 +56,7 @@ internal class TryGetMacFromMibService(IMacAddressDiscoveryService macAddressDis
 
     public MacAddress? TryGetMacFromMib(Func<MacAddress, bool> anyBrandUseThisMac, ISnmpCommandPerformer.ISnmpCommandsResult snmpCommandsResult)
     {
-        return TryGetMacFromMib(new MacAddressDiscoveryRules(SetupMacAdressDiscoveryRules.GetRules()), anyBrandUseThisMac, snmpCommandsResult);
+        return TryGetMacFromMib(new MacAddressDiscoveryRules(SetupMacAddressDiscoveryRules.GetRules()), anyBrandUseThisMac, snmpCommandsResult);
     }
 
     public async Task<MacAddress?> TryGetMacFromMibAsync(Func<MacAddress, bool> anyBrandUseThisMac, ISnmpCommandPerformer snmpCommandPerformer, CancellationToken ct)

@@ -29,5 +29,5 @@ public interface IMacAddressDiscoveryService
 
     IEnumerable<ISnmpCommandPerformer.ISnmpCommand> GetSnmpCommands(IEnumerable<IMacAddressDiscoveryRule> macAddressDiscoveryRules);
 
-    IEnumerable<MacAddress> GetMacAddresForRule(IMacAddressDiscoveryRule macRule, ISnmpCommandPerformer.ISnmpCommandsResult snmpCommandsResult);
+    IEnumerable<MacAddress> GetMacAddressesForRule(IMacAddressDiscoveryRule macRule, ISnmpCommandPerformer.ISnmpCommandsResult snmpCommandsResult);
 }

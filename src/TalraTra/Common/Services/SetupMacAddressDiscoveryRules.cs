@@ -10,7 +10,7 @@ using static SyriVik.Snmp.Definition.Mib.OidRef;
 
 namespace TalraTra.Common.Services;
 
-public static class SetupMacAdressDiscoveryRules
+public static class SetupMacAddressDiscoveryRules
 {
     //Data I have encountered that leaading some value and then hexa( Example PH-B871x) at the end not using this opportunity ( not a valid MAC)
     //(OID: .1.3.6.1.2.1.2.2.1.6)(prefix between 6-62 and -- Other weird list: 7,62,71,1)
