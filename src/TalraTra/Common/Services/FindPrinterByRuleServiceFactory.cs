@@ -11,13 +11,13 @@ namespace TalraTra.Common.Services
     /// </summary>
     public class FindPrinterByRuleServiceFactory
     {
-        public static IFindPrinterByRuleService2 Create(
+        public static IFindPrinterByRuleService Create(
             IBrandDiscoveryRules brandDiscoveryRules,
-            Func<ISnmpCommandPerformer.ISnmpCommandsResult, MacAddress> FindMac,
+            Func<ISnmpCommandPerformer.ISnmpCommandsResult, MacAddress> findMac,
             ISnmpCommandPerformer.ISnmpCommandsResult snmpCommandsResult
             )
         {
-            return new FindPrinterByRuleService2(brandDiscoveryRules, FindMac, snmpCommandsResult);
+            return new FindPrinterByRuleService(brandDiscoveryRules, findMac, snmpCommandsResult);
         }
     }
 }

@@ -11,19 +11,19 @@ namespace TalraTra.Common.Services
     /// <summary>
     /// Service class that use snmp data and rules to identify a printer.
     /// </summary>
-    internal class FindPrinterByRuleService2 : IFindPrinterByRuleService2
+    internal class FindPrinterByRuleService : IFindPrinterByRuleService
     {
         private readonly IBrandDiscoveryRules _BrandDiscoveryRules;
         private readonly Func<ISnmpCommandPerformer.ISnmpCommandsResult, MacAddress> _FindMac;
         private readonly ISnmpCommandPerformer.ISnmpCommandsResult _SnmpCommandsResult;
 
-        public FindPrinterByRuleService2(
+        public FindPrinterByRuleService(
             IBrandDiscoveryRules brandDiscoveryRules,
-            Func<ISnmpCommandPerformer.ISnmpCommandsResult, MacAddress> FindMac,
+            Func<ISnmpCommandPerformer.ISnmpCommandsResult, MacAddress> findMac,
             ISnmpCommandPerformer.ISnmpCommandsResult snmpCommandsResult)
         {
             _BrandDiscoveryRules = brandDiscoveryRules;
-            _FindMac = FindMac;
+            _FindMac = findMac;
             _SnmpCommandsResult = snmpCommandsResult;
         }
 
@@ -70,21 +70,21 @@ namespace TalraTra.Common.Services
         /// </summary>
         private (bool, string) PrintronixTryGetModel()
         {
-            string modelSurfix = string.Empty;
+            string modelCode = string.Empty;
             string model = _SnmpCommandsResult.Get(Oid.Create("1.3.6.1.4.1.2699.1.2.1.2.1.1.3.0"))?.AsString();
             if (!string.IsNullOrEmpty(model))
             {
                 if (model.ToUpper().Contains("P7000"))
                 {
-                    modelSurfix = "P7X";
+                    modelCode = "P7X";
                 }
                 else if (model.ToUpper().Contains("P8000"))
                 {
-                    modelSurfix = "P8X";
+                    modelCode = "P8X";
                 }
                 else
                 {
-                    return (false, modelSurfix);
+                    return (false, modelCode);
                 }
             }
 
@@ -97,23 +97,23 @@ namespace TalraTra.Common.Services
                 {
                     // "500 " keeps its trailing space so that speeds such as "5000" do not match.
                     case string s when s.StartsWith("500 ") || s.Contains("500B"):
-                        modelSurfix += "05";
-                        return (true, modelSurfix);
+                        modelCode += "05";
+                        return (true, modelCode);
                     case string s when s.StartsWith("1000"):
-                        modelSurfix += "10";
-                        return (true, modelSurfix);
+                        modelCode += "10";
+                        return (true, modelCode);
                     case string s when s.StartsWith("1500"):
-                        modelSurfix += "15";
-                        return (true, modelSurfix);
+                        modelCode += "15";
+                        return (true, modelCode);
                     case string s when s.StartsWith("2000"):
-                        modelSurfix += "20";
-                        return (true, modelSurfix);
+                        modelCode += "20";
+                        return (true, modelCode);
                 }
-                return (false, modelSurfix);
+                return (false, modelCode);
             }
             else
             {
-                return (false, modelSurfix);
+                return (false, modelCode);
             }
         }
 
@@ -190,7 +190,7 @@ namespace TalraTra.Common.Services
         /// Returns null when no MAC is found, no brand rule matches, or none of the rule's
         /// discovery OIDs answered.
         /// </summary>
-        public IFindPrinterByRuleService2.IPrinter2 FindPrinterByRules()
+        public IFindPrinterByRuleService.IPrinter FindPrinterByRules()
         {
             MacAddress mac = _FindMac.Invoke(_SnmpCommandsResult);
             if (mac is null)
@@ -198,8 +198,7 @@ namespace TalraTra.Common.Services
                 return null;
             }
 
-            IBrandDiscoveryRule rule = null;
-            rule = _BrandDiscoveryRules.FindRuleForMac(mac);
+            IBrandDiscoveryRule rule = _BrandDiscoveryRules.FindRuleForMac(mac);
 
             if (rule is null)
             {
@@ -208,20 +207,20 @@ namespace TalraTra.Common.Services
                 {
                     // Each model OID of the common rule is checked in turn, and a later OID that
                     // matches overrides an earlier match.
-                    foreach (var s in knownRule.ModelOids)
+                    foreach (var modelOid in knownRule.ModelOids)
                     {
                         string modelText = string.Empty;
-                        var foundModel = GetModel("", new List<string> { s });
+                        var foundModel = GetModel("", new List<string> { modelOid });
                         if (!string.IsNullOrEmpty(foundModel))
                         {
                             modelText = foundModel;
                         }
                         // Longer brand names are tried first so that a brand whose name contains a
                         // shorter brand name wins.
-                        var matchedBand = _BrandDiscoveryRules.All().OrderByDescending(b => b.Brand.Length).FirstOrDefault(rule => modelText.IndexOf(rule.Brand, StringComparison.InvariantCultureIgnoreCase) != -1);
-                        if (matchedBand is not null)
+                        var matchedBrand = _BrandDiscoveryRules.All().OrderByDescending(b => b.Brand.Length).FirstOrDefault(rule => modelText.IndexOf(rule.Brand, StringComparison.InvariantCultureIgnoreCase) != -1);
+                        if (matchedBrand is not null)
                         {
-                            rule = matchedBand;
+                            rule = matchedBrand;
                         }
                     }
                 }
@@ -265,13 +264,13 @@ namespace TalraTra.Common.Services
             {
                 // Wildcard models are compared as prefixes with '*' removed, longest first; for
                 // example "ABC*" is tried before "AB*" for the model "ABC100".
-                foreach (string ixsmodel in rule.ModelDiscoveryRules.Where(p => p.Model?.Contains("*") == true)
+                foreach (string wildcardModel in rule.ModelDiscoveryRules.Where(p => p.Model?.Contains("*") == true)
                                         .Select(p => p.Model)
                                         .OrderByDescending(p => p.Length))
                 {
-                    if (deviceModel == "*" || deviceModel.ToLower().StartsWith(ixsmodel.ToLower().Replace("*", "")))
+                    if (deviceModel == "*" || deviceModel.ToLower().StartsWith(wildcardModel.ToLower().Replace("*", "")))
                     {
-                        model = rule.ModelDiscoveryRules.FirstOrDefault(p => p.Model?.ToLower() == ixsmodel.ToLower());
+                        model = rule.ModelDiscoveryRules.FirstOrDefault(p => p.Model?.ToLower() == wildcardModel.ToLower());
                         break;
                     }
                 }
@@ -291,10 +290,10 @@ namespace TalraTra.Common.Services
 
                 foreach (var systemNameSearchOid in model.SystemNameOids.Where(p => p != string.Empty))
                 {
-                    var serial = _SnmpCommandsResult.Get(Oid.Create(systemNameSearchOid));
-                    if (serial is not null)
+                    var systemNameVariable = _SnmpCommandsResult.Get(Oid.Create(systemNameSearchOid));
+                    if (systemNameVariable is not null)
                     {
-                        systemName = serial.AsString();
+                        systemName = systemNameVariable.AsString();
                         break;
                     }
                 }
@@ -303,9 +302,9 @@ namespace TalraTra.Common.Services
             return new Printer(rule.Brand, deviceModel, serialNumber ?? mac.Value, mac.Value, systemName);
         }
 
-        private bool AcceptableSerialNumber(string v)
+        private bool AcceptableSerialNumber(string serialNumber)
         {
-            if (string.IsNullOrWhiteSpace(v) || v == "?")
+            if (string.IsNullOrWhiteSpace(serialNumber) || serialNumber == "?")
             {
                 return false;
             }
@@ -320,6 +319,6 @@ namespace TalraTra.Common.Services
         /// <param name="Model"></param>
         /// <param name="SerialNumber"></param>
         /// <param name="MacAddress"></param>
-        private record Printer(string Brand, string Model, string? SerialNumber, string MacAddress, string? SystemName) : IFindPrinterByRuleService2.IPrinter2;
+        private record Printer(string Brand, string Model, string? SerialNumber, string MacAddress, string? SystemName) : IFindPrinterByRuleService.IPrinter;
     }
 }
