@@ -42,10 +42,10 @@ namespace TalraTra.Snmp.Definition
             foreach (var oid in parm.Oids)
             {
                 var getParm = new GetParm(parm.Common, oid);
-                var r = await Get(getParm, ct);
+                var result = await Get(getParm, ct);
                 // A result that is not OK, including a printer that answers with an error, moves
                 // on to the next identifier rather than returning false.
-                if (GetResultHandler.IsOk(r)) return true;
+                if (GetResultHandler.IsOk(result)) return true;
             }
 
             return false;

@@ -53,9 +53,9 @@ namespace TalraTra.Snmp.Definition.OperationResult
         }
 
         /// <summary>
-        /// Despite its method-like name this is a shared field, not a factory.
+        /// A shared field, not a factory.
         /// </summary>
-        public static IFailError Create_No_Report =
+        public static IFailError No_Report =
             new FailErrorMessage("No initial reportEnvelop in WalkV3 GetReport");
 
         private static IFailError Not_Supported_Protocol = new FailErrorMessage("Not supported protocol");

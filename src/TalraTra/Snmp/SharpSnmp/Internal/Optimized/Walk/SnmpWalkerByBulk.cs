@@ -203,12 +203,12 @@ internal class SnmpWalkerByBulk : ISnmpWalkerByBulk
     public async Task<WalkResultAndError> BulkWalkV3(BulkWalkV3Context context, SnmpOid snmpOid, CancellationToken ct)
     {
         // A V3 walk needs a discovery report from the agent first. Without one nothing is
-        // requested and an empty result carries Create_No_Report.
+        // requested and an empty result carries No_Report.
         var r2 = await optimizedSocket.GetReport(context.EndPointAndOptions, SnmpType.GetBulkRequestPdu, ct);
         if (r2 is null)
         {
             logger.LogDebug("No initial reportEnvelop in WalkV3 GetReport", "BulkWalkV3", 275);
-            return new WalkResultAndError(Array.Empty<IVariable>(), TalraTra.Snmp.Definition.OperationResult.FailErrorMessage.Create_No_Report);
+            return new WalkResultAndError(Array.Empty<IVariable>(), TalraTra.Snmp.Definition.OperationResult.FailErrorMessage.No_Report);
         }
 
         var report = r2.ReportMessage;
