@@ -118,12 +118,7 @@ namespace TalraTra.Snmp.SharpSnmp.Internal.Optimized
                 }
             }
 
-            if (r is ResponseMessage)
-            {
-                return messageToResultConverter.ToGetResult(r, parm.Oid, parm.Encoding);
-            }
-
-            // Replies that are neither reports nor responses are still handed to the converter.
+            // Responses, and replies that are neither reports nor responses, go to the converter.
             return messageToResultConverter.ToGetResult(r, parm.Oid, parm.Encoding);
         }
     }
